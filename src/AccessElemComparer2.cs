@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+using EllaVanLib.DataBase.FS;
+
+#region FSAccessElem Comparer
+public sealed class AccessElemComparer2 : IEqualityComparer<FSAccessElem>
+{
+    #region iEqu Members
+
+    public bool Equals(FSAccessElem x, FSAccessElem y)
+    {
+        if (x == null || y == null)
+            return false;
+
+        try
+        {
+            return x.etEventType == y.etEventType &&
+                x.WhoChanged.Equals(y.WhoChanged, StringComparison.OrdinalIgnoreCase) &&
+                x.strObjectPath_Local.Equals(y.strObjectPath_Local, StringComparison.OrdinalIgnoreCase);
+        }
+        catch (Exception)
+        {
+            return false;
+        }
+    }
+
+    public int GetHashCode(FSAccessElem obj)
+    {
+        int hashcode = (int)obj.etEventType ^ 
+            obj.WhoChanged.ToLower().GetHashCode() ^ 
+            obj.strObjectPath_Local.ToLower().GetHashCode();
+
+         return hashcode.GetHashCode();
+    }
+    #endregion
+}
+#endregion

@@ -1,0 +1,71 @@
+using System;
+using System.Collections;
+
+internal sealed class ShareMembers
+{
+    public string Label;
+    public string Members;
+    private Hashtable m_entries;
+    public bool Modified = false;
+
+    public ShareMembers(string label, string members)
+    {
+        this.Label = label;
+        bool flag = label.CompareTo(StringTable.axn(1212684867)) == 0;
+        if (flag)
+        {
+            members = members.Replace(StringTable.axn(1212688101), StringTable.axn(1212708795));
+        }
+        this.Members = members;
+        this.m_entries = new Hashtable();
+        string[] items = members.Split(new char[] { ';' });
+        foreach (string item in items)
+        {
+            bool flag2 = item.Length > 0;
+            if (flag2)
+            {
+                this.m_entries[item] = 0;
+            }
+        }
+    }
+
+    public bool CompareAndMerge(ShareMembers other, ref string removed, ref string added, ref bool multiple)
+    {
+        multiple = this.m_entries.Count > 1 || other.m_entries.Count > 1;
+        bool same = true;
+        foreach (DictionaryEntry entry in this.m_entries)
+        {
+            string key = entry.Key.ToString();
+            bool flag = other.m_entries.Contains(key);
+            if (!flag)
+            {
+                removed = removed + key + ";";
+                same = false;
+            }
+            else
+            {
+                other.m_entries[key] = 1;
+            }
+        }
+        foreach (DictionaryEntry entry in other.m_entries)
+        {
+            bool flag = entry.Value.ToString() == StringTable.axn(1212687687);
+            if (flag)
+            {
+                added = added + entry.Key.ToString() + ";";
+                same = false;
+            }
+        }
+        bool flag2 = removed.Length > 0;
+        if (flag2)
+        {
+            removed = removed.Remove(removed.Length - 1);
+        }
+        flag2 = added.Length > 0;
+        if (flag2)
+        {
+            added = added.Remove(added.Length - 1);
+        }
+        return same;
+    }
+}
