@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using EllaVanLib.DataBase.FS;
+using NetWrixLib.DataBase.FS;
 
 #region AccessElemMerger
 public sealed class AccessElemMerger

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using EllaVan.ChangeReporterProviderLib;
+using NetWrix.ChangeReporterProviderLib;
 
 internal static class AppStartup
 {
@@ -11,7 +11,7 @@ internal static class AppStartup
 	#endregion
 
 	#region Vars
-	public static EllaVanLib.LicenseHelper License = null;
+	public static NetWrixLib.LicenseHelper License = null;
 	public static int DefaultWorkerLimit = 4;
 	public static int DefaultIoLimit = 5;
 	public static LicenseKind DefaultKind = default(LicenseKind);
@@ -33,13 +33,13 @@ internal static class AppStartup
 		// Init tracing first 
 		try
 		{
-			EllaVanLib.TraceHelper.InitTracing();
+			NetWrixLib.TraceHelper.InitTracing();
 			System.Diagnostics.Trace.TraceInformation("");
 			System.Diagnostics.Trace.TraceInformation("");
 			System.Diagnostics.Trace.TraceInformation("========================================================");
 			System.Diagnostics.Trace.TraceInformation("Main(string[] args): " + args);
 			//  Init.
-			EllaVanLib.CEventLog.SetSourceId(JobName);
+			NetWrixLib.CEventLog.SetSourceId(JobName);
 			System.Diagnostics.Trace.TraceInformation("SetSourceId OK");
 			// Initialize pool
 			System.Threading.ThreadPool.SetMaxThreads(10, 10);
@@ -52,7 +52,7 @@ internal static class AppStartup
 			System.Diagnostics.Trace.TraceInformation("Added ThreadPool Exceptions Handlers OK");
 			//  Read taskname for scheduling.
 			string[] mergedTaskNames = new string[] { "Information Changer Server Job" };
-			EllaVanLib.TaskScheduler.CScheduledTaskMaster.SetJobName(JobName);
+			NetWrixLib.TaskScheduler.CScheduledTaskMaster.SetJobName(JobName);
 			System.Diagnostics.Trace.TraceInformation("Task name for scheduling OK");
 			TaskConfig.DefaultLoad();
 
@@ -66,7 +66,7 @@ internal static class AppStartup
 				System.Diagnostics.Trace.TraceInformation("Error retrieving trace information. | " + e1.ToString());
 				System.Diagnostics.Trace.TraceInformation("Tracing level by default=" + FSCRLib.Tracer.TraceLevel + "; Limit for AD attributes Access Warnings=" + FSCRLib.Tracer.AccessErrorLimit);
 			}
-			FullVersion = EllaVanLib.AD_Utils.IsFullVersion(ProductName);
+			FullVersion = NetWrixLib.AD_Utils.IsFullVersion(ProductName);
 			FSCRLib.Globals.m_bFullVersion = FullVersion;
 			System.Diagnostics.Trace.TraceInformation("CCCCCC");
 			System.Windows.Forms.Application.EnableVisualStyles();
@@ -95,7 +95,7 @@ internal static class AppStartup
 			
 			List<string> conflictingShedTasks = new List<string>();
 			bool bCanceled = false;
-			License = new EllaVanLib.LicenseHelper(ProductName, JobName, mergedTaskNames, bTaskBegun, FullVersion, FSCRLib.Funcs.GetVersion().FileMajorPart, FSCRLib.Funcs.GetVersion().FileMinorPart);
+			License = new NetWrixLib.LicenseHelper(ProductName, JobName, mergedTaskNames, bTaskBegun, FullVersion, FSCRLib.Funcs.GetVersion().FileMajorPart, FSCRLib.Funcs.GetVersion().FileMinorPart);
 			bool bHFLicenseCheck = false;
 			if (FullVersion)
 			{
@@ -113,7 +113,7 @@ internal static class AppStartup
 				if (!FullVersion)
 				{
 					//  Check out whether the task already exists.
-					EllaVanLib.TaskScheduler.ScheduledTasks tasksList = new EllaVanLib.TaskScheduler.ScheduledTasks();
+					NetWrixLib.TaskScheduler.ScheduledTasks tasksList = new NetWrixLib.TaskScheduler.ScheduledTasks();
 					try
 					{
 						string strTestName = JobName + " Job";
@@ -128,7 +128,7 @@ internal static class AppStartup
 				};
 				// Set it
 				if (!string.IsNullOrEmpty(strRealTaskName2Set))
-					EllaVanLib.TaskScheduler.CScheduledTaskMaster.SetJobName(strRealTaskName2Set);
+					NetWrixLib.TaskScheduler.CScheduledTaskMaster.SetJobName(strRealTaskName2Set);
 				//  Set the profile default path.
 				TaskConfig.strLocalSavePath = sessioninterfaces.Repository.GetConfigurationRepositary(FullVersion);
 				System.Diagnostics.Trace.TraceInformation("TaskInfo = " + TaskConfig.strLocalSavePath);
@@ -159,7 +159,7 @@ internal static class AppStartup
 					System.Diagnostics.Trace.TraceInformation("GUI mode OK");
 
 				};
-				EllaVanLib.RegistryClass Reg = new EllaVanLib.RegistryClass(JobName);
+				NetWrixLib.RegistryClass Reg = new NetWrixLib.RegistryClass(JobName);
 				bool RegistryCRSKeyDropped = false;
 				if (Reg != null)
 				{
@@ -175,7 +175,7 @@ internal static class AppStartup
 				{
 					System.Diagnostics.Trace.TraceInformation("Command line OK");
 					System.Diagnostics.Trace.TraceInformation("ProcessCommandLineArgs");
-					FSCRLib.CmdLineParser.ParseParams(EllaVanLib.TaskScheduler.CScheduledTaskMaster.GetCmdLineParameters(), ref TaskConfig);
+					FSCRLib.CmdLineParser.ParseParams(NetWrixLib.TaskScheduler.CScheduledTaskMaster.GetCmdLineParameters(), ref TaskConfig);
 					TaskConfig.profileName = strNumberedDbTableName;
 					FSCRLib.CTaskInfo TaskInfoHolder = TaskConfig;
 
@@ -252,7 +252,7 @@ internal static class AppStartup
 						if (args.Length > 4)
 						{
 							System.Diagnostics.Trace.TraceInformation("RepoSync");
-							FSCRLib.CmdLineParser.ParseParams(EllaVanLib.TaskScheduler.CScheduledTaskMaster.GetCmdLineParameters(), ref TaskConfig);
+							FSCRLib.CmdLineParser.ParseParams(NetWrixLib.TaskScheduler.CScheduledTaskMaster.GetCmdLineParameters(), ref TaskConfig);
 							TaskConfig.profileName = new System.IO.DirectoryInfo(args[6]).Name;
 							TaskConfig.strLocalSavePath = System.IO.Directory.GetParent(args[6]).Parent.FullName.Replace('#', ' ');
 							string strLogTime = args[1];
@@ -354,22 +354,22 @@ internal static class AppStartup
 
 	public	static	void	ConfigureAbout()
 	{
-		EllaVanLib.About.SetProductInfoByAssembly();
-		EllaVanLib.About.productCode = (true == FullVersion)? ProductConsts.strOFRProductCode: ProductConsts.strOFRFreeProductCode;
+		NetWrixLib.About.SetProductInfoByAssembly();
+		NetWrixLib.About.productCode = (true == FullVersion)? ProductConsts.strOFRProductCode: ProductConsts.strOFRFreeProductCode;
 		System.Diagnostics.Trace.TraceInformation("SetProductInfoByAssembly OK");
-		EllaVanLib.About.iconImage = LocalizedText.GetIcon().ToBitmap();
-		System.Diagnostics.Trace.TraceInformation("EllaVanLib.About.iconImage OK");
-		EllaVanLib.About.SetProductTypeAndStatus(License);
+		NetWrixLib.About.iconImage = LocalizedText.GetIcon().ToBitmap();
+		System.Diagnostics.Trace.TraceInformation("NetWrixLib.About.iconImage OK");
+		NetWrixLib.About.SetProductTypeAndStatus(License);
 		System.Diagnostics.Trace.TraceInformation("SetProductTypeAndStatus OK");
-		EllaVanLib.About.SetUrlsDefault(Shared_Methods.strCRDefaultPageName);
+		NetWrixLib.About.SetUrlsDefault(Shared_Methods.strCRDefaultPageName);
 		System.Diagnostics.Trace.TraceInformation("cp.bFullVersion OK");
-		EllaVanLib.About.SetTechSupportDefault();
+		NetWrixLib.About.SetTechSupportDefault();
 		System.Diagnostics.Trace.TraceInformation("SetTechSupportDefault OK");
 
-		EllaVanLib.About.SetCheckLicenseInfo(License);
+		NetWrixLib.About.SetCheckLicenseInfo(License);
 		System.Diagnostics.Trace.TraceInformation("SetCheckLicenseInfo OK");
 		//Show Settings.
-		EllaVanLib.About.bShowUpdSettingsBtn = true;
+		NetWrixLib.About.bShowUpdSettingsBtn = true;
 	}
 	#endregion
 

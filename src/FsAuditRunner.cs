@@ -5,8 +5,8 @@ using System.IO;
 using System.Data.SqlClient;
 using Microsoft.Win32;
 
-using EllaVanLib;
-using EllaVanLib.DataBase.FS;
+using NetWrixLib;
+using NetWrixLib.DataBase.FS;
 using RepositoryLib;
 using FSCRLib;
 using FSCRLib.ShareAnalysis;
@@ -77,7 +77,7 @@ internal sealed class FsAuditRunner
         {
             string strMessage = LocalizedText.GetText142();
             strMessage += LocalizedText.GetText144();
-            strMessage += String.Format(LocalizedText.GetText065(), EllaVanLib.LicenseHelper.GetOldLicenseGenerationText(true, StringTable.Get(1212678191)));
+            strMessage += String.Format(LocalizedText.GetText065(), NetWrixLib.LicenseHelper.GetOldLicenseGenerationText(true, StringTable.Get(1212678191)));
             strMessage += StringTable.Get(1212684630);
             strMessage += String.Format(LocalizedText.GetText098(), MessageTexts.GetComputerPrefix() + AD_Utils.GetServer());
             strMessage += LocalizedText.GetText143();
@@ -191,8 +191,8 @@ internal sealed class FsAuditRunner
                 Tracer.TraceFormatInfo("Added server checked with NetShareEnum to the list. Server name is '{0}'", serverName);
             }
             TaskInfo.NodeList = helper.BuildNodeList(TaskInfo.SharePaths);
-            Tracer.TraceInfo(Tracer.Level.INFO, "Share paths:" + Environment.NewLine + EllaVanLib.XmlUtility.Obj2XmlStr<List<SharePath>>(TaskInfo.SharePaths));
-            Tracer.TraceInfo(Tracer.Level.INFO, "Node list:" + Environment.NewLine + EllaVanLib.XmlUtility.Obj2XmlStr<List<Node>>(TaskInfo.NodeList));
+            Tracer.TraceInfo(Tracer.Level.INFO, "Share paths:" + Environment.NewLine + NetWrixLib.XmlUtility.Obj2XmlStr<List<SharePath>>(TaskInfo.SharePaths));
+            Tracer.TraceInfo(Tracer.Level.INFO, "Node list:" + Environment.NewLine + NetWrixLib.XmlUtility.Obj2XmlStr<List<Node>>(TaskInfo.NodeList));
         }
         catch (Exception e)
         {
@@ -259,11 +259,11 @@ internal sealed class FsAuditRunner
         SnapshotReportWriter changesWriter = new SnapshotReportWriter();
         SnapshotReportWriter accessWriter = new SnapshotReportWriter();
 
-        bool IsDBcorrectForSaveProductChanges = EllaVanLib.DB_Utils.CheckDBVersionBeforeSaveProductChanges(MessageCaptions.GetDbType(), AppStartup.JobName + ";" + AppStartup.GetProfileName(), AppStartup.DefaultWorkerLimit);
+        bool IsDBcorrectForSaveProductChanges = NetWrixLib.DB_Utils.CheckDBVersionBeforeSaveProductChanges(MessageCaptions.GetDbType(), AppStartup.JobName + ";" + AppStartup.GetProfileName(), AppStartup.DefaultWorkerLimit);
 
         //if DB needs to be updated, we send a message to product error log
         if (!IsDBcorrectForSaveProductChanges)
-            Trace.TraceWarning(EllaVanLib.DB_Utils.UncompatibleDB);
+            Trace.TraceWarning(NetWrixLib.DB_Utils.UncompatibleDB);
 
         for (int nCounter = 0; nCounter < _fssnaplist.LocalFileNames().Count; ++nCounter)
         {
@@ -426,7 +426,7 @@ internal sealed class FsAuditRunner
 
                 if (IsDBcorrectForSaveProductChanges == true)
                 {
-                    if (AppStartup.FullVersion == true && EllaVanLib.DB_Utils.GetAREnabled(MessageCaptions.GetDbType(), AppStartup.JobName + ";" + AppStartup.GetProfileName()))   //save prev dump to db
+                    if (AppStartup.FullVersion == true && NetWrixLib.DB_Utils.GetAREnabled(MessageCaptions.GetDbType(), AppStartup.JobName + ";" + AppStartup.GetProfileName()))   //save prev dump to db
                     {
                         prevObjects = SavePreviousDump(_fssnaplist, strFileName);
                     }

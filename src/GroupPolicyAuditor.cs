@@ -1,5 +1,5 @@
-using EllaVanLib;
-using EllaVanLib.GPO;
+using NetWrixLib;
+using NetWrixLib.GPO;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -43,7 +43,7 @@ internal sealed class GroupPolicyAuditor {
         string GPOPath = ObjectName;
 
         try {
-            EllaVanLib.AD_Utils.GetDomainParameters(this.GetDomain(), ref domainName, ref strLdapDomainName);
+            NetWrixLib.AD_Utils.GetDomainParameters(this.GetDomain(), ref domainName, ref strLdapDomainName);
             IPHostEntry hostEntry = Dns.GetHostEntry(ObjectName);
             var flag = hostEntry.HostName.EndsWith(domainName, StringComparison.OrdinalIgnoreCase);
             if (!flag) {
@@ -101,7 +101,7 @@ internal sealed class GroupPolicyAuditor {
         SearchResultCollection results = null;
 
         try {
-            string rootDomainName = EllaVanLib.ADChangeSecure.GetRootDomainDName(domainName);
+            string rootDomainName = NetWrixLib.ADChangeSecure.GetRootDomainDName(domainName);
             entry = new DirectoryEntry(StringTable.axn(1212687529) + rootDomainName);
             searcher = new DirectorySearcher(entry);
         } catch (Exception exception) {
@@ -159,7 +159,7 @@ internal sealed class GroupPolicyAuditor {
         SearchResultCollection results = null;
 
         try {
-            string rootDomainName = EllaVanLib.ADChangeSecure.GetRootDomainDName(domainName);
+            string rootDomainName = NetWrixLib.ADChangeSecure.GetRootDomainDName(domainName);
             entry = new DirectoryEntry(StringTable.axn(1212687529) + rootDomainName);
             searcher = new DirectorySearcher(entry);
         } catch (Exception exception) {

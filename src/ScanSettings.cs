@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using EllaVanLib.DataBase.FS;
+using NetWrixLib.DataBase.FS;
 
 public sealed class ScanSettings
 {
@@ -162,6 +162,16 @@ public sealed class ScanSettings
 	{
 		isEnabled = value;
 	}
+
+	public bool GetIsValid() { return GetIsEnabled(); }
+	public string GetErrorText() { return GetLabel(); }
+	public bool GetIsExcluded() { return GetIsHidden(); }
+	public bool GetIsIgnored() { return GetIsSkipped(); }
+	public bool GetHasCustomValue() { return retryDelay != -5; }
+	public string GetCustomValue() { return retryDelay.ToString(); }
+	public bool GetIsCustomValueMatched() { return isCompleted; }
+	public bool GetHasCustomMode() { return errorCode != -5; }
+	public bool GetIsCustomModeMatched() { return errorCode == priority; }
 
 	public void CopyFrom(ScanSettings rhs)
 	{

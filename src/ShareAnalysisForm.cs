@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using FSCRLib;
-using EllaVanLib.DataBase.FS;
-using EllaVanLib.TaskScheduler;
+using NetWrixLib.DataBase.FS;
+using NetWrixLib.TaskScheduler;
 using System.ComponentModel;
 
 public sealed class ShareAnalysisForm : Form

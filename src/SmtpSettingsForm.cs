@@ -2,12 +2,12 @@ using System;
 using System.Drawing;
 using System.Windows.Forms; 
 using FSCRLib;
-using EllaVanLib;
-using EllaVanLib.DataBase.FS; 
-using EllaVanLib.AuditConfig;
-using EllaVanLib.LocalDB;
+using NetWrixLib;
+using NetWrixLib.DataBase.FS; 
+using NetWrixLib.AuditConfig;
+using NetWrixLib.LocalDB;
 using Microsoft.Win32; 
-using EllaVan.ChangeReporterProviderLib;
+using NetWrix.ChangeReporterProviderLib;
 
 public sealed class SmtpSettingsForm : Form
 { 
@@ -45,7 +45,7 @@ public sealed class SmtpSettingsForm : Form
 
 	private void BtnDateClick(object sender, System.EventArgs e)
 	{
-		bool bRes = EllaVanLib.TaskScheduler.CScheduledTaskMaster.ShowPages();
+		bool bRes = NetWrixLib.TaskScheduler.CScheduledTaskMaster.ShowPages();
 
 		if ( !bRes )
 		{

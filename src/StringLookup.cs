@@ -1,11 +1,11 @@
 using System.Windows.Forms; 
 using FSCRLib;
-using EllaVanLib;
-using EllaVanLib.DataBase.FS; 
-using EllaVanLib.AuditConfig;
-using EllaVanLib.LocalDB;
+using NetWrixLib;
+using NetWrixLib.DataBase.FS; 
+using NetWrixLib.AuditConfig;
+using NetWrixLib.LocalDB;
 using Microsoft.Win32; 
-using EllaVan.ChangeReporterProviderLib;
+using NetWrix.ChangeReporterProviderLib;
 
 public sealed class StringLookup
 {

@@ -3,9 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Diagnostics;
-using EllaVanLib;
-using EllaVanLib.DataBase;
-using EllaVanLib.DataBase.FS;
+using NetWrixLib;
+using NetWrixLib.DataBase;
+using NetWrixLib.DataBase.FS;
 using FSCRLib;
 
 public sealed class ChangeFilter

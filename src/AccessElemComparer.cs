@@ -1,9 +1,10 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 
-public sealed class AccessTimeComparer : IComparer
+public sealed class AccessElemComparer : IComparer<NetWrixLib.DataBase.FS.FSAccessElem>
 {
-    public int Compare(object a, object b)
+    public int Compare(NetWrixLib.DataBase.FS.FSAccessElem a, NetWrixLib.DataBase.FS.FSAccessElem b)
     {
         var ala = new ArrayList(((NetWrixLib.DataBase.FS.FSAccessElem)a).hWhenChanged.Keys);
         ala.Sort();

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using EllaVanLib.DataBase.FS;
+using NetWrixLib.DataBase.FS;
 
 #region FSAccessElem Comparer
-public sealed class AccessElemComparer2 : IEqualityComparer<FSAccessElem>
+public sealed class AccessElemEqualityComparer : IEqualityComparer<FSAccessElem>
 {
     #region iEqu Members
 

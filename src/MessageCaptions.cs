@@ -1,0 +1,27 @@
+/// <summary>
+/// The program's names and captions, and the parts of the event filter given to the collect engine.
+/// </summary>
+public static class MessageCaptions
+{
+	public static string ayo() { return "File Server Change Reporter"; }
+	public static string aym() { return "File Server Change Reporter"; }
+	public static string ayn() { return "Unexpected error: "; }
+	public static string ayl() { return "FSCR"; }
+	public static string GetDbType() { return "FSCR"; }
+	public static string GetProductKey() { return "FSCR"; }
+	public static string GetCaption() { return "File Server Change Reporter"; }
+	public static string GetTitle() { return "File Server Change Reporter - Reports"; }
+	public static string GetPagesDialogTitle() { return "Schedule"; }
+	public static string GetLicenseKeyName() { return "File Server Change Reporter\\License"; }
+	public static string GetLicenseAbsenceValueName() { return "LicenseAbsent"; }
+	// The event filter: "{footer}" = eventID;mask, eventID = the ids of the file-access events.
+	public static string GetFooterText() { return "{0};{1}"; }
+	public static string GetErrorText() { return "EventID={0},{1},{2},{3}"; }
+	public static string GetLabelText() { return "560"; }
+	public static string GetHintText() { return "563"; }
+	public static string GetSubjectText() { return "564"; }
+	public static string GetBodyText() { return "4663"; }
+	public static string GetHeaderText() { return "Mask={0}"; }
+	public static string GetTooltipText() { return "File Server Change Reporter"; }
+	public static string GetStatusText() { return "Ready"; }
+}
