@@ -715,8 +715,8 @@ public sealed class ChangeComparer
         System.IO.StreamReader _b = null;
 
         m_hExceptProperties = new Hashtable();
-        string _c = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
-        _c = _c.Remove(_c.LastIndexOf(StringTable.Get(1212688901)));
+        string _c = System.Windows.Forms.Application.ExecutablePath;
+        _c = _c.Remove(_c.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
         _c += StringTable.Get(1212696590);
         string s;
         if (System.IO.File.Exists(_c))
@@ -738,8 +738,8 @@ public sealed class ChangeComparer
         #region Property friendly names
 
         m_hProperties = new Hashtable();
-        _c = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
-        _c = _c.Remove(_c.LastIndexOf(StringTable.Get(1212688901)));
+        _c = System.Windows.Forms.Application.ExecutablePath;
+        _c = _c.Remove(_c.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
         _c += StringTable.Get(1212696807);
         if (System.IO.File.Exists(_c))
         {
@@ -760,8 +760,8 @@ public sealed class ChangeComparer
         #region Excluded object paths
 
         m_hExceptPaths = new Hashtable();
-        _c = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
-        _c = _c.Remove(_c.LastIndexOf(StringTable.Get(1212688901)));
+        _c = System.Windows.Forms.Application.ExecutablePath;
+        _c = _c.Remove(_c.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
         _c += StringTable.Get(1212696794);
         if (System.IO.File.Exists(_c))
         {

@@ -23,7 +23,7 @@ public sealed class ExclusionList
 		List<string> listSkipUser = new List<string>();
 
 		try{
-			string strProcessPath = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
+			string strProcessPath = System.Windows.Forms.Application.ExecutablePath;
 
 			string strTheSIDsFilePath = Funcs.Combine( System.IO.Directory.GetParent( strProcessPath ).FullName, strSIDsFile );
 			

@@ -1,11 +1,17 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.Text;
 using NetWrixLib;
+using NetWrixLib.DataBase;
 using NetWrixLib.DataBase.FS;
 using FSCRLib;
 
 /// <summary>
-/// The change report of one server between two snapshots: the changes, the accesses, and the report texts.
+/// The report of one server between two snapshots: the changes (through ChangeComparer), the accesses (from the
+/// security events), and the HTML texts SnapshotReportWriter assembles into the mail. With the link disposition the
+/// details go to an attachment file, one table row a line; with the MHT disposition to an MHT file.
 /// </summary>
 public sealed class FileSystemReport
 {
@@ -17,57 +23,351 @@ public sealed class FileSystemReport
 	public DateTime rangeEnd;
 	public ProductWorkingType workingType;
 
+	private static int totalAdded, totalRemoved, totalModified, totalSuccess, totalFailure;
+	private static string attachmentFolder;
+
 	private readonly string prevDumpPath;
 	private readonly string currentDumpPath;
 	private readonly CTaskInfo task;
 	private FSChanges changes = new FSChanges();
+	private readonly List<string> errors = new List<string>();
 	private string serverName = string.Empty;
+	private string attachmentPath = string.Empty;
+	private string detailRows = string.Empty;
 	private bool accumulateTotals;
-	private bool applyFilter = true;
+	private bool applyFilter;
 	private bool hasPriorRun;
 	private bool monitorOnly;
+	private bool collected;
+	private bool aborted;
+	private int added, removed, modified, success, failure;
 
 	public FileSystemReport(string prevDumpPath, string currentDumpPath, CTaskInfo info)
 	{
-		this.prevDumpPath = prevDumpPath;
-		this.currentDumpPath = currentDumpPath;
+		this.prevDumpPath = prevDumpPath ?? string.Empty;
+		this.currentDumpPath = currentDumpPath ?? string.Empty;
 		task = info;
 	}
 
-	public FileSystemReport(string currentDumpPath, CTaskInfo info) : this(string.Empty, currentDumpPath, info)
+	public FileSystemReport(string profileName, CTaskInfo info) : this(string.Empty, string.Empty, info)
 	{
+		collected = true;
 	}
 
 	public FSChanges ChangeResult() { return changes; }
-	public void SetServerName(string name) { serverName = name; }
+	public void SetServerName(string name) { serverName = name; changes.strServerName = name; }
 	public void SetAccumulateTotals(bool value) { accumulateTotals = value; }
 	public void SetApplyFilter(bool value) { applyFilter = value; }
 	public void SetHasPriorRun(bool value) { hasPriorRun = value; }
 	public bool HasPriorRun() { return hasPriorRun; }
 	public void SetMonitorOnly(bool value) { monitorOnly = value; }
 	public bool IsMonitorOnly() { return monitorOnly; }
+	public List<string> Errors() { return errors; }
+	public bool IsAborted() { return aborted; }
+	public string AttachmentPath() { return attachmentPath; }
 
-	public static void ResetTotals() { throw new NotImplementedException("FileSystemReport.ResetTotals (issue 5)"); }
-	public void CollectChanges() { throw new NotImplementedException("FileSystemReport.CollectChanges (issue 5)"); }
-	public void CollectAccesses() { throw new NotImplementedException("FileSystemReport.CollectAccesses (issue 6)"); }
-	public void CountChangeTypes() { throw new NotImplementedException("FileSystemReport.CountChangeTypes (issue 5)"); }
-	public void CountAccessResults() { throw new NotImplementedException("FileSystemReport.CountAccessResults (issue 5)"); }
-	public void Generate(ref FSChanges changeSet, ref FSAccesses accesses) { throw new NotImplementedException("FileSystemReport.Generate (issue 5)"); }
-	public void ReleaseDumps() { throw new NotImplementedException("FileSystemReport.ReleaseDumps (issue 5)"); }
-	public bool IsAborted() { throw new NotImplementedException("FileSystemReport.IsAborted (issue 5)"); }
-	public string BuildReportText() { throw new NotImplementedException("FileSystemReport.BuildReportText (issue 5)"); }
-	public string AttachmentPath() { throw new NotImplementedException("FileSystemReport.AttachmentPath (issue 5)"); }
-	public bool HasAttachment() { throw new NotImplementedException("FileSystemReport.HasAttachment (issue 5)"); }
-	public List<string> Errors() { throw new NotImplementedException("FileSystemReport.Errors (issue 5)"); }
-	public ReportStatus CurrentStatus() { throw new NotImplementedException("FileSystemReport.CurrentStatus (issue 5)"); }
-	public string HeaderText() { throw new NotImplementedException("FileSystemReport.HeaderText (issue 5)"); }
-	public string MailInfo() { throw new NotImplementedException("FileSystemReport.MailInfo (issue 5)"); }
-	public string TableHeader() { throw new NotImplementedException("FileSystemReport.TableHeader (issue 5)"); }
-	public string DetailRows() { throw new NotImplementedException("FileSystemReport.DetailRows (issue 5)"); }
-	public string StatusText() { throw new NotImplementedException("FileSystemReport.StatusText (issue 5)"); }
-	public string NotesText() { throw new NotImplementedException("FileSystemReport.NotesText (issue 5)"); }
-	public string LogText() { throw new NotImplementedException("FileSystemReport.LogText (issue 5)"); }
-	public string SummaryText() { throw new NotImplementedException("FileSystemReport.SummaryText (issue 5)"); }
-	public string ConnectionInfo() { throw new NotImplementedException("FileSystemReport.ConnectionInfo (issue 5)"); }
-	public void AppendTotalsSummary() { throw new NotImplementedException("FileSystemReport.AppendTotalsSummary (issue 5)"); }
+	private bool IsAccessReport
+	{
+		get { return compareType == ReportCompareType.Access || compareType == ReportCompareType.ConfigSnapshots || compareType == ReportCompareType.ADChangesWithDetails || compareType == ReportCompareType.AddAfterChange || compareType == ReportCompareType.RemoveBeforeChange; }
+	}
+
+	public static void ResetTotals()
+	{
+		totalAdded = totalRemoved = totalModified = totalSuccess = totalFailure = 0;
+	}
+
+	/// <summary>
+	/// Compares the previous snapshot with the current one; the first snapshot of a server has nothing to compare.
+	/// </summary>
+	public void CollectChanges()
+	{
+		collected = true;
+		if (prevDumpPath.Length == 0 || !File.Exists(prevDumpPath) || !File.Exists(currentDumpPath))
+			return;
+		ChangeComparer comparer = new ChangeComparer(task);
+		comparer.ProgressBar = progressBar;
+		try
+		{
+			changes = comparer.CompareWithAccesses(prevDumpPath, currentDumpPath, currentDumpPath, accessSet, changes);
+		}
+		catch (ApplicationException e)
+		{
+			aborted = true;
+			errors.Add(e.Message);
+		}
+		changes.strServerName = serverName;
+	}
+
+	/// <summary>
+	/// Loads the accesses of the server's event files of the period between the two snapshots.
+	/// </summary>
+	public void CollectAccesses()
+	{
+		if (prevDumpPath.Length == 0 || !File.Exists(currentDumpPath))
+			return;
+		string folder = Path.GetDirectoryName(currentDumpPath);
+		List<string> events = RepositoryLib.Repository.GetEventLogNames(folder, RepositoryLib.Repository.ParseFileName(prevDumpPath), RepositoryLib.Repository.ParseFileName(currentDumpPath));
+		AccessEventLoader loader = new AccessEventLoader(currentDumpPath, task);
+		loader.progressBar = progressBar;
+		try
+		{
+			accessSet.changes.AddRange(loader.LoadEntries(events, folder));
+		}
+		catch (ApplicationException e)
+		{
+			aborted = true;
+			errors.Add(e.Message);
+		}
+	}
+
+	private void CountLocal()
+	{
+		added = removed = modified = success = failure = 0;
+		foreach (FSChangeElem change in changes.changes)
+		{
+			if (change.ctChangeType == ChangeType.Added) added++;
+			else if (change.ctChangeType == ChangeType.Removed) removed++;
+			else if (change.ctChangeType == ChangeType.Modified) modified++;
+		}
+		foreach (FSAccessElem access in accessSet.changes)
+		{
+			if (access.etEventType == EventType.Failure) failure++;
+			else success++;
+		}
+	}
+
+	public void CountChangeTypes()
+	{
+		CountLocal();
+		if (accumulateTotals)
+		{
+			totalAdded += added;
+			totalRemoved += removed;
+			totalModified += modified;
+		}
+	}
+
+	public void CountAccessResults()
+	{
+		CountLocal();
+		if (accumulateTotals)
+		{
+			totalSuccess += success;
+			totalFailure += failure;
+		}
+	}
+
+	/// <summary>
+	/// Builds the report: collects the changes if nobody did, filters them when asked, renders the rows and, for the
+	/// link and MHT dispositions, writes the report file. The refs receive the report's changes and accesses.
+	/// </summary>
+	public void Generate(ref FSChanges changeSet, ref FSAccesses accesses)
+	{
+		if (!collected && !IsAccessReport)
+			CollectChanges();
+		if (applyFilter)
+			ApplyFilters();
+		CountLocal();
+		detailRows = IsAccessReport ? AccessRows() : ChangeRows();
+		if (HasAttachment())
+			WriteAttachment();
+		else if (task.ReportDisposition == EmailReportDisposition.EmailMHTM)
+			WriteMht();
+		changeSet = changes;
+		accesses = accessSet;
+	}
+
+	private void ApplyFilters()
+	{
+		ChangeComparer comparer = new ChangeComparer(task);
+		new ChangeFilter(StringTable.Get(1212708201)).ProcessChanges(changes.changes);
+		comparer.FilterExcludedChanges(changes);
+		ShareChangeProcessor.FilterChangeDetails(changes);
+		comparer.TranslatePropertyNames(changes);
+		comparer.FilterExcludedAccesses(accessSet);
+	}
+
+	public void ReleaseDumps()
+	{
+		ChangeComparer.LeftEntryCache = null;
+		ChangeComparer.RightEntryCache = null;
+	}
+
+	public bool HasAttachment()
+	{
+		return task.ReportDisposition == EmailReportDisposition.Link && detailRows.Length > 0;
+	}
+
+	public ReportStatus CurrentStatus()
+	{
+		if (errors.Count > 0 || aborted)
+			return ReportStatus.Error;
+		if (hasPriorRun || monitorOnly)
+			return ReportStatus.Warning;
+		return ReportStatus.Success;
+	}
+
+	private static string Html(string text)
+	{
+		return System.Net.WebUtility.HtmlEncode(text ?? string.Empty);
+	}
+
+	private string Who(FSChangeElem change)
+	{
+		List<string> who = new List<string>();
+		foreach (FSAccessElem access in accessSet.changes)
+			if (string.Equals(Funcs.RemoveTrailingSlash(access.strObjectPath), Funcs.RemoveTrailingSlash(change.strObjectPath), StringComparison.OrdinalIgnoreCase) && !who.Contains(access.WhoChanged))
+				who.Add(access.WhoChanged);
+		return string.Join(", ", who.ToArray());
+	}
+
+	private string ChangeRows()
+	{
+		StringBuilder rows = new StringBuilder();
+		List<FSChangeElem> sorted = new List<FSChangeElem>((FSChangeElem[])changes.changes.ToArray(typeof(FSChangeElem)));
+		sorted.Sort(delegate (FSChangeElem a, FSChangeElem b) { return string.Compare(a.strObjectPath, b.strObjectPath, StringComparison.OrdinalIgnoreCase); });
+		foreach (FSChangeElem change in sorted)
+		{
+			StringBuilder details = new StringBuilder();
+			foreach (FSChangeDetails detail in change.arrDetails)
+				details.Append(Html(detail.strPropName)).Append(": ").Append(Html(detail.strOldVal)).Append(" &rarr; ").Append(Html(detail.strNewVal)).Append("<br/>");
+			rows.Append("<tr><td>").Append(change.ctChangeType).Append("</td><td>").Append(Html(change.strObjectType)).Append("</td><td>")
+				.Append(Html(change.strObjectPath)).Append("</td><td>").Append(details).Append("</td><td>").Append(Html(Who(change)))
+				.Append("</td><td>").Append(Html(change.WhenChanged)).Append("</td></tr>").Append(Environment.NewLine);
+		}
+		return rows.ToString();
+	}
+
+	private string AccessRows()
+	{
+		StringBuilder rows = new StringBuilder();
+		List<FSAccessElem> sorted = new List<FSAccessElem>((FSAccessElem[])accessSet.changes.ToArray(typeof(FSAccessElem)));
+		foreach (FSAccessElem access in sorted)
+		{
+			List<DateTime> when = access.GetWhenAccessedList();
+			when.Sort();
+			List<string> times = when.ConvertAll(delegate (DateTime d) { return d.ToString("yyyy-MM-dd HH:mm:ss"); });
+			rows.Append("<tr><td>").Append(access.etEventType == EventType.Failure ? "Failure" : "Success").Append("</td><td>")
+				.Append(Html(access.strObjectType)).Append("</td><td>").Append(Html(string.IsNullOrEmpty(access.strObjectPath) ? access.strObjectPath_Local : access.strObjectPath))
+				.Append("</td><td>Delete</td><td>").Append(Html(access.WhoChanged)).Append("</td><td>").Append(string.Join(", ", times.ToArray()))
+				.Append("</td></tr>").Append(Environment.NewLine);
+		}
+		return rows.ToString();
+	}
+
+	private string Period()
+	{
+		if (prevDumpPath.Length > 0 && currentDumpPath.Length > 0)
+			return FSSnapFunctions.ParseDateTime(prevDumpPath).ToLocalTime() + " - " + FSSnapFunctions.ParseDateTime(currentDumpPath).ToLocalTime();
+		if (rangeStart != DateTime.MinValue || rangeEnd != DateTime.MinValue)
+			return rangeStart + " - " + rangeEnd;
+		return string.Empty;
+	}
+
+	public string HeaderText()
+	{
+		string kind = IsAccessReport ? "Access report" : "Change report";
+		if (monitorOnly)
+			return "<h3>" + kind + ": the audit settings of some shares of " + Html(serverName) + " are incomplete</h3>" + Environment.NewLine;
+		if (hasPriorRun)
+			return "<h3>" + kind + ": no previous snapshot of " + Html(serverName) + " to compare with</h3>" + Environment.NewLine;
+		if (errors.Count > 0)
+			return "<h3>" + kind + ": errors on " + Html(serverName) + "</h3>" + Environment.NewLine;
+		return "<h3>" + kind + " of File Server Change Reporter</h3>" + Environment.NewLine;
+	}
+
+	public string MailInfo()
+	{
+		return "<p>Server: " + Html(serverName) + (Period().Length > 0 ? "<br/>Period: " + Html(Period()) : string.Empty) + "</p>" + Environment.NewLine;
+	}
+
+	public string TableHeader()
+	{
+		return IsAccessReport
+			? "<table border=\"1\"><tr><th>Result</th><th>Object type</th><th>Object</th><th>Access</th><th>Who</th><th>When</th></tr>" + Environment.NewLine
+			: "<table border=\"1\"><tr><th>Change</th><th>Object type</th><th>Object</th><th>Details</th><th>Who</th><th>When</th></tr>" + Environment.NewLine;
+	}
+
+	public string DetailRows()
+	{
+		return detailRows + "</table>" + Environment.NewLine;
+	}
+
+	public string StatusText()
+	{
+		if (CurrentStatus() == ReportStatus.Error)
+			return "<p>" + Html(serverName) + ": " + Html(string.Join("; ", errors.ToArray())) + "</p>" + Environment.NewLine;
+		return "<p>" + Html(serverName) + ": " + (hasPriorRun ? "this is the first snapshot; there is no previous snapshot to compare with." : "the audit settings are incomplete.") + "</p>" + Environment.NewLine;
+	}
+
+	public string NotesText()
+	{
+		return HasAttachment()
+			? "<p>The report of " + Html(serverName) + " is in the attached file.</p>" + Environment.NewLine
+			: "<p>No " + (IsAccessReport ? "accesses" : "changes") + " on " + Html(serverName) + ".</p>" + Environment.NewLine;
+	}
+
+	public string LogText()
+	{
+		return string.Empty;
+	}
+
+	private string totalsSummary = string.Empty;
+
+	public void AppendTotalsSummary()
+	{
+		totalsSummary = IsAccessReport
+			? "<p>Accesses: " + (accumulateTotals ? totalSuccess : success) + " successful, " + (accumulateTotals ? totalFailure : failure) + " failed.</p>"
+			: "<p>Added: " + (accumulateTotals ? totalAdded : added) + ", removed: " + (accumulateTotals ? totalRemoved : removed) + ", modified: " + (accumulateTotals ? totalModified : modified) + ".</p>";
+		totalsSummary += Environment.NewLine;
+	}
+
+	public string SummaryText()
+	{
+		return totalsSummary;
+	}
+
+	public string ConnectionInfo()
+	{
+		return "<p>Generated by File Server Change Reporter on " + Html(Environment.MachineName) + " at " + DateTime.Now + ".</p>" + Environment.NewLine;
+	}
+
+	/// <summary>
+	/// The report text of the export dialog: title, period, rows and totals.
+	/// </summary>
+	public string BuildReportText()
+	{
+		AppendTotalsSummary();
+		return HeaderText() + MailInfo() + TableHeader() + DetailRows() + SummaryText();
+	}
+
+	private static string AttachmentFolder()
+	{
+		if (attachmentFolder == null)
+		{
+			attachmentFolder = Path.Combine(Path.GetTempPath(), "FSCR-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(attachmentFolder);
+		}
+		return attachmentFolder;
+	}
+
+	// The first line holds the head of the table; each following line is one row (appended reports skip the head).
+	private void WriteAttachment()
+	{
+		attachmentPath = Path.Combine(AttachmentFolder(), Guid.NewGuid().ToString("N") + ".html");
+		File.WriteAllText(attachmentPath, "<html><head><meta charset=\"utf-8\"></head><body>" + TableHeader() + detailRows, Encoding.UTF8);
+	}
+
+	private void WriteMht()
+	{
+		attachmentPath = Path.Combine(AttachmentFolder(), Guid.NewGuid().ToString("N") + ".mht");
+		string html = "<html><head><meta charset=\"utf-8\"></head><body>" + BuildReportText() + "</body></html>";
+		string boundary = "----=_FSCR_" + Guid.NewGuid().ToString("N");
+		StringBuilder mht = new StringBuilder();
+		mht.Append("MIME-Version: 1.0\r\nContent-Type: multipart/related; type=\"text/html\"; boundary=\"").Append(boundary).Append("\"\r\n\r\n");
+		mht.Append("--").Append(boundary).Append("\r\nContent-Type: text/html; charset=\"utf-8\"\r\nContent-Transfer-Encoding: base64\r\nContent-Location: report.html\r\n\r\n");
+		mht.Append(Convert.ToBase64String(Encoding.UTF8.GetBytes(html), Base64FormattingOptions.InsertLineBreaks)).Append("\r\n");
+		mht.Append("--").Append(boundary).Append("--\r\n");
+		File.WriteAllText(attachmentPath, mht.ToString(), Encoding.ASCII);
+	}
 }

@@ -44,7 +44,7 @@ public static class LocalizedText
 	public static string GetText087() { return "Cannot resolve the security descriptor: "; }
 	public static string GetText089() { return "Error"; }
 	public static string GetText090() { return "The licence is not valid."; }
-	public static string GetText092() { return "No database is configured for the changes. Press DB Setting to configure it."; }
+	public static string GetText092() { return "The changes were not saved to the database."; }
 	public static string GetText093() { return "The audit finished successfully."; }
 	public static string GetText094() { return "The audit started."; }
 	public static string GetText098() { return "Computer: {0}" + System.Environment.NewLine; }

@@ -256,8 +256,8 @@ internal sealed class AgentInstaller
 
         try
         {
-            string curAppPath = Process.GetCurrentProcess().MainModule.FileName;
-            curAppPath = curAppPath.Remove(curAppPath.LastIndexOf('\\'));
+            string curAppPath = Application.ExecutablePath;
+            curAppPath = curAppPath.Remove(curAppPath.LastIndexOf(Path.DirectorySeparatorChar));
 
             string logPath = curAppPath + StringTable.GetString(1212684947);
 
@@ -468,8 +468,8 @@ internal sealed class AgentInstaller
         string agConfigXmlPath = default(string);
         try
         {
-            string curAppPath = Process.GetCurrentProcess().MainModule.FileName;
-            curAppPath = curAppPath.Remove(curAppPath.LastIndexOf('\\'));
+            string curAppPath = Application.ExecutablePath;
+            curAppPath = curAppPath.Remove(curAppPath.LastIndexOf(Path.DirectorySeparatorChar));
 
             string tmplPath = curAppPath + StringTable.GetString(1212686226);
             string tmplTargetPath = CurrBinPath() + StringTable.GetString(1212686226);
@@ -522,8 +522,8 @@ internal sealed class AgentInstaller
 
         CompareMode mode = defaultMode ? CompareMode.Enabled : CompareMode.Disabled;
 
-        string iniPath = Process.GetCurrentProcess().MainModule.FileName;
-        iniPath = iniPath.Remove(iniPath.LastIndexOf('\\'));
+        string iniPath = Application.ExecutablePath;
+        iniPath = iniPath.Remove(iniPath.LastIndexOf(Path.DirectorySeparatorChar));
         iniPath += StringTable.GetString(1212682451);
 
         if (File.Exists(iniPath))

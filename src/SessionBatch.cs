@@ -1,9 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text;
 using FSCRLib;
+using FSCRLib.ShareAnalysis;
+using NetWrixLib.Net;
 
 /// <summary>
-/// Takes one snapshot of every share of every server of the task.
+/// Takes one snapshot of every share of every server of the task: one file a server, one line an object (the share,
+/// its folders and files, depth first, names in ordinal order), in the form ObjectPathInfo reads:
+/// key#type#label~value#label~value..., the key being the object's UNC path.
 /// </summary>
 public sealed class SessionBatch
 {
@@ -45,18 +51,105 @@ public sealed class SessionBatch
 		information = value;
 	}
 
+	/// <summary>
+	/// Takes the snapshots of the task's share paths, one file a server, at one time.
+	/// </summary>
 	public void Clean()
 	{
-		throw new NotImplementedException("SessionBatch.Clean: the snapshots (issue 4)");
+		DateTime now = DateTime.UtcNow;
+		SortedDictionary<string, List<SharePath>> servers = new SortedDictionary<string, List<SharePath>>(StringComparer.OrdinalIgnoreCase);
+		foreach (SharePath path in task.SharePaths)
+		{
+			if (!servers.ContainsKey(path.Server))
+				servers[path.Server] = new List<SharePath>();
+			servers[path.Server].Add(path);
+		}
+		foreach (KeyValuePair<string, List<SharePath>> server in servers)
+		{
+			string dir = FSSnapFunctions.GetDumpDir(task.strLocalSavePath, AppStartup.GetProfileName(), server.Key);
+			Directory.CreateDirectory(dir);
+			string file = Path.Combine(dir, FSSnapFunctions.ConstructFileName(now));
+			server.Value.Sort(delegate (SharePath a, SharePath b) { return string.CompareOrdinal(a.GetUncPath(), b.GetUncPath()); });
+			using (StreamWriter writer = new StreamWriter(file, false, new UTF8Encoding(true)))
+			{
+				writer.NewLine = "\r\n";
+				foreach (SharePath path in server.Value)
+				{
+					string local = FileServer.MapUncPath(path.GetUncPath());
+					if (local == null || !Directory.Exists(local))
+						throw new NetShareEnumException("The share " + path.GetUncPath() + " cannot be reached.");
+					WriteObject(writer, path.GetUncPath(), local, path.Folder.Length == 0 ? "Share" : StringTable.Get(1212693950));
+				}
+			}
+			fileNames.Add(file);
+			if (FSSnapFunctions.GetPreviousDump(file).Length == 0)
+				information.Add(new SessionEntry("This is the first snapshot of " + server.Key + ": there is no previous snapshot to compare it with.", false, fileNames.Count - 1));
+		}
 	}
 
+	private static string Escape(string value)
+	{
+		return value.Replace("%", "%25").Replace("#", "%23").Replace("~", "%7E").Replace(";", "%3B");
+	}
+
+	public static string SnapshotLine(string key, string local, string type)
+	{
+		FileSystemInfo info = type == StringTable.Get(1212693939) ? (FileSystemInfo)new FileInfo(local) : new DirectoryInfo(local);
+		List<string> attributes = new List<string>();
+		foreach (FileAttributes flag in Enum.GetValues(typeof(FileAttributes)))
+			if ((info.Attributes & flag) != 0)
+				attributes.Add(flag.ToString());
+		StringBuilder line = new StringBuilder();
+		line.Append(key.Replace("#", "%23")).Append('#').Append(type);
+		line.Append('#').Append(StringTable.Get(1212696688)).Append("~top;").Append(type);
+		line.Append('#').Append(StringTable.Get(1212696678)).Append('~').Append(Escape(local));
+		line.Append("#whenChanged~").Append(info.LastWriteTimeUtc.ToString("yyyy-MM-dd HH:mm:ss"));
+		if (info is FileInfo)
+			line.Append("#size~").Append(((FileInfo)info).Length);
+		line.Append("#attributes~").Append(string.Join(";", attributes.ToArray()));
+		line.Append('#').Append(StringTable.Get(1212708763)).Append('~').Append(FileServer.GetSecurityDescriptor(local));
+		return line.ToString();
+	}
+
+	private static void WriteObject(StreamWriter writer, string key, string local, string type)
+	{
+		writer.WriteLine(SnapshotLine(key, local, type));
+		if (type == StringTable.Get(1212693939))
+			return;
+		SortedDictionary<string, string> children = new SortedDictionary<string, string>(StringComparer.Ordinal);
+		foreach (string entry in Directory.GetFileSystemEntries(local))
+			children[Path.GetFileName(entry)] = entry;
+		foreach (KeyValuePair<string, string> child in children)
+		{
+			bool isLink = (File.GetAttributes(child.Value) & FileAttributes.ReparsePoint) != 0;
+			if (!isLink)
+				WriteObject(writer, key + "\\" + child.Key, child.Value, Directory.Exists(child.Value) ? StringTable.Get(1212693950) : StringTable.Get(1212693939));
+		}
+	}
+
+	/// <summary>
+	/// The share analysis: the snapshots of the servers of the task, with their admin shares when the task says so.
+	/// </summary>
 	public void bad()
 	{
-		throw new NotImplementedException("SessionBatch.bad: the snapshots (issue 4)");
+		ShareHelper helper = new ShareHelper();
+		helper.WithHiddenShares = task.useAdminShares;
+		task.SharePaths = helper.BuildSharePaths(task.GetUserInput(), new List<string>());
+		task.NodeList = helper.BuildNodeList(task.SharePaths);
+		Clean();
 	}
 
+	/// <summary>
+	/// Drops the snapshots of the same server (and the changes kept beside them) taken more than the given number of
+	/// days before this one; none when the task keeps no history.
+	/// </summary>
 	public static void AddNewFileName(string fileName, int daysToKeep)
 	{
-		throw new NotImplementedException("SessionBatch.AddNewFileName: the snapshots (issue 4)");
+		if (daysToKeep <= 0)
+			return;
+		DateTime limit = FSSnapFunctions.ParseDateTime(fileName).AddDays(-daysToKeep);
+		foreach (string file in Directory.GetFiles(Path.GetDirectoryName(fileName), "*" + FSSnapFunctions.GetSnapshotFileExt() + "*"))
+			if (FSSnapFunctions.ParseDateTime(file) < limit)
+				File.Delete(file);
 	}
 }

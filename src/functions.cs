@@ -193,9 +193,9 @@ public sealed class ObjectPathInfo
         if (!isLoaded)
         {
             ObjectPathInfo.excludedEntries = new Hashtable();
-            strCurDir = Process.GetCurrentProcess().MainModule.FileName;
-            strCurDir = strCurDir.Remove(strCurDir.LastIndexOf("\\"));
-            strCurDir += "\\nonid_atfs.txt";
+            strCurDir = System.Windows.Forms.Application.ExecutablePath;
+            strCurDir = strCurDir.Remove(strCurDir.LastIndexOf(Path.DirectorySeparatorChar));
+            strCurDir += Path.DirectorySeparatorChar + "nonid_atfs.txt";
 
             if (File.Exists(strCurDir))
             {

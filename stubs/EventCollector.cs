@@ -2,6 +2,8 @@
 // its event repository (RepositoryLib): event records are text files in the repository folder.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 
 namespace EventCollectorLib
 {
@@ -69,26 +71,70 @@ namespace CollectEngineLib
 
 namespace RepositoryLib
 {
+	// The event repository: one event file a collection from a server, named <server>_<yyyyMMddHHmmss>_<seq>.evt
+	// (time in UTC), beside the server's snapshots; one event record a line.
 	public static class Repository
 	{
+		private const string TimeFormat = "yyyyMMddHHmmss";
+
+		public static string EventFileName(string server, DateTime time, uint seqNum)
+		{
+			return server + "_" + time.ToUniversalTime().ToString(TimeFormat, CultureInfo.InvariantCulture) + "_" + seqNum + ".evt";
+		}
+
 		public static List<string> GetEventLogNames(string folder, DateTime from, DateTime to)
 		{
-			throw new NotImplementedException("Repository.GetEventLogNames: the event repository stand-in (issue 6)");
+			List<string> names = new List<string>();
+			if (Directory.Exists(folder))
+				foreach (string file in Directory.GetFiles(folder, "*.evt"))
+				{
+					DateTime time = ParseFileName(file);
+					if (time > from && time <= to)
+						names.Add(file);
+				}
+			names.Sort(StringComparer.Ordinal);
+			return names;
 		}
 
 		public static void ParseEventFileName(string fileName, out string replDN, out string ouConstruct, out uint replTick, out DateTime time, out uint seqNum, out DateTime timeUsn)
 		{
-			throw new NotImplementedException("Repository.ParseEventFileName: the event repository stand-in (issue 6)");
+			string name = Path.GetFileNameWithoutExtension(fileName);
+			int last = name.LastIndexOf('_');
+			int middle = name.LastIndexOf('_', last - 1);
+			replDN = name.Substring(0, middle);
+			ouConstruct = string.Empty;
+			replTick = 0;
+			time = ParseTime(name.Substring(middle + 1, last - middle - 1));
+			seqNum = uint.Parse(name.Substring(last + 1));
+			timeUsn = time;
 		}
 
+		private static DateTime ParseTime(string text)
+		{
+			return DateTime.ParseExact(text, TimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
+		}
+
+		// The time of a snapshot (<time>.<ext>) or of an event file.
 		public static DateTime ParseFileName(string fileName)
 		{
-			throw new NotImplementedException("Repository.ParseFileName: the event repository stand-in (issue 6)");
+			string name = Path.GetFileName(fileName);
+			if (name.EndsWith(".evt", StringComparison.OrdinalIgnoreCase))
+			{
+				string replDN, ou;
+				uint tick, seq;
+				DateTime time, usn;
+				ParseEventFileName(name, out replDN, out ou, out tick, out time, out seq, out usn);
+				return time;
+			}
+			return ParseTime(name.Substring(0, TimeFormat.Length));
 		}
 
-		public static void ManageOldEvents2(string folder, DateTime olderThan)
+		// Removes the event files up to the given time: their events are in the changes already.
+		public static void ManageOldEvents2(string folder, DateTime upTo)
 		{
-			throw new NotImplementedException("Repository.ManageOldEvents2: the event repository stand-in (issue 6)");
+			foreach (string file in Directory.GetFiles(folder, "*.evt"))
+				if (ParseFileName(file) <= upTo)
+					File.Delete(file);
 		}
 	}
 }

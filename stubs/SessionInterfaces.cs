@@ -1,6 +1,5 @@
 // Stand-in for the maker's sessioninterfaces library: the session providers, the configuration repository folder,
-// the evaluation start page, and the Changes Manager's store of FSObjects files (binary-serialised, one file a
-// point in time, named by ConstructChangesFileName).
+// the evaluation start page, and the Changes Manager's store of FSObjects files (binary-serialised).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -57,10 +56,12 @@ namespace sessioninterfaces
 
 namespace sessioninterfaces.ChangesManager
 {
+	// The changes of one step are kept beside the snapshot they were found in: SaveChanges(data, "<name>") writes
+	// "<name>.changes", where "<name>" is the snapshot's file name, the time (UTC, yyyyMMddHHmmss) and extension.
 	public class ChangesManager
 	{
-		private const string TimeFormat = "yyyyMMdd_HHmmss";
-		private const string Marker = "_changes.";
+		private const string TimeFormat = "yyyyMMddHHmmss";
+		private const string Suffix = ".changes";
 		private readonly string folder;
 
 		public ChangesManager(string folder, eSessionProvider provider)
@@ -70,7 +71,7 @@ namespace sessioninterfaces.ChangesManager
 
 		public string ConstructChangesFileName(DateTime time, string extension)
 		{
-			return time.ToString(TimeFormat, CultureInfo.InvariantCulture) + Marker + extension.TrimStart('.');
+			return time.ToString(TimeFormat, CultureInfo.InvariantCulture) + "." + extension.TrimStart('.');
 		}
 
 		public List<DateTime> GetAvailableChanges(string changesFolder, string extension)
@@ -78,11 +79,11 @@ namespace sessioninterfaces.ChangesManager
 			List<DateTime> dates = new List<DateTime>();
 			if (!Directory.Exists(changesFolder))
 				return dates;
-			foreach (string file in Directory.GetFiles(changesFolder, "*" + Marker + extension.TrimStart('.')))
+			foreach (string file in Directory.GetFiles(changesFolder, "*." + extension.TrimStart('.') + Suffix))
 			{
 				DateTime time;
 				string name = Path.GetFileName(file);
-				if (DateTime.TryParseExact(name.Substring(0, name.IndexOf(Marker)), TimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out time))
+				if (name.Length > TimeFormat.Length && DateTime.TryParseExact(name.Substring(0, TimeFormat.Length), TimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out time))
 					dates.Add(time);
 			}
 			dates.Sort();
@@ -91,18 +92,18 @@ namespace sessioninterfaces.ChangesManager
 
 		public List<DateTime> GetfromDatetoDateChanges(List<DateTime> dates, DateTime from, DateTime to)
 		{
-			return dates.FindAll(delegate (DateTime d) { return d > from && d <= to; });
+			return dates.FindAll(delegate (DateTime d) { return d >= from && d <= to; });
 		}
 
 		public void SaveChanges<T>(T data, string fileName)
 		{
-			using (FileStream stream = File.Create(Path.Combine(folder, fileName)))
+			using (FileStream stream = File.Create(Path.Combine(folder, fileName + Suffix)))
 				new BinaryFormatter().Serialize(stream, data);
 		}
 
 		public T ReadChanges<T>(string fileName)
 		{
-			using (FileStream stream = File.OpenRead(Path.Combine(folder, fileName)))
+			using (FileStream stream = File.OpenRead(Path.Combine(folder, fileName + Suffix)))
 				return (T)new BinaryFormatter().Deserialize(stream);
 		}
 	}

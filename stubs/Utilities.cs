@@ -115,16 +115,20 @@ namespace NetWrixLib
 	// the HostFolder setting of FSCR.exe.config, or FSCR under the user's local application data.
 	public static class HostSettings
 	{
+		private static string folder;
+
 		public static string Folder
 		{
 			get
 			{
-				string folder = System.Configuration.ConfigurationManager.AppSettings["HostFolder"];
+				if (folder == null)
+					folder = System.Configuration.ConfigurationManager.AppSettings["HostFolder"];
 				if (string.IsNullOrEmpty(folder))
 					folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "FSCR");
 				Directory.CreateDirectory(folder);
 				return folder;
 			}
+			set { folder = value; }
 		}
 	}
 

@@ -84,7 +84,7 @@ namespace FSCRLib
 		public string strSmtpUser = string.Empty;
 		public string strSmtpPass = string.Empty;
 		public bool SmtpUseSSL;
-		public EmailReportDisposition ReportDisposition = EmailReportDisposition.EmailHTML;
+		public EmailReportDisposition ReportDisposition = EmailReportDisposition.Attach;
 		public bool bSaveHistory;
 		public int iMonthsToSave;
 
@@ -102,7 +102,7 @@ namespace FSCRLib
 			strSmtpUser = string.Empty;
 			strSmtpPass = string.Empty;
 			SmtpUseSSL = false;
-			ReportDisposition = EmailReportDisposition.EmailHTML;
+			ReportDisposition = EmailReportDisposition.Attach;
 			bSaveHistory = false;
 			iMonthsToSave = 0;
 			useAdminShares = false;

@@ -29,9 +29,25 @@ namespace FSCRLib
 			return GetShares(withHidden, false, false, false);
 		}
 
+		/// <summary>
+		/// The shares of the server as \\server\share, the hidden (admin) shares too when asked.
+		/// </summary>
 		public List<string> GetShares(bool withHidden, bool a, bool b, bool c)
 		{
-			throw new NotImplementedException("Shares.GetShares: the file-server stand-in (issue 4)");
+			List<string> shares = new List<string>();
+			List<string> names;
+			try
+			{
+				names = NetWrixLib.Net.FileServer.GetShares(server);
+			}
+			catch (System.IO.IOException e)
+			{
+				throw new FSCRLib.ShareAnalysis.NetShareEnumException(e.Message);
+			}
+			foreach (string name in names)
+				if (withHidden || !name.EndsWith("$"))
+					shares.Add("\\\\" + server + "\\" + name);
+			return shares;
 		}
 
 		public static List<AuditProblem> ListAuditProblemShares(List<string> shares, bool changes, bool access, bool failureAccess, bool changesFailure)
@@ -59,69 +75,125 @@ namespace FSCRLib
 		}
 	}
 
+	/// <summary>
+	/// Keeps the outcome of each run's snapshots in Sessions.txt of the configuration folder.
+	/// </summary>
 	public static class FSCRSessions
 	{
+		private static void Save(string status, List<string> files)
+		{
+			string path = System.IO.Path.Combine(AppStartup.TaskConfig.strLocalSavePath, "Sessions.txt");
+			System.IO.File.AppendAllText(path, DateTime.UtcNow.ToString("s") + "\t" + status + "\t" + string.Join("|", files.ToArray()) + Environment.NewLine);
+		}
+
 		public static void SaveSessions(List<string> files)
 		{
-			throw new NotImplementedException("FSCRSessions.SaveSessions (issue 4)");
+			Save("OK", files);
 		}
 
 		public static void SaveEmptySessions(List<string> files)
 		{
-			throw new NotImplementedException("FSCRSessions.SaveEmptySessions (issue 4)");
+			Save("Empty", files);
 		}
 
 		public static void SaveErrorSessions(CTaskInfo task, string error, List<string> files, bool fullVersion)
 		{
-			throw new NotImplementedException("FSCRSessions.SaveErrorSessions (issue 4)");
+			if (fullVersion)
+				Save("Error: " + error, files);
 		}
 	}
 
+	/// <summary>
+	/// Where the snapshots are kept: one folder a server, Changes\&lt;profile&gt;\&lt;server&gt; under the save path,
+	/// one file a snapshot, named by its time (UTC) and the snapshot extension.
+	/// </summary>
 	public static class FSSnapFunctions
 	{
+		private const string TimeFormat = "yyyyMMddHHmmss";
+
 		public static string GetSnapshotFileExt()
 		{
-			return ".fss";
+			return "." + StringTable.Get(1212678191);
 		}
 
 		public static string ConstructFileName(DateTime time)
 		{
-			throw new NotImplementedException("FSSnapFunctions.ConstructFileName (issue 4)");
+			return time.ToString(TimeFormat, System.Globalization.CultureInfo.InvariantCulture) + GetSnapshotFileExt();
 		}
 
 		public static DateTime ParseDateTime(string fileName)
 		{
-			throw new NotImplementedException("FSSnapFunctions.ParseDateTime (issue 4)");
+			return DateTime.ParseExact(System.IO.Path.GetFileName(fileName).Substring(0, TimeFormat.Length), TimeFormat, System.Globalization.CultureInfo.InvariantCulture,
+				System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal);
+		}
+
+		private static string GetProfileDir(string savePath, string profileName)
+		{
+			return System.IO.Path.Combine(System.IO.Path.Combine(savePath, Funcs.GetChangesName()), profileName ?? string.Empty);
 		}
 
 		public static string GetDumpDir(string savePath, string profileName, string serverName)
 		{
-			throw new NotImplementedException("FSSnapFunctions.GetDumpDir (issue 4)");
+			return System.IO.Path.Combine(GetProfileDir(savePath, profileName), serverName);
 		}
 
+		private static List<string> GetSnapshots(string dumpDir)
+		{
+			List<string> files = new List<string>();
+			if (System.IO.Directory.Exists(dumpDir))
+				files.AddRange(System.IO.Directory.GetFiles(dumpDir, "*" + GetSnapshotFileExt()));
+			files.Sort(StringComparer.Ordinal);
+			return files;
+		}
+
+		/// <summary>
+		/// The snapshot of the same server taken before the given one, or an empty string for the first.
+		/// </summary>
 		public static string GetPreviousDump(string dumpPath)
 		{
-			throw new NotImplementedException("FSSnapFunctions.GetPreviousDump (issue 4)");
+			List<string> files = GetSnapshots(System.IO.Path.GetDirectoryName(dumpPath));
+			int index = files.IndexOf(dumpPath);
+			if (index < 0)
+				index = files.Count;
+			return index > 0 ? files[index - 1] : string.Empty;
 		}
 
 		public static string GetServerNameByPathDump(string dumpPath)
 		{
-			throw new NotImplementedException("FSSnapFunctions.GetServerNameByPathDump (issue 4)");
+			return System.IO.Path.GetFileName(System.IO.Path.GetDirectoryName(dumpPath));
 		}
 
 		public static string[] GetAvailableSnapshotServer(string savePath, string profileName)
 		{
-			throw new NotImplementedException("FSSnapFunctions.GetAvailableSnapshotServer (issue 4)");
+			List<string> servers = new List<string>();
+			string profileDir = GetProfileDir(savePath, profileName);
+			if (System.IO.Directory.Exists(profileDir))
+				foreach (string dir in System.IO.Directory.GetDirectories(profileDir))
+					if (GetSnapshots(dir).Count > 0)
+						servers.Add(System.IO.Path.GetFileName(dir));
+			servers.Sort(StringComparer.OrdinalIgnoreCase);
+			return servers.ToArray();
 		}
 
 		public static List<DateTime> GetAvailableSnapshotsByMO(string savePath, string profileName, string serverName)
 		{
-			throw new NotImplementedException("FSSnapFunctions.GetAvailableSnapshotsByMO (issue 4)");
+			List<DateTime> times = new List<DateTime>();
+			foreach (string file in GetSnapshots(GetDumpDir(savePath, profileName, serverName)))
+				times.Add(ParseDateTime(file));
+			return times;
 		}
 
+		/// <summary>
+		/// The kind of the server whose events a file holds: a NetApp filer, an EMC server or a Windows server.
+		/// </summary>
 		public static ServerType GetServerType(string replDN, CTaskInfo task)
 		{
-			throw new NotImplementedException("FSSnapFunctions.GetServerType (issue 6)");
+			CTaskInfo.ServerShare share = task.GetServerShareByName(replDN);
+			if (share == null)
+				return ServerType.Windows2003;
+			if (share.ServerType == ServerType.NetBox || share.ServerType == ServerType.SERVER_FILER)
+				return ServerType.NetBox;
+			return share.ServerType == ServerType.EMC ? ServerType.EMC : ServerType.Windows2003;
 		}
 	}
 }
@@ -140,6 +212,19 @@ namespace FSCRLib.ShareAnalysis
 		public string Server = string.Empty;
 		public string Share = string.Empty;
 		public string Folder = string.Empty;
+
+		public SharePath()
+		{
+		}
+
+		// \\server\share[\folder]
+		public SharePath(string uncPath)
+		{
+			string[] parts = uncPath.TrimStart('\\').TrimEnd('\\').Split(new char[] { '\\' }, 3);
+			Server = parts[0];
+			Share = parts.Length > 1 ? parts[1] : string.Empty;
+			Folder = parts.Length > 2 ? parts[2] : string.Empty;
+		}
 
 		public string GetUncPath()
 		{
@@ -162,19 +247,51 @@ namespace FSCRLib.ShareAnalysis
 
 	public class ShareHelper
 	{
+		public bool WithHiddenShares;
+
+		/// <summary>
+		/// The share paths of the task's input: a share as it is, a server as all its shares (that server then goes
+		/// to serversOut). A server the file server does not know raises NetShareEnumException.
+		/// </summary>
 		public List<SharePath> BuildSharePaths(List<string> input, List<string> serversOut)
 		{
-			throw new NotImplementedException("ShareHelper.BuildSharePaths (issue 4)");
+			List<SharePath> paths = new List<SharePath>();
+			foreach (string entry in input)
+			{
+				if (CTaskInfo.ServerIsShare(entry))
+				{
+					paths.Add(new SharePath(entry));
+					continue;
+				}
+				string server = CTaskInfo.ServerOf(entry);
+				foreach (string share in new Shares(server, null).GetShares(WithHiddenShares))
+					paths.Add(new SharePath(share));
+				serversOut.Add(server);
+			}
+			return paths;
 		}
 
+		/// <summary>
+		/// One node a share path: the server, the share and the local folder that holds it.
+		/// </summary>
 		public List<Node> BuildNodeList(List<SharePath> paths)
 		{
-			throw new NotImplementedException("ShareHelper.BuildNodeList (issue 4)");
+			List<Node> nodes = new List<Node>();
+			foreach (SharePath path in paths)
+			{
+				Node node = new Node();
+				node.Server = path.Server;
+				node.Share = path.Share;
+				node.LocalPath = NetWrixLib.Net.FileServer.MapUncPath(path.GetUncPath()) ?? string.Empty;
+				nodes.Add(node);
+			}
+			return nodes;
 		}
 
+		// There is no DFS here: each path is its own effective path.
 		public List<SharePath> GetDfsEffectivePathList(List<Node> nodes, List<SharePath> paths)
 		{
-			throw new NotImplementedException("ShareHelper.GetDfsEffectivePathList (issue 4)");
+			return new List<SharePath>(paths);
 		}
 
 		public List<LocalPath> ConvertSharePathToLocal(List<Node> nodes, string sharePath, bool a, bool b)

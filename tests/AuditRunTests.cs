@@ -1,0 +1,96 @@
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// The audit run as the scheduler starts it: FSCR.exe with the task parameters, twice, mailing to a local sink.
+public class AuditRunTests
+{
+	private static string root, app, docs, pub;
+
+	private static SmtpSink Prepare(string extraExclusion)
+	{
+		root = TestEnvironment.TempDir();
+		string host = TestEnvironment.HostWithShares(root, "docs", "public");
+		app = TestEnvironment.ProgramCopy(root, host);
+		if (extraExclusion != null)
+			File.AppendAllText(Path.Combine(app, "exclude_paths.txt"), extraExclusion + "\n");
+		docs = Path.Combine(root, "docs");
+		pub = Path.Combine(root, "public");
+		File.WriteAllText(Path.Combine(docs, "kept.txt"), "one");
+		File.WriteAllText(Path.Combine(docs, "gone.txt"), "two");
+		Directory.CreateDirectory(Path.Combine(pub, "locked"));
+		Directory.CreateDirectory(Path.Combine(pub, "temp"));
+		return new SmtpSink();
+	}
+
+	private static string[] Task(SmtpSink sink, string disposition)
+	{
+		return new string[] { "/server:FS01", "/smtp:127.0.0.1", "/port:" + sink.Port, "/to:admin@example.com", "/disposition:" + disposition };
+	}
+
+	// Snapshots are named by the second they are taken in.
+	private static void ChangeTheShares()
+	{
+		System.Threading.Thread.Sleep(1100);
+		File.AppendAllText(Path.Combine(docs, "kept.txt"), " more");
+		File.Delete(Path.Combine(docs, "gone.txt"));
+		File.WriteAllText(Path.Combine(pub, "new.txt"), "new");
+		File.WriteAllText(Path.Combine(pub, "temp", "scratch.txt"), "x");
+		System.Diagnostics.Process.Start("chmod", "700 \"" + Path.Combine(pub, "locked") + "\"").WaitForExit();
+	}
+
+	[Fact]
+	public void SecondRunMailsEachChangeWithItsDetails()
+	{
+		using (SmtpSink sink = Prepare(null))
+		{
+			TestEnvironment.Run(app, Task(sink, "Attach"));
+			Assert.Contains("no previous snapshot of FS01", sink.Messages[0]);
+			ChangeTheShares();
+			TestEnvironment.Run(app, Task(sink, "Attach"));
+
+			string report = sink.Messages[sink.Messages.Count - 2];
+			Assert.Contains("Subject: File Server Change Reporter: change report", report);
+			Assert.Contains("<td>Added</td><td>File</td><td>\\\\FS01\\public\\new.txt</td>", report);
+			Assert.Contains("<td>Removed</td><td>File</td><td>\\\\FS01\\docs\\gone.txt</td>", report);
+			Assert.Contains("<td>Modified</td><td>File</td><td>\\\\FS01\\docs\\kept.txt</td><td>whenChanged", report);
+			Assert.Contains("size: 3 &rarr; 8", report);
+			Assert.Contains("<td>Modified</td><td>Folder</td><td>\\\\FS01\\public\\locked</td><td>Permissions:", report);
+		}
+	}
+
+	[Fact]
+	public void ExcludedPathsAreLeftOut()
+	{
+		using (SmtpSink sink = Prepare("\\\\FS01\\public\\temp*"))
+		{
+			TestEnvironment.Run(app, Task(sink, "Attach"));
+			ChangeTheShares();
+			TestEnvironment.Run(app, Task(sink, "Attach"));
+
+			string report = sink.Messages[sink.Messages.Count - 2];
+			Assert.Contains("\\\\FS01\\public\\new.txt", report);
+			Assert.DoesNotContain("\\\\FS01\\public\\temp", report);
+		}
+	}
+
+	[Fact]
+	public void AttachAndLinkDispositionsCarryTheReportFileOrItsZip()
+	{
+		using (SmtpSink sink = Prepare(null))
+		{
+			TestEnvironment.Run(app, Task(sink, "Attach"));
+			ChangeTheShares();
+			TestEnvironment.Run(app, Task(sink, "Attach"));
+			Assert.Contains("name=ChangesReport.html", sink.Messages[sink.Messages.Count - 2]);
+
+			System.Threading.Thread.Sleep(1100);
+			File.WriteAllText(Path.Combine(docs, "third.txt"), "3");
+			TestEnvironment.Run(app, Task(sink, "Link"));
+			string linked = sink.Messages[sink.Messages.Count - 2];
+			Assert.Contains("name=ChangesReport.zip", linked);
+			Assert.Contains("is in the attached file", linked);
+		}
+	}
+}
