@@ -249,7 +249,7 @@ internal static class AppStartup
 				{
 					if (args.Length > 0 && args[0].CompareTo(StringTable.axn(1212682103)) == 0)
 					{//synch mode						
-						if (args.Length > 4)
+						if (args.Length > 8)
 						{
 							System.Diagnostics.Trace.TraceInformation("RepoSync");
 							FSCRLib.CmdLineParser.ParseParams(NetWrixLib.TaskScheduler.CScheduledTaskMaster.GetCmdLineParameters(), ref TaskConfig);
@@ -266,7 +266,7 @@ internal static class AppStartup
 							string strNextScheduledTime = string.Empty;
 							string strCurrentScheduledTime = string.Empty;
 
-							if (args.Length > 9)
+							if (args.Length > 10)
 							{//for old args format backward compatibility
 								strNextScheduledTime = args[9].Replace(Shared_Methods.strSpacePlaceHolder, Shared_Methods.strSpace);
 								strCurrentScheduledTime = args[10].Replace(Shared_Methods.strSpacePlaceHolder, Shared_Methods.strSpace);

@@ -101,6 +101,7 @@ public sealed class ReportExportForm : Form
                 this.toDateComboBox.Items.Add(ToDate.ToString());
                 this.toDateComboBox.Text = ToDate.ToString();
                 this.reportTypeComboBox.SelectedIndex = defaultCompareIndex;
+                this.LoadSnapshotDates();
                 this.ExportReport();
                 base.CancelButton.PerformClick();
             }
@@ -244,19 +245,19 @@ public sealed class ReportExportForm : Form
         }
         else if (!list.Contains(this.snapshotDates[this.fromDateComboBox.SelectedIndex]) && list.Contains(this.snapshotDates[this.toDateComboBox.SelectedIndex]))
         {
-            serverName = FSSnapFunctions.GetDumpDir(this.TaskInfo.strLocalSavePath, this.TaskInfo.profileName, this.serverComboBox.Text) + StringTable.GetString(1212688901) + FSSnapFunctions.ConstructFileName(this.snapshotDates[this.fromDateComboBox.SelectedIndex]);
+            serverName = FSSnapFunctions.GetDumpDir(this.TaskInfo.strLocalSavePath, this.TaskInfo.profileName, this.serverComboBox.Text) + Path.DirectorySeparatorChar + FSSnapFunctions.ConstructFileName(this.snapshotDates[this.fromDateComboBox.SelectedIndex]);
             int index = this.snapshotDates.IndexOf(list[0]);
             if (index > 0)
             {
-                empty = FSSnapFunctions.GetDumpDir(this.TaskInfo.strLocalSavePath, this.TaskInfo.profileName, this.serverComboBox.Text) + StringTable.GetString(1212688901) + FSSnapFunctions.ConstructFileName(this.snapshotDates[index - 1]);
+                empty = FSSnapFunctions.GetDumpDir(this.TaskInfo.strLocalSavePath, this.TaskInfo.profileName, this.serverComboBox.Text) + Path.DirectorySeparatorChar + FSSnapFunctions.ConstructFileName(this.snapshotDates[index - 1]);
                 AppendChangesToObjects(objects, serverName, empty);
             }
             str4 = MergeChangesFiles(this.snapshotDates, objects, dumpDir, this.snapshotDates[index], this.snapshotDates[this.toDateComboBox.SelectedIndex]);
         }
         else
         {
-            serverName = FSSnapFunctions.GetDumpDir(this.TaskInfo.strLocalSavePath, this.TaskInfo.profileName, this.serverComboBox.Text) + StringTable.GetString(1212688901) + FSSnapFunctions.ConstructFileName(this.snapshotDates[this.fromDateComboBox.SelectedIndex]);
-            empty = FSSnapFunctions.GetDumpDir(this.TaskInfo.strLocalSavePath, this.TaskInfo.profileName, this.serverComboBox.Text) + StringTable.GetString(1212688901) + FSSnapFunctions.ConstructFileName(this.snapshotDates[this.toDateComboBox.SelectedIndex]);
+            serverName = FSSnapFunctions.GetDumpDir(this.TaskInfo.strLocalSavePath, this.TaskInfo.profileName, this.serverComboBox.Text) + Path.DirectorySeparatorChar + FSSnapFunctions.ConstructFileName(this.snapshotDates[this.fromDateComboBox.SelectedIndex]);
+            empty = FSSnapFunctions.GetDumpDir(this.TaskInfo.strLocalSavePath, this.TaskInfo.profileName, this.serverComboBox.Text) + Path.DirectorySeparatorChar + FSSnapFunctions.ConstructFileName(this.snapshotDates[this.toDateComboBox.SelectedIndex]);
             AppendChangesToObjects(objects, serverName, empty);
         }
         FileSystemReport report = null;

@@ -89,7 +89,7 @@ public static class StringTable
 		{ 1212682445, "Enabled" },
 		{ 1212682451, Sep + "compare.ini" },
 		{ 1212682487, ", default: " },
-		{ 1212684630, "<p>The reports of this task are not sent until the licence is renewed.</p>" + NewLine },
+		{ 1212684630, "<br/>" + NewLine },
 		{ 1212684820, "ChangesReport.html" },
 		{ 1212684867, "gPLink" },
 		{ 1212684901, "permissions" },

@@ -134,8 +134,7 @@ namespace NetWrixLib
 
 		public void StartUpdate(LicenseHelper license, bool silent)
 		{
-			if (!silent)
-				MessageBox.Show("No update is available.", About.title);
+			System.Diagnostics.Trace.TraceInformation("No update is available.");
 		}
 	}
 

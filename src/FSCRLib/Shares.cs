@@ -104,8 +104,9 @@ namespace FSCRLib
 	}
 
 	/// <summary>
-	/// Where the snapshots are kept: one folder a server, Changes\&lt;profile&gt;\&lt;server&gt; under the save path,
-	/// one file a snapshot, named by its time (UTC) and the snapshot extension.
+	/// Where the snapshots are kept: one folder a server, Changes\&lt;profile&gt;\&lt;server&gt; under the save path
+	/// (the free edition, which has no profile name, under the default profile's name), one file a snapshot, named by
+	/// its time (UTC) and the snapshot extension.
 	/// </summary>
 	public static class FSSnapFunctions
 	{
@@ -129,7 +130,7 @@ namespace FSCRLib
 
 		private static string GetProfileDir(string savePath, string profileName)
 		{
-			return System.IO.Path.Combine(System.IO.Path.Combine(savePath, Funcs.GetChangesName()), profileName ?? string.Empty);
+			return System.IO.Path.Combine(System.IO.Path.Combine(savePath, Funcs.GetChangesName()), string.IsNullOrEmpty(profileName) ? Funcs.GetOneMOName() : profileName);
 		}
 
 		public static string GetDumpDir(string savePath, string profileName, string serverName)
