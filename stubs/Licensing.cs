@@ -54,8 +54,11 @@ namespace NetWrixLib
 			return record;
 		}
 
+		// The licence server refuses every licence; in the program's windows the refusal is shown.
 		public bool CheckLicense()
 		{
+			if (bShowGUI)
+				MessageBox.Show("The licence server refused the licence of this product, so it cannot start. Request a valid licence.", "Licence", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			return false;
 		}
 

@@ -44,13 +44,19 @@ internal static class TestEnvironment
 	// A copy of the built program whose FSCR.exe.config points the stand-ins at the host folder.
 	public static string ProgramCopy(string root, string host)
 	{
+		return ProgramCopy(root, host, "free");
+	}
+
+	public static string ProgramCopy(string root, string host, string edition)
+	{
 		string source = Path.Combine(RepositoryRoot(), "src", "bin", "Debug", "net48");
 		string app = Path.Combine(root, "app");
 		Directory.CreateDirectory(app);
 		foreach (string file in Directory.GetFiles(source))
 			File.Copy(file, Path.Combine(app, Path.GetFileName(file)));
 		string config = Path.Combine(app, "FSCR.exe.config");
-		File.WriteAllText(config, File.ReadAllText(config).Replace("key=\"HostFolder\" value=\"\"", "key=\"HostFolder\" value=\"" + host + "\""));
+		File.WriteAllText(config, File.ReadAllText(config).Replace("key=\"HostFolder\" value=\"\"", "key=\"HostFolder\" value=\"" + host + "\"")
+			.Replace("key=\"Edition\" value=\"free\"", "key=\"Edition\" value=\"" + edition + "\""));
 		return app;
 	}
 
