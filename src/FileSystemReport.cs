@@ -99,14 +99,15 @@ public sealed class FileSystemReport
 	}
 
 	/// <summary>
-	/// Loads the accesses of the server's event files of the period between the two snapshots.
+	/// Loads the accesses of the server's event files (beside the current snapshot) of the period between the two
+	/// snapshots.
 	/// </summary>
 	public void CollectAccesses()
 	{
 		if (prevDumpPath.Length == 0 || !File.Exists(currentDumpPath))
 			return;
 		string folder = Path.GetDirectoryName(currentDumpPath);
-		List<string> events = RepositoryLib.Repository.GetEventLogNames(folder, RepositoryLib.Repository.ParseFileName(prevDumpPath), RepositoryLib.Repository.ParseFileName(currentDumpPath));
+		List<string> events = RepositoryLib.Repository.GetEventLogNames(folder, TimeOf(prevDumpPath, DateTime.MinValue), TimeOf(currentDumpPath, DateTime.MaxValue));
 		AccessEventLoader loader = new AccessEventLoader(currentDumpPath, task);
 		loader.progressBar = progressBar;
 		try
@@ -133,6 +134,23 @@ public sealed class FileSystemReport
 		{
 			if (access.etEventType == EventType.Failure) failure++;
 			else success++;
+		}
+	}
+
+	// The time of a snapshot or event file by its name; a file named otherwise leaves that end of the period open.
+	private static DateTime TimeOf(string dumpPath, DateTime open)
+	{
+		try
+		{
+			return RepositoryLib.Repository.ParseFileName(dumpPath);
+		}
+		catch (FormatException)
+		{
+			return open;
+		}
+		catch (ArgumentException)
+		{
+			return open;
 		}
 	}
 
@@ -216,7 +234,8 @@ public sealed class FileSystemReport
 	{
 		List<string> who = new List<string>();
 		foreach (FSAccessElem access in accessSet.changes)
-			if (string.Equals(Funcs.RemoveTrailingSlash(access.strObjectPath), Funcs.RemoveTrailingSlash(change.strObjectPath), StringComparison.OrdinalIgnoreCase) && !who.Contains(access.WhoChanged))
+			if (access.etEventType != EventType.Failure && !who.Contains(access.WhoChanged) &&
+				string.Equals(Funcs.RemoveTrailingSlash(access.strObjectPath), Funcs.RemoveTrailingSlash(change.strObjectPath), StringComparison.OrdinalIgnoreCase))
 				who.Add(access.WhoChanged);
 		return string.Join(", ", who.ToArray());
 	}

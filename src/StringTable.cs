@@ -33,7 +33,7 @@ public static class StringTable
 		{ 1212679140, "card" },
 		{ 1212679161, "*.evt" },
 		{ 1212679191, "Initial" },
-		{ 1212679205, "*.evt" },
+		{ 1212679205, "*_*_*.evt" },
 		{ 1212679242, "Transforming the filtered events to changes." },
 		{ 1212679272, "Cannot process the event file " },
 		{ 1212679303, "." },

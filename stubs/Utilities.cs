@@ -107,7 +107,7 @@ namespace NetWrixLib
 	{
 		public static DateTime ParseDateTime(string value)
 		{
-			return DateTime.Parse(value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeLocal);
+			return DateTime.Parse(value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal);
 		}
 	}
 

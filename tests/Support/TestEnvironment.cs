@@ -159,3 +159,35 @@ internal sealed class SmtpSink : IDisposable
 		listener.Stop();
 	}
 }
+
+// Runs code that ends with message boxes, closing each box and keeping its text.
+internal static class MessageBoxes
+{
+	public static List<string> Closing(Action action)
+	{
+		List<string> texts = new List<string>();
+		System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+		timer.Interval = 100;
+		timer.Tick += delegate
+		{
+			foreach (System.Windows.Forms.Form form in new List<System.Windows.Forms.Form>(System.Linq.Enumerable.Cast<System.Windows.Forms.Form>(System.Windows.Forms.Application.OpenForms)))
+				if (form.GetType().Name.Contains("MessageBox"))
+				{
+					foreach (System.Windows.Forms.Control control in form.Controls)
+						texts.Add(control.Text);
+					texts.Add(form.Text);
+					form.Close();
+				}
+		};
+		timer.Start();
+		try
+		{
+			action();
+		}
+		finally
+		{
+			timer.Stop();
+		}
+		return texts;
+	}
+}
