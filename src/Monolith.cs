@@ -83,8 +83,8 @@ internal sealed class ScanReporter
                 try
                 {
                     string pathDump = FSSnapFunctions.GetDumpDir(taskInfo.strLocalSavePath, AppStartup.GetProfileName(), serverName);
-                    cmp_fn = pathDump + "\\" + FSSnapFunctions.ConstructFileName(currentChanges[_newVal - 1]);
-                    curnt_fn = pathDump + "\\" + FSSnapFunctions.ConstructFileName(currentChanges[_newVal]);
+                    cmp_fn = pathDump + Path.DirectorySeparatorChar + FSSnapFunctions.ConstructFileName(currentChanges[_newVal - 1]);
+                    curnt_fn = pathDump + Path.DirectorySeparatorChar + FSSnapFunctions.ConstructFileName(currentChanges[_newVal]);
 
                     FSChanges result_changes = null;
                     FSAccesses result_access = null;
@@ -436,17 +436,17 @@ internal sealed class AgentInstaller
                     String.Format("snap_{0}.dat", ServerName), StringComparison.OrdinalIgnoreCase))
                 {
                     // overwrite file
-                    System.IO.File.Copy(snapshotFiles[i], pathDump + "\\" + System.IO.Path.GetFileName(snapshotFiles[i]), true);
+                    System.IO.File.Copy(snapshotFiles[i], pathDump + Path.DirectorySeparatorChar + System.IO.Path.GetFileName(snapshotFiles[i]), true);
                 }
                 else
                 {
                     // Checking date/time correctness
                     FSSnapFunctions.ParseDateTime(System.IO.Path.GetFileName(snapshotFiles[i]));
 
-                    System.IO.File.Copy(snapshotFiles[i], pathDump + "\\" + System.IO.Path.GetFileName(snapshotFiles[i]), true);
+                    System.IO.File.Copy(snapshotFiles[i], pathDump + Path.DirectorySeparatorChar + System.IO.Path.GetFileName(snapshotFiles[i]), true);
                     if (System.IO.Path.GetExtension(snapshotFiles[i]) == FSCRLib.Globals.DumpFileExt())
                     {
-                        ResultFilePath = pathDump + "\\" + System.IO.Path.GetFileName(snapshotFiles[i]);
+                        ResultFilePath = pathDump + Path.DirectorySeparatorChar + System.IO.Path.GetFileName(snapshotFiles[i]);
                     }
                     System.IO.File.Delete(snapshotFiles[i]);
                 }
