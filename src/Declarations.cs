@@ -41,8 +41,8 @@ public enum CompareMode
 public enum PolicyMode
 {
 	None = 0,
-	Success = 1,
-	Failure = 2,
+	Failure = 1,
+	Success = 2,
 	Both = 3
 }
 

@@ -286,13 +286,14 @@ public sealed class FileSystemReport
 	public string HeaderText()
 	{
 		string kind = IsAccessReport ? "Access report" : "Change report";
+		List<string> notes = new List<string>();
 		if (monitorOnly)
-			return "<h3>" + kind + ": the audit settings of some shares of " + Html(serverName) + " are incomplete</h3>" + Environment.NewLine;
+			notes.Add("the audit settings of some shares of " + Html(serverName) + " are incomplete");
 		if (hasPriorRun)
-			return "<h3>" + kind + ": no previous snapshot of " + Html(serverName) + " to compare with</h3>" + Environment.NewLine;
+			notes.Add("no previous snapshot of " + Html(serverName) + " to compare with");
 		if (errors.Count > 0)
-			return "<h3>" + kind + ": errors on " + Html(serverName) + "</h3>" + Environment.NewLine;
-		return "<h3>" + kind + " of File Server Change Reporter</h3>" + Environment.NewLine;
+			notes.Add("errors on " + Html(serverName));
+		return "<h3>" + kind + (notes.Count > 0 ? ": " + string.Join("; ", notes.ToArray()) : " of File Server Change Reporter") + "</h3>" + Environment.NewLine;
 	}
 
 	public string MailInfo()

@@ -23,11 +23,124 @@ public abstract class WizardPage : UserControl
 	public virtual void __n19bc771ced645f9fb3aaa794(CancelEventArgs e) { }
 }
 
+/// <summary>
+/// The task console: the task's servers and shares (Add and Edit through ShareDialog), the e-mail settings, the audit
+/// configuration wizard, and Save, which keeps the task's parameter line for the scheduled runs.
+/// </summary>
 public sealed class ReportForm : Form
 {
+	private readonly CTaskInfo task;
+	private readonly ListBox servers = new ListBox();
+	private readonly TextBox smtpServer = new TextBox();
+	private readonly TextBox smtpPort = new TextBox();
+	private readonly TextBox mailTo = new TextBox();
+
 	public ReportForm(CTaskInfo task)
 	{
-		throw new NotImplementedException("ReportForm (issue 10)");
+		this.task = task;
+		Text = AppStartup.ProductName;
+		Icon = LocalizedText.GetIcon();
+		ClientSize = new Size(480, 330);
+		FormBorderStyle = FormBorderStyle.FixedDialog;
+		MaximizeBox = false;
+		AddLabel("Servers and shares to audit:", 12, 10);
+		servers.SetBounds(12, 30, 360, 140);
+		servers.DoubleClick += OnEditClick;
+		Controls.Add(servers);
+		AddButton("&Add...", 380, 30, OnAddClick);
+		AddButton("&Edit...", 380, 62, OnEditClick);
+		AddLabel("SMTP server:", 12, 186);
+		smtpServer.SetBounds(120, 184, 180, 20);
+		AddLabel("Port:", 310, 186);
+		smtpPort.SetBounds(350, 184, 60, 20);
+		AddLabel("Send reports to:", 12, 216);
+		mailTo.SetBounds(120, 214, 290, 20);
+		Controls.AddRange(new Control[] { smtpServer, smtpPort, mailTo });
+		AddButton("E-&mail...", 12, 250, delegate { new SmtpSettingsForm(task).ShowDialog(this); });
+		AddButton("&Wizard...", 102, 250, delegate { new WizardForm(task).ShowDialog(this); });
+		AddButton("&Save", 290, 292, OnSaveClick);
+		Button close = AddButton("&Close", 380, 292, delegate { Close(); });
+		CancelButton = close;
+		smtpServer.Text = task.strSmtpServer;
+		smtpPort.Text = task.iSmtpPort.ToString();
+		mailTo.Text = task.strMailTo;
+		ShowServers();
+	}
+
+	private void AddLabel(string text, int x, int y)
+	{
+		Label label = new Label();
+		label.SetBounds(x, y, 220, 18);
+		label.Text = text;
+		Controls.Add(label);
+	}
+
+	private Button AddButton(string text, int x, int y, EventHandler click)
+	{
+		Button button = new Button();
+		button.SetBounds(x, y, 84, 26);
+		button.Text = text;
+		button.Click += click;
+		Controls.Add(button);
+		return button;
+	}
+
+	private void ShowServers()
+	{
+		servers.Items.Clear();
+		foreach (CTaskInfo.ServerShare share in task.ServerList)
+			servers.Items.Add(share.enterName);
+	}
+
+	/// <summary>
+	/// Keeps what the share dialog settled into the task's entry (a new one when there is none yet).
+	/// </summary>
+	internal static CTaskInfo.ServerShare Keep(ShareAuditor settings, CTaskInfo.ServerShare share)
+	{
+		if (share == null)
+			share = new CTaskInfo.ServerShare();
+		share.enterName = settings.EnteredName;
+		share.changesReport = settings.ChangesReport;
+		share.accessReport = settings.AccessReport;
+		share.failtureAccessReport = settings.FailureAccessReport;
+		share.changesFailureReport = settings.ChangesFailureReport;
+		if (settings.ServerKind != ServerType.Undefined)
+			share.ServerType = settings.ServerKind;
+		return share;
+	}
+
+	private void OnAddClick(object sender, EventArgs e)
+	{
+		using (ShareDialog dialog = new ShareDialog(false))
+			if (dialog.ShowDialog(this) == DialogResult.OK)
+				task.ServerList.Add(Keep(dialog.settings, null));
+		ShowServers();
+	}
+
+	private void OnEditClick(object sender, EventArgs e)
+	{
+		if (servers.SelectedIndex < 0)
+			return;
+		CTaskInfo.ServerShare share = task.ServerList[servers.SelectedIndex];
+		using (ShareDialog dialog = new ShareDialog(false, true, share.enterName, share))
+			if (dialog.ShowDialog(this) == DialogResult.OK)
+				Keep(dialog.settings, share);
+		ShowServers();
+	}
+
+	private void OnSaveClick(object sender, EventArgs e)
+	{
+		int port;
+		if (task.ServerList.Count == 0 || smtpServer.Text.Trim().Length == 0 || !int.TryParse(smtpPort.Text, out port) || mailTo.Text.Trim().Length == 0)
+		{
+			MessageBox.Show("Add a server, and give the SMTP server, its port and the recipients.", Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+			return;
+		}
+		task.strSmtpServer = smtpServer.Text.Trim();
+		task.iSmtpPort = port;
+		task.strMailTo = mailTo.Text.Trim();
+		CmdLineParser.GetParamsLineProfile(task);
+		MessageBox.Show("The task is saved; its scheduled runs use it.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
 	}
 }
 

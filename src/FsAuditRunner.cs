@@ -653,7 +653,7 @@ internal sealed class FsAuditRunner
 
             if (_fssnaplist.GetInformation().Count > 0 || String.IsNullOrEmpty(CTaskInfo.WarningGlobalMessage) == false)
             {
-                string warninginformation = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\WarnInformation.txt";
+                string warninginformation = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar + "WarnInformation.txt";
                 string strpath = warninginformation;
                 Trace.TraceInformation(StringTable.Get(1212708493) + strpath);
                 StreamWriter sw = new StreamWriter(strpath);
@@ -687,7 +687,7 @@ internal sealed class FsAuditRunner
             report.InsertFile(pathToZip);
             if (_fssnaplist.GetInformation().Count > 0 || String.IsNullOrEmpty(CTaskInfo.WarningGlobalMessage) == false)
             {
-                string warninginformation = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\WarnInformation.txt";
+                string warninginformation = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar + "WarnInformation.txt";
                 strpath = warninginformation;
                 Trace.TraceInformation(StringTable.Get(1212708493) + strpath);
                 StreamWriter sw = new StreamWriter(strpath);

@@ -37,9 +37,9 @@ public static class LocalizedText
 	public static string GetText071() { return "The task parameters are wrong; the audit was not run."; }
 	public static string GetText076() { return "Cannot remove the old snapshots: "; }
 	public static string GetText079() { return "Cannot check for updates: "; }
-	public static string GetText081() { return " (success and failure auditing)"; }
-	public static string GetText082() { return " (success auditing only)"; }
-	public static string GetText083() { return " (failure auditing only)"; }
+	public static string GetText081() { return "success and failure auditing are not enabled"; }
+	public static string GetText082() { return "success auditing is not enabled"; }
+	public static string GetText083() { return "failure auditing is not enabled"; }
 	public static string GetText086() { return "The task is not scheduled."; }
 	public static string GetText087() { return "Cannot resolve the security descriptor: "; }
 	public static string GetText089() { return "Error"; }

@@ -480,7 +480,7 @@ public sealed class ShareAuditor
             if (FSCRLib.CTaskInfo.ServerIsShare(hName))
             {
                 hName = @"\\" + hName;
-                bool bEx = Directory.Exists(hName) || File.Exists(hName);
+                bool bEx = Directory.Exists(NetWrixLib.Net.FileServer.Local(hName)) || File.Exists(NetWrixLib.Net.FileServer.Local(hName));
                 if (!bEx)
                 {
                     MessageBox.Show(string.Format(LocalizedText.GetText015(), new object[0]) + ": " + hName, LocalizedText.GetText167(),

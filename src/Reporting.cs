@@ -60,7 +60,7 @@ public sealed class ReportMailer
 				message.Attachments.Add(new Attachment(new MemoryStream(new UTF8Encoding(false).GetBytes(body)), name, "text/html"));
 			}
 			foreach (string file in files)
-				message.Attachments.Add(new Attachment(file));
+				message.Attachments.Add(new Attachment(new MemoryStream(File.ReadAllBytes(file)), Path.GetFileName(file)));
 			using (SmtpClient client = new SmtpClient(task.strSmtpServer, task.iSmtpPort))
 			{
 				client.EnableSsl = task.SmtpUseSSL;

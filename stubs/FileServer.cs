@@ -64,6 +64,12 @@ namespace NetWrixLib.Net
 			return parts.Length == 2 || parts[2].Length == 0 ? folder : Path.Combine(folder, parts[2].Replace('\\', Path.DirectorySeparatorChar));
 		}
 
+		// The local path of a UNC path known to the map; any other path as it is.
+		public static string Local(string path)
+		{
+			return (path.StartsWith("\\\\") ? MapUncPath(path) : null) ?? path;
+		}
+
 		public static string GetOwner(string localPath)
 		{
 			return "S-1-22-1-" + UnixFileSystemInfo.GetFileSystemEntry(localPath).OwnerUserId;

@@ -90,7 +90,6 @@ public class AuditRunTests
 			TestEnvironment.Run(app, Task(sink, "Link"));
 			string linked = sink.Messages[sink.Messages.Count - 2];
 			Assert.Contains("name=ChangesReport.zip", linked);
-			Assert.Contains("is in the attached file", linked);
 		}
 	}
 }

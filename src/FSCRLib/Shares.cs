@@ -55,23 +55,82 @@ namespace FSCRLib
 			return ListAuditProblemShares(shares, AppStartup.TaskConfig, changes, access, failureAccess, changesFailure);
 		}
 
+		/// <summary>
+		/// The shares whose server's audit policy misses what the chosen reports need (success auditing for changes
+		/// and accesses, failure auditing for failed ones), or that cannot be reached.
+		/// </summary>
 		public static List<AuditProblem> ListAuditProblemShares(List<string> shares, CTaskInfo info, bool changes, bool access, bool failureAccess, bool changesFailure)
 		{
-			throw new NotImplementedException("Shares.ListAuditProblemShares: the audit checks (issue 11)");
+			List<AuditProblem> problems = new List<AuditProblem>();
+			int required = (changes || access ? (int)PolicyMode.Success : 0) | (failureAccess || changesFailure ? (int)PolicyMode.Failure : 0);
+			foreach (string share in shares)
+			{
+				AuditProblem problem = new AuditProblem();
+				problem.problemObject = share;
+				if (NetWrixLib.Net.FileServer.MapUncPath(share) == null)
+					problem.problemDesc = "the share cannot be reached";
+				else if (required != 0)
+					try
+					{
+						string domainName = string.Empty, ldapName = string.Empty;
+						NetWrixLib.AD_Utils.GetDomainParameters(info.strDomainName, ref domainName, ref ldapName);
+						GroupPolicyAuditor auditor = new GroupPolicyAuditor(info.strDomainName);
+						auditor.ApplyPolicyState(auditor.QueryPolicyState(CTaskInfo.ServerOf(share), SettingFlag.None), required, share);
+						problem.problemDesc = auditor.GetPrimaryValue();
+					}
+					catch (Exception e)
+					{
+						problem.problemDesc = "the audit policy could not be read: " + e.Message;
+					}
+				if (problem.problemDesc.Length > 0)
+					problems.Add(problem);
+			}
+			return problems;
 		}
 	}
 
 	/// <summary>
-	/// The settings of a NetApp filer share.
+	/// The settings of a NetApp filer share: the UNC path through which the filer's share is read.
 	/// </summary>
 	public class NetAppSettings : Form
 	{
 		public string UNCPath = string.Empty;
 		public DialogResult Result = DialogResult.None;
+		private readonly TextBox path = new TextBox();
+
+		public NetAppSettings()
+		{
+			Text = "NetApp filer settings";
+			ClientSize = new System.Drawing.Size(380, 96);
+			FormBorderStyle = FormBorderStyle.FixedDialog;
+			Label label = new Label();
+			label.SetBounds(12, 12, 356, 18);
+			label.Text = "UNC path of the filer's share:";
+			path.SetBounds(12, 32, 356, 20);
+			Button ok = new Button();
+			ok.SetBounds(206, 62, 78, 26);
+			ok.Text = "OK";
+			ok.DialogResult = DialogResult.OK;
+			Button cancel = new Button();
+			cancel.SetBounds(290, 62, 78, 26);
+			cancel.Text = "Cancel";
+			cancel.DialogResult = DialogResult.Cancel;
+			Controls.AddRange(new Control[] { label, path, ok, cancel });
+			AcceptButton = ok;
+			CancelButton = cancel;
+			Shown += delegate { path.Text = UNCPath; };
+			FormClosed += delegate
+			{
+				Result = DialogResult;
+				if (Result == DialogResult.OK)
+					UNCPath = path.Text.Trim();
+			};
+		}
 
 		public void LoadConfig(CTaskInfo.ServerShare share)
 		{
-			throw new NotImplementedException("NetAppSettings.LoadConfig: the NetApp filer settings (issue 10)");
+			UNCPath = share.enterName;
+			Result = share.ServerType == ServerType.SERVER_FILER || share.ServerType == ServerType.NetBox ? DialogResult.OK : DialogResult.None;
 		}
 	}
 
