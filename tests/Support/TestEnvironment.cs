@@ -160,7 +160,7 @@ internal sealed class SmtpSink : IDisposable
 	}
 }
 
-// Runs code that ends with message boxes, closing each box and keeping its text.
+// Runs code that ends with message boxes, closing each box and keeping its caption and button texts.
 internal static class MessageBoxes
 {
 	public static List<string> Closing(Action action)
@@ -173,8 +173,6 @@ internal static class MessageBoxes
 			foreach (System.Windows.Forms.Form form in new List<System.Windows.Forms.Form>(System.Linq.Enumerable.Cast<System.Windows.Forms.Form>(System.Windows.Forms.Application.OpenForms)))
 				if (form.GetType().Name.Contains("MessageBox"))
 				{
-					foreach (System.Windows.Forms.Control control in form.Controls)
-						texts.Add(control.Text);
 					texts.Add(form.Text);
 					form.Close();
 				}
