@@ -70,8 +70,8 @@ public sealed class ReportForm : Form
 	private void AddLabel(string text, int x, int y)
 	{
 		Label label = new Label();
-		label.SetBounds(x, y, 220, 18);
 		label.Text = text;
+		label.SetBounds(x, y, label.PreferredWidth + 4, 18);
 		Controls.Add(label);
 	}
 
