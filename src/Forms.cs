@@ -144,11 +144,52 @@ public sealed class ReportForm : Form
 	}
 }
 
+/// <summary>
+/// The agent deployment: installs and starts the agent on a server of the task, which takes the server's snapshot.
+/// </summary>
 public sealed class ServiceForm : Form
 {
+	private readonly ComboBox servers = new ComboBox();
+
 	public ServiceForm()
 	{
-		throw new NotImplementedException("ServiceForm (issue 12)");
+		Text = "Install the agent";
+		Icon = LocalizedText.GetIcon();
+		ClientSize = new Size(380, 96);
+		FormBorderStyle = FormBorderStyle.FixedDialog;
+		Label label = new Label();
+		label.SetBounds(12, 14, 60, 18);
+		label.Text = "Server:";
+		servers.SetBounds(80, 12, 288, 22);
+		servers.DropDownStyle = ComboBoxStyle.DropDownList;
+		foreach (string server in AppStartup.TaskConfig.GetUniqueServers())
+			servers.Items.Add(server);
+		if (servers.Items.Count > 0)
+			servers.SelectedIndex = 0;
+		Button install = new Button();
+		install.SetBounds(186, 58, 88, 26);
+		install.Text = "&Install";
+		install.Click += OnInstallClick;
+		Button close = new Button();
+		close.SetBounds(280, 58, 88, 26);
+		close.Text = "&Close";
+		close.Click += delegate { Close(); };
+		Controls.AddRange(new Control[] { label, servers, install, close });
+		CancelButton = close;
+	}
+
+	private void OnInstallClick(object sender, EventArgs e)
+	{
+		if (servers.SelectedIndex < 0)
+			return;
+		Cursor = Cursors.WaitCursor;
+		AgentInstaller installer = new AgentInstaller(servers.Text);
+		bool installed = installer.InstallAndStartAgent();
+		Cursor = Cursors.Default;
+		if (installed)
+			MessageBox.Show("The agent runs on " + installer.ServerName + "; its snapshot is " + installer.ResultFilePath + ".", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+		else
+			MessageBox.Show(installer.LastError, LocalizedText.GetText089(), MessageBoxButtons.OK, MessageBoxIcon.Error);
 	}
 }
 

@@ -514,7 +514,7 @@ internal sealed class AgentInstaller
     { return "NetWrix_Logger_" + FSCRLib.Globals.AgentProductName; }
 
     string CurrBinPath()
-    { return string.Format("\\\\{0}\\{1}\\{2}", ServerName, StringTable.GetString(1212682282), AppName()); }
+    { return NetWrixLib.Net.FileServer.Local(string.Format("\\\\{0}\\{1}\\{2}", ServerName, StringTable.GetString(1212682282), AppName())); }
 
     public static CompareMode ReadCompareModeFromIni(string key, bool defaultMode)
     { 

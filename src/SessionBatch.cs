@@ -69,21 +69,30 @@ public sealed class SessionBatch
 			string dir = FSSnapFunctions.GetDumpDir(task.strLocalSavePath, AppStartup.GetProfileName(), server.Key);
 			Directory.CreateDirectory(dir);
 			string file = Path.Combine(dir, FSSnapFunctions.ConstructFileName(now));
-			server.Value.Sort(delegate (SharePath a, SharePath b) { return string.CompareOrdinal(a.GetUncPath(), b.GetUncPath()); });
-			using (StreamWriter writer = new StreamWriter(file, false, new UTF8Encoding(true)))
-			{
-				writer.NewLine = "\r\n";
-				foreach (SharePath path in server.Value)
-				{
-					string local = FileServer.MapUncPath(path.GetUncPath());
-					if (local == null || !Directory.Exists(local))
-						throw new NetShareEnumException("The share " + path.GetUncPath() + " cannot be reached.");
-					WriteObject(writer, path.GetUncPath(), local, path.Folder.Length == 0 ? "Share" : StringTable.Get(1212693950));
-				}
-			}
+			WriteSnapshot(server.Value.ConvertAll(delegate (SharePath path) { return path.GetUncPath(); }), file);
 			fileNames.Add(file);
 			if (FSSnapFunctions.GetPreviousDump(file).Length == 0)
 				information.Add(new SessionEntry("This is the first snapshot of " + server.Key + ": there is no previous snapshot to compare it with.", false, fileNames.Count - 1));
+		}
+	}
+
+	/// <summary>
+	/// Writes the snapshot of the given shares (or folders) of a server, \\\\server\\share[\\folder], to the file; the
+	/// agent installed on a server writes its snapshots with it too.
+	/// </summary>
+	public static void WriteSnapshot(List<string> uncPaths, string file)
+	{
+		uncPaths.Sort(StringComparer.Ordinal);
+		using (StreamWriter writer = new StreamWriter(file, false, new UTF8Encoding(true)))
+		{
+			writer.NewLine = "\r\n";
+			foreach (string uncPath in uncPaths)
+			{
+				string local = FileServer.MapUncPath(uncPath);
+				if (local == null || !Directory.Exists(local))
+					throw new NetShareEnumException("The share " + uncPath + " cannot be reached.");
+				WriteObject(writer, uncPath, local, new SharePath(uncPath).Folder.Length == 0 ? "Share" : StringTable.Get(1212693950));
+			}
 		}
 	}
 

@@ -99,6 +99,7 @@ namespace NetWrixLib
 
 		public static void WriteToFile(string data, string path)
 		{
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
 			File.WriteAllText(path, data, Encoding.UTF8);
 		}
 	}
