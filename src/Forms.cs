@@ -57,7 +57,7 @@ public sealed class ReportForm : Form
 		mailTo.SetBounds(120, 214, 290, 20);
 		Controls.AddRange(new Control[] { smtpServer, smtpPort, mailTo });
 		AddButton("E-&mail...", 12, 250, delegate { new SmtpSettingsForm(task).ShowDialog(this); });
-		AddButton("&Wizard...", 102, 250, delegate { new WizardForm(task).ShowDialog(this); });
+		AddButton("&Wizard...", 102, 250, delegate { ResultsPage.CreateWizard(task).ShowDialog(this); });
 		AddButton("&Save", 290, 292, OnSaveClick);
 		Button close = AddButton("&Close", 380, 292, delegate { Close(); });
 		CancelButton = close;

@@ -128,7 +128,7 @@ internal sealed class GroupPolicyAuditor {
                             for (int i = 0; i < lCandidates.Length; i++) {
                                 var flag3 = lCandidates[i].ToLower().Contains("cn={") && lCandidates[i].ToLower().Contains("}");
                                 if (flag3) {
-                                    ADlist_GPO.Add("cn=" + lCandidates[i].Substring(lCandidates[i].IndexOf("cn={", StringComparison.OrdinalIgnoreCase) + 4, (lCandidates[i].LastIndexOf("}") - lCandidates[i].IndexOf("cn={", StringComparison.OrdinalIgnoreCase)) - 4) + "}");
+                                    ADlist_GPO.Add("cn={" + lCandidates[i].Substring(lCandidates[i].IndexOf("cn={", StringComparison.OrdinalIgnoreCase) + 4, (lCandidates[i].LastIndexOf("}") - lCandidates[i].IndexOf("cn={", StringComparison.OrdinalIgnoreCase)) - 4) + "}");
                                 }
                             }
                         } catch (COMException comExc) {
@@ -264,7 +264,7 @@ internal sealed class GroupPolicyAuditor {
                             for (int i = 0; i < lCandidates.Length; i++) {
                                 var flag3 = lCandidates[i].ToLower().Contains("cn={") && lCandidates[i].ToLower().Contains("}");
                                 if (flag3) {
-                                    ADlist_GPO.Add("cn=" + lCandidates[i].Substring(lCandidates[i].IndexOf("cn={", StringComparison.OrdinalIgnoreCase) + 4, (lCandidates[i].LastIndexOf("}") - lCandidates[i].IndexOf("cn={", StringComparison.OrdinalIgnoreCase)) - 4) + "}");
+                                    ADlist_GPO.Add("cn={" + lCandidates[i].Substring(lCandidates[i].IndexOf("cn={", StringComparison.OrdinalIgnoreCase) + 4, (lCandidates[i].LastIndexOf("}") - lCandidates[i].IndexOf("cn={", StringComparison.OrdinalIgnoreCase)) - 4) + "}");
                                 }
                             }
                             if (result.Properties.Contains(StringTable.axn(1212678864))) {

@@ -18,9 +18,21 @@ namespace NetWrixLib
 	{
 		public bool BShowDomainsInResolvedNames;
 
+		// The directory address of the root domain of a DNS domain name: the host of the Domain setting, the name's DN.
 		public static string GetRootDomainDName(string domainName)
 		{
-			throw new NotImplementedException("ADChangeSecure.GetRootDomainDName: the directory stand-in (issue 11)");
+			string setting = System.Configuration.ConfigurationManager.AppSettings["Domain"] ?? string.Empty;
+			string dn = "dc=" + domainName.Replace(".", ",dc=");
+			return setting.IndexOf('/') > 0 ? setting.Substring(0, setting.IndexOf('/') + 1) + dn : dn;
+		}
+
+		public static string DnsName(string dn)
+		{
+			List<string> parts = new List<string>();
+			foreach (string part in dn.Split(','))
+				if (part.Trim().StartsWith("dc=", StringComparison.OrdinalIgnoreCase))
+					parts.Add(part.Trim().Substring(3));
+			return string.Join(".", parts.ToArray());
 		}
 
 		// The security-descriptor entries (see NetWrixLib.Net.FileServer) as readable text: owner, group and each
@@ -88,23 +100,51 @@ namespace NetWrixLib.GPO
 	{
 	}
 
+	// A group policy's security template: <PolicyFolder>\<policy GUID>\GptTmpl.inf, an INI file in UTF-16 as Windows
+	// writes it ([section] lines, key=value lines). PolicyFolder is the setting of that name, or Policies under the
+	// HostSettings folder.
 	public class PolicyDCTemplateFile
 	{
 		public bool Read_Success;
 		public bool Is_Unicode;
+		private readonly string path;
+		private readonly Dictionary<string, Dictionary<string, string>> sections = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
 
 		public PolicyDCTemplateFile(string domain, string dc, string gpoName)
 		{
+			string folder = System.Configuration.ConfigurationManager.AppSettings["PolicyFolder"];
+			if (string.IsNullOrEmpty(folder))
+				folder = System.IO.Path.Combine(HostSettings.Folder, "Policies");
+			string guid = gpoName.StartsWith("cn=", StringComparison.OrdinalIgnoreCase) ? gpoName.Substring(3) : gpoName;
+			path = System.IO.Path.Combine(System.IO.Path.Combine(folder, guid), "GptTmpl.inf");
 		}
 
 		public void ReadFile()
 		{
-			throw new NotImplementedException("PolicyDCTemplateFile.ReadFile: the policy template folder (issue 11)");
+			if (!System.IO.File.Exists(path))
+				return;
+			byte[] bytes = System.IO.File.ReadAllBytes(path);
+			Is_Unicode = bytes.Length >= 2 && bytes[0] == 0xFF && bytes[1] == 0xFE;
+			Dictionary<string, string> section = null;
+			foreach (string raw in System.Text.Encoding.Unicode.GetString(bytes, Is_Unicode ? 2 : 0, bytes.Length - (Is_Unicode ? 2 : 0)).Split('\n'))
+			{
+				string line = raw.Trim();
+				if (line.StartsWith("[") && line.EndsWith("]"))
+					sections[line.Substring(1, line.Length - 2)] = section = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+				else if (section != null && line.IndexOf('=') > 0)
+					section[line.Substring(0, line.IndexOf('=')).Trim()] = line.Substring(line.IndexOf('=') + 1).Trim();
+			}
+			Read_Success = true;
 		}
 
+		// The value of the key in the section; line, when given, names the key instead.
 		public string GetValue(string registryKey, string section, string line)
 		{
-			throw new NotImplementedException("PolicyDCTemplateFile.GetValue: the policy template folder (issue 11)");
+			Dictionary<string, string> values;
+			string value;
+			if (sections.TryGetValue(section, out values) && values.TryGetValue(string.IsNullOrEmpty(line) ? registryKey : line, out value))
+				return value;
+			return string.Empty;
 		}
 	}
 }

@@ -72,9 +72,20 @@ namespace NetWrixLib
 			return Encoding.UTF8.GetString(data);
 		}
 
+		// The domain's DNS name and base DN from its directory address (host:port/base DN, or a DNS name); the
+		// directory must answer.
 		public static void GetDomainParameters(string domain, ref string domainName, ref string ldapDomainName)
 		{
-			throw new NotImplementedException("AD_Utils.GetDomainParameters: the directory stand-in (issue 11)");
+			int slash = domain.IndexOf('/');
+			if (slash < 0)
+				throw new ArgumentException("The domain " + domain + " has no directory address (host:port/base DN).");
+			ldapDomainName = domain.Substring(slash + 1);
+			domainName = ADChangeSecure.DnsName(ldapDomainName);
+			using (System.DirectoryServices.DirectorySearcher searcher = new System.DirectoryServices.DirectorySearcher(new System.DirectoryServices.DirectoryEntry("LDAP://" + domain)))
+			{
+				searcher.SearchScope = System.DirectoryServices.SearchScope.Base;
+				searcher.FindOne();
+			}
 		}
 	}
 

@@ -106,7 +106,9 @@ namespace FSCRLib
 			bSaveHistory = false;
 			iMonthsToSave = 0;
 			useAdminShares = false;
-			strDomainName = Environment.UserDomainName;
+			strDomainName = System.Configuration.ConfigurationManager.AppSettings["Domain"];
+			if (string.IsNullOrEmpty(strDomainName))
+				strDomainName = Environment.UserDomainName;
 		}
 
 		/// <summary>
