@@ -18,17 +18,8 @@ public class DatabaseTests
 		string root = TestEnvironment.TempDir();
 		string host = TestEnvironment.HostWithShares(root, "docs");
 		string app = TestEnvironment.ProgramCopy(root, host);
-		using (SmtpSink sink = new SmtpSink())
-		{
-			string[] args = { "/server:FS01", "/smtp:127.0.0.1", "/port:" + sink.Port, "/to:admin@example.com", "/history:1" };
-			TestEnvironment.Run(app, args);
-			System.Threading.Thread.Sleep(1100);
-			File.WriteAllText(Path.Combine(root, "docs", "one.txt"), "1");
-			TestEnvironment.Run(app, args);
-			System.Threading.Thread.Sleep(1100);
-			File.WriteAllText(Path.Combine(root, "docs", "two.txt"), "2");
-			TestEnvironment.Run(app, args);
-		}
+		TestEnvironment.AuditRuns(app, delegate { File.WriteAllText(Path.Combine(root, "docs", "one.txt"), "1"); },
+			delegate { File.WriteAllText(Path.Combine(root, "docs", "two.txt"), "2"); });
 		HostSettings.Folder = host;
 		task = new CTaskInfo();
 		task.strLocalSavePath = Path.Combine(host, "RepositoryFree");

@@ -44,26 +44,22 @@ public class EventTests
 		string docs = Path.Combine(root, "docs");
 		Directory.CreateDirectory(Path.Combine(docs, "old"));
 		File.WriteAllText(Path.Combine(docs, "target.txt"), "1");
-		using (SmtpSink sink = new SmtpSink())
+		string dump = Path.Combine(host, "RepositoryFree", "Changes", "Default", "FS01");
+		List<string> mails = TestEnvironment.AuditRuns(app, delegate
 		{
-			string[] task = { "/server:FS01", "/smtp:127.0.0.1", "/port:" + sink.Port, "/to:admin@example.com", "/history:1" };
-			TestEnvironment.Run(app, task);
-			System.Threading.Thread.Sleep(1100);
 			Directory.Delete(Path.Combine(docs, "old"));
-			string dump = Path.Combine(host, "RepositoryFree", "Changes", "Default", "FS01");
 			DateTime now = DateTime.UtcNow;
 			File.WriteAllLines(Path.Combine(dump, RepositoryLib.Repository.EventFileName("FS01", now, 1)), new string[] {
 				Event("Success Audit", "CONTOSO\\alice", Path.Combine(docs, "old"), "DELETE", now),
 				Event("Failure Audit", "CONTOSO\\bob", Path.Combine(docs, "target.txt"), "DELETE", now) });
 			System.Threading.Thread.Sleep(1100);
-			TestEnvironment.Run(app, task);
+		});
 
-			string changes = sink.Messages[sink.Messages.Count - 2];
-			string accesses = sink.Messages[sink.Messages.Count - 1];
-			Assert.Contains("<td>Removed</td><td>Folder</td><td>\\\\FS01\\docs\\old</td><td></td><td>CONTOSO\\alice</td>", changes);
-			Assert.Contains("<td>Success</td><td>Folder</td><td>\\\\FS01\\docs\\old</td><td>Delete</td><td>CONTOSO\\alice</td>", accesses);
-			Assert.Contains("<td>Failure</td><td>File</td><td>\\\\FS01\\docs\\target.txt</td><td>Delete</td><td>CONTOSO\\bob</td>", accesses);
-		}
+		string changes = mails[mails.Count - 2];
+		string accesses = mails[mails.Count - 1];
+		Assert.Contains("<td>Removed</td><td>Folder</td><td>\\\\FS01\\docs\\old</td><td></td><td>CONTOSO\\alice</td>", changes);
+		Assert.Contains("<td>Success</td><td>Folder</td><td>\\\\FS01\\docs\\old</td><td>Delete</td><td>CONTOSO\\alice</td>", accesses);
+		Assert.Contains("<td>Failure</td><td>File</td><td>\\\\FS01\\docs\\target.txt</td><td>Delete</td><td>CONTOSO\\bob</td>", accesses);
 	}
 
 	[Fact]
@@ -72,13 +68,7 @@ public class EventTests
 		string root = TestEnvironment.TempDir();
 		string host = TestEnvironment.HostWithShares(root, "docs");
 		string app = TestEnvironment.ProgramCopy(root, host);
-		using (SmtpSink sink = new SmtpSink())
-		{
-			string[] args = { "/server:FS01", "/smtp:127.0.0.1", "/port:" + sink.Port, "/to:admin@example.com", "/history:1" };
-			TestEnvironment.Run(app, args);
-			System.Threading.Thread.Sleep(1100);
-			TestEnvironment.Run(app, args);
-		}
+		TestEnvironment.AuditRuns(app, delegate { });
 		string dump = Path.Combine(host, "RepositoryFree", "Changes", "Default", "FS01");
 		List<DateTime> snapshots = FSSnapFunctions.GetAvailableSnapshotsByMO(Path.Combine(host, "RepositoryFree"), null, "FS01");
 		File.WriteAllText(Path.Combine(dump, RepositoryLib.Repository.EventFileName("FS01", snapshots[1], 0)), string.Empty);

@@ -18,17 +18,8 @@ public class ExportTests
 		string host = TestEnvironment.HostWithShares(root, "docs");
 		string app = TestEnvironment.ProgramCopy(root, host);
 		File.WriteAllText(Path.Combine(root, "docs", "first.txt"), "1");
-		using (SmtpSink sink = new SmtpSink())
-		{
-			string[] task = { "/server:FS01", "/smtp:127.0.0.1", "/port:" + sink.Port, "/to:admin@example.com", "/history:1" };
-			TestEnvironment.Run(app, task);
-			System.Threading.Thread.Sleep(1100);
-			File.WriteAllText(Path.Combine(root, "docs", "second.txt"), "2");
-			TestEnvironment.Run(app, task);
-			System.Threading.Thread.Sleep(1100);
-			File.Delete(Path.Combine(root, "docs", "first.txt"));
-			TestEnvironment.Run(app, task);
-		}
+		TestEnvironment.AuditRuns(app, delegate { File.WriteAllText(Path.Combine(root, "docs", "second.txt"), "2"); },
+			delegate { File.Delete(Path.Combine(root, "docs", "first.txt")); });
 		string profile = Path.Combine(host, "RepositoryFree", "Changes", "Default");
 		string[] snapshots = Directory.GetFiles(Path.Combine(profile, "FS01"), "*.FSCR");
 		Array.Sort(snapshots);

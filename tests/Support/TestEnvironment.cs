@@ -60,6 +60,24 @@ internal static class TestEnvironment
 		return app;
 	}
 
+	// The audit run of server FS01 mailing to a local sink, once and then again after each change (a second apart, as
+	// snapshots are named by the second); the mails it sent.
+	public static List<string> AuditRuns(string app, params Action[] changes)
+	{
+		using (SmtpSink sink = new SmtpSink())
+		{
+			string[] task = { "/server:FS01", "/smtp:127.0.0.1", "/port:" + sink.Port, "/to:admin@example.com", "/history:1" };
+			Run(app, task);
+			foreach (Action change in changes)
+			{
+				Thread.Sleep(1100);
+				change();
+				Run(app, task);
+			}
+			return sink.Messages;
+		}
+	}
+
 	public static string Run(string app, params string[] args)
 	{
 		ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(app, "FSCR.exe") + "\" " + string.Join(" ", args));
