@@ -96,6 +96,9 @@ public sealed class FileSystemReport
 			errors.Add(e.Message);
 		}
 		changes.strServerName = serverName;
+		foreach (FSChangeElem change in changes.changes)
+			DateTime.TryParseExact(change.WhenChanged, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture,
+				System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal, out change.when);
 	}
 
 	/// <summary>
@@ -243,12 +246,14 @@ public sealed class FileSystemReport
 	private string ChangeRows()
 	{
 		StringBuilder rows = new StringBuilder();
-		List<FSChangeElem> sorted = new List<FSChangeElem>((FSChangeElem[])changes.changes.ToArray(typeof(FSChangeElem)));
-		sorted.Sort(delegate (FSChangeElem a, FSChangeElem b) { return string.Compare(a.strObjectPath, b.strObjectPath, StringComparison.OrdinalIgnoreCase); });
+		ArrayList sorted = new ArrayList(changes.changes);
+		sorted.Sort(new ChangeTimeComparer());
 		foreach (FSChangeElem change in sorted)
 		{
 			StringBuilder details = new StringBuilder();
-			foreach (FSChangeDetails detail in change.arrDetails)
+			ArrayList sortedDetails = new ArrayList(change.arrDetails);
+			sortedDetails.Sort(new ChangeDetailsComparer());
+			foreach (FSChangeDetails detail in sortedDetails)
 				details.Append(Html(detail.strPropName)).Append(": ").Append(Html(detail.strOldVal)).Append(" &rarr; ").Append(Html(detail.strNewVal)).Append("<br/>");
 			rows.Append("<tr><td>").Append(change.ctChangeType).Append("</td><td>").Append(Html(change.strObjectType)).Append("</td><td>")
 				.Append(Html(change.strObjectPath)).Append("</td><td>").Append(details).Append("</td><td>").Append(Html(Who(change)))
@@ -261,6 +266,7 @@ public sealed class FileSystemReport
 	{
 		StringBuilder rows = new StringBuilder();
 		List<FSAccessElem> sorted = new List<FSAccessElem>((FSAccessElem[])accessSet.changes.ToArray(typeof(FSAccessElem)));
+		sorted.Sort(new AccessElemComparer());
 		foreach (FSAccessElem access in sorted)
 		{
 			List<DateTime> when = access.GetWhenAccessedList();
