@@ -13,7 +13,10 @@ public static class LocalizedText
 
 	public static Image GetBitmap()
 	{
-		return new Bitmap(164, 314);
+		Bitmap blank = new Bitmap(164, 314);
+		using (Graphics graphics = Graphics.FromImage(blank))
+			graphics.Clear(SystemColors.Control);
+		return blank;
 	}
 
 	public static string GetText015() { return "The share does not exist or cannot be reached"; }

@@ -17,11 +17,11 @@ public sealed class ServersPage : WizardPage
 	{
 		this.wizard = wizard;
 		Name = "servers";
-		Size = new Size(440, 250);
+		Size = new Size(464, 250);
 		Label label = new Label();
-		label.SetBounds(176, 12, 250, 34);
+		label.SetBounds(200, 12, 250, 34);
 		label.Text = "Choose the servers whose audit settings the wizard checks:";
-		servers.SetBounds(176, 50, 250, 180);
+		servers.SetBounds(200, 50, 250, 180);
 		servers.CheckOnClick = true;
 		foreach (string server in wizard.GetTaskInfo().GetUniqueServers())
 			servers.Items.Add(server, true);
@@ -59,13 +59,13 @@ public sealed class ResultsPage : WizardPage
 	{
 		this.wizard = wizard;
 		Name = "results";
-		Size = new Size(440, 250);
-		results.SetBounds(176, 12, 250, 190);
+		Size = new Size(464, 250);
+		results.SetBounds(200, 12, 250, 190);
 		results.Multiline = true;
 		results.ReadOnly = true;
 		results.ScrollBars = ScrollBars.Vertical;
 		Button details = new Button();
-		details.SetBounds(326, 210, 100, 26);
+		details.SetBounds(350, 210, 100, 26);
 		details.Text = "&Details...";
 		details.Click += delegate { new ReportDialog(wizard.reportItems).ShowDialog(this); };
 		Controls.AddRange(new Control[] { results, details });
