@@ -24,6 +24,49 @@ public abstract class WizardPage : UserControl
 }
 
 /// <summary>
+/// Labels, buttons and the server list of the program's small dialogs.
+/// </summary>
+internal static class DialogControls
+{
+	public static Label AddLabel(Control parent, string text, int x, int y)
+	{
+		Label label = new Label();
+		label.Text = text;
+		label.SetBounds(x, y, label.PreferredWidth + 4, 18);
+		parent.Controls.Add(label);
+		return label;
+	}
+
+	public static Button AddButton(Control parent, string text, int x, int y, EventHandler click)
+	{
+		Button button = new Button();
+		button.SetBounds(x, y, 84, 26);
+		button.Text = text;
+		button.Click += click;
+		parent.Controls.Add(button);
+		return button;
+	}
+
+	// A list of the task's servers, and of the servers with snapshots when asked, the first chosen.
+	public static ComboBox AddServers(Control parent, int x, int y, int width, bool withSnapshotServers)
+	{
+		ComboBox servers = new ComboBox();
+		servers.SetBounds(x, y, width, 22);
+		servers.DropDownStyle = ComboBoxStyle.DropDownList;
+		foreach (string server in AppStartup.TaskConfig.GetUniqueServers())
+			servers.Items.Add(server);
+		if (withSnapshotServers)
+			foreach (string server in FSSnapFunctions.GetAvailableSnapshotServer(AppStartup.TaskConfig.strLocalSavePath, AppStartup.GetProfileName()))
+				if (!servers.Items.Contains(server))
+					servers.Items.Add(server);
+		if (servers.Items.Count > 0)
+			servers.SelectedIndex = 0;
+		parent.Controls.Add(servers);
+		return servers;
+	}
+}
+
+/// <summary>
 /// The task console: the task's servers and shares (Add and Edit through ShareDialog), the e-mail settings, the audit
 /// configuration wizard, and Save, which keeps the task's parameter line for the scheduled runs.
 /// </summary>
@@ -43,46 +86,28 @@ public sealed class ReportForm : Form
 		ClientSize = new Size(480, 330);
 		FormBorderStyle = FormBorderStyle.FixedDialog;
 		MaximizeBox = false;
-		AddLabel("Servers and shares to audit:", 12, 10);
+		DialogControls.AddLabel(this, "Servers and shares to audit:", 12, 10);
 		servers.SetBounds(12, 30, 360, 140);
 		servers.DoubleClick += OnEditClick;
 		Controls.Add(servers);
-		AddButton("&Add...", 380, 30, OnAddClick);
-		AddButton("&Edit...", 380, 62, OnEditClick);
-		AddLabel("SMTP server:", 12, 186);
+		DialogControls.AddButton(this, "&Add...", 380, 30, OnAddClick);
+		DialogControls.AddButton(this, "&Edit...", 380, 62, OnEditClick);
+		DialogControls.AddLabel(this, "SMTP server:", 12, 186);
 		smtpServer.SetBounds(120, 184, 180, 20);
-		AddLabel("Port:", 310, 186);
+		DialogControls.AddLabel(this, "Port:", 310, 186);
 		smtpPort.SetBounds(350, 184, 60, 20);
-		AddLabel("Send reports to:", 12, 216);
+		DialogControls.AddLabel(this, "Send reports to:", 12, 216);
 		mailTo.SetBounds(120, 214, 290, 20);
 		Controls.AddRange(new Control[] { smtpServer, smtpPort, mailTo });
-		AddButton("E-&mail...", 12, 250, delegate { new SmtpSettingsForm(task).ShowDialog(this); });
-		AddButton("&Wizard...", 102, 250, delegate { ResultsPage.CreateWizard(task).ShowDialog(this); });
-		AddButton("&Save", 290, 292, OnSaveClick);
-		Button close = AddButton("&Close", 380, 292, delegate { Close(); });
+		DialogControls.AddButton(this, "E-&mail...", 12, 250, delegate { new SmtpSettingsForm(task).ShowDialog(this); });
+		DialogControls.AddButton(this, "&Wizard...", 102, 250, delegate { ResultsPage.CreateWizard(task).ShowDialog(this); });
+		DialogControls.AddButton(this, "&Save", 290, 292, OnSaveClick);
+		Button close = DialogControls.AddButton(this, "&Close", 380, 292, delegate { Close(); });
 		CancelButton = close;
 		smtpServer.Text = task.strSmtpServer;
 		smtpPort.Text = task.iSmtpPort.ToString();
 		mailTo.Text = task.strMailTo;
 		ShowServers();
-	}
-
-	private void AddLabel(string text, int x, int y)
-	{
-		Label label = new Label();
-		label.Text = text;
-		label.SetBounds(x, y, label.PreferredWidth + 4, 18);
-		Controls.Add(label);
-	}
-
-	private Button AddButton(string text, int x, int y, EventHandler click)
-	{
-		Button button = new Button();
-		button.SetBounds(x, y, 84, 26);
-		button.Text = text;
-		button.Click += click;
-		Controls.Add(button);
-		return button;
 	}
 
 	private void ShowServers()
@@ -149,7 +174,7 @@ public sealed class ReportForm : Form
 /// </summary>
 public sealed class ServiceForm : Form
 {
-	private readonly ComboBox servers = new ComboBox();
+	private readonly ComboBox servers;
 
 	public ServiceForm()
 	{
@@ -157,25 +182,10 @@ public sealed class ServiceForm : Form
 		Icon = LocalizedText.GetIcon();
 		ClientSize = new Size(380, 96);
 		FormBorderStyle = FormBorderStyle.FixedDialog;
-		Label label = new Label();
-		label.SetBounds(12, 14, 60, 18);
-		label.Text = "Server:";
-		servers.SetBounds(80, 12, 288, 22);
-		servers.DropDownStyle = ComboBoxStyle.DropDownList;
-		foreach (string server in AppStartup.TaskConfig.GetUniqueServers())
-			servers.Items.Add(server);
-		if (servers.Items.Count > 0)
-			servers.SelectedIndex = 0;
-		Button install = new Button();
-		install.SetBounds(186, 58, 88, 26);
-		install.Text = "&Install";
-		install.Click += OnInstallClick;
-		Button close = new Button();
-		close.SetBounds(280, 58, 88, 26);
-		close.Text = "&Close";
-		close.Click += delegate { Close(); };
-		Controls.AddRange(new Control[] { label, servers, install, close });
-		CancelButton = close;
+		DialogControls.AddLabel(this, "Server:", 12, 14);
+		servers = DialogControls.AddServers(this, 80, 12, 288, false);
+		DialogControls.AddButton(this, "&Install", 186, 58, OnInstallClick);
+		CancelButton = DialogControls.AddButton(this, "&Close", 280, 58, delegate { Close(); });
 	}
 
 	private void OnInstallClick(object sender, EventArgs e)
@@ -200,7 +210,7 @@ public sealed class ServiceForm : Form
 public sealed class StatusForm : Form
 {
 	private readonly ListBox files = new ListBox();
-	private readonly ComboBox servers = new ComboBox();
+	private readonly ComboBox servers;
 
 	public StatusForm()
 	{
@@ -208,36 +218,14 @@ public sealed class StatusForm : Form
 		Icon = LocalizedText.GetIcon();
 		ClientSize = new Size(460, 250);
 		FormBorderStyle = FormBorderStyle.FixedDialog;
-		Label filesLabel = new Label();
-		filesLabel.SetBounds(12, 10, 300, 18);
-		filesLabel.Text = "Saved event files:";
+		DialogControls.AddLabel(this, "Saved event files:", 12, 10);
 		files.SetBounds(12, 30, 340, 130);
-		Button add = new Button();
-		add.SetBounds(360, 30, 88, 26);
-		add.Text = "&Add...";
-		add.Click += OnAddClick;
-		Label serverLabel = new Label();
-		serverLabel.SetBounds(12, 172, 60, 18);
-		serverLabel.Text = "Server:";
-		servers.SetBounds(80, 170, 272, 22);
-		servers.DropDownStyle = ComboBoxStyle.DropDownList;
-		foreach (string server in AppStartup.TaskConfig.GetUniqueServers())
-			servers.Items.Add(server);
-		foreach (string server in FSSnapFunctions.GetAvailableSnapshotServer(AppStartup.TaskConfig.strLocalSavePath, AppStartup.GetProfileName()))
-			if (!servers.Items.Contains(server))
-				servers.Items.Add(server);
-		if (servers.Items.Count > 0)
-			servers.SelectedIndex = 0;
-		Button import = new Button();
-		import.SetBounds(264, 212, 88, 26);
-		import.Text = "&Import";
-		import.Click += OnImportClick;
-		Button close = new Button();
-		close.SetBounds(360, 212, 88, 26);
-		close.Text = "&Close";
-		close.Click += delegate { Close(); };
-		Controls.AddRange(new Control[] { filesLabel, files, add, serverLabel, servers, import, close });
-		CancelButton = close;
+		Controls.Add(files);
+		DialogControls.AddButton(this, "&Add...", 360, 30, OnAddClick);
+		DialogControls.AddLabel(this, "Server:", 12, 172);
+		servers = DialogControls.AddServers(this, 80, 170, 272, true);
+		DialogControls.AddButton(this, "&Import", 264, 212, OnImportClick);
+		CancelButton = DialogControls.AddButton(this, "&Close", 360, 212, delegate { Close(); });
 	}
 
 	private void OnAddClick(object sender, EventArgs e)
