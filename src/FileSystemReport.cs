@@ -66,9 +66,15 @@ public sealed class FileSystemReport
 	public bool IsAborted() { return aborted; }
 	public string AttachmentPath() { return attachmentPath; }
 
+	// The export's "Changes" lists the changes without their details.
+	private bool WithDetails
+	{
+		get { return compareType != ReportCompareType.Actions; }
+	}
+
 	private bool IsAccessReport
 	{
-		get { return compareType == ReportCompareType.Access || compareType == ReportCompareType.ConfigSnapshots || compareType == ReportCompareType.ADChangesWithDetails || compareType == ReportCompareType.AddAfterChange || compareType == ReportCompareType.RemoveBeforeChange; }
+		get { return compareType == ReportCompareType.Access || compareType == ReportCompareType.ConfigSnapshots || compareType == ReportCompareType.ADChangesWithDetails || compareType == ReportCompareType.AddAfterChange || compareType == ReportCompareType.RemoveBeforeChange || compareType == ReportCompareType.Overview; }
 	}
 
 	public static void ResetTotals()
@@ -157,10 +163,11 @@ public sealed class FileSystemReport
 		}
 	}
 
+	// Both reports of a server share one access set: each adds to the totals only what it lists.
 	public void CountChangeTypes()
 	{
 		CountLocal();
-		if (accumulateTotals)
+		if (accumulateTotals && !IsAccessReport)
 		{
 			totalAdded += added;
 			totalRemoved += removed;
@@ -171,7 +178,7 @@ public sealed class FileSystemReport
 	public void CountAccessResults()
 	{
 		CountLocal();
-		if (accumulateTotals)
+		if (accumulateTotals && IsAccessReport)
 		{
 			totalSuccess += success;
 			totalFailure += failure;
@@ -256,7 +263,7 @@ public sealed class FileSystemReport
 			foreach (FSChangeDetails detail in sortedDetails)
 				details.Append(Html(detail.strPropName)).Append(": ").Append(Html(detail.strOldVal)).Append(" &rarr; ").Append(Html(detail.strNewVal)).Append("<br/>");
 			rows.Append("<tr><td>").Append(change.ctChangeType).Append("</td><td>").Append(Html(change.strObjectType)).Append("</td><td>")
-				.Append(Html(change.strObjectPath)).Append("</td><td>").Append(details).Append("</td><td>").Append(Html(Who(change)))
+				.Append(Html(change.strObjectPath)).Append(WithDetails ? "</td><td>" + details : string.Empty).Append("</td><td>").Append(Html(Who(change)))
 				.Append("</td><td>").Append(Html(change.WhenChanged)).Append("</td></tr>").Append(Environment.NewLine);
 		}
 		return rows.ToString();
@@ -311,12 +318,12 @@ public sealed class FileSystemReport
 	{
 		return IsAccessReport
 			? "<table border=\"1\"><tr><th>Result</th><th>Object type</th><th>Object</th><th>Access</th><th>Who</th><th>When</th></tr>" + Environment.NewLine
-			: "<table border=\"1\"><tr><th>Change</th><th>Object type</th><th>Object</th><th>Details</th><th>Who</th><th>When</th></tr>" + Environment.NewLine;
+			: "<table border=\"1\"><tr><th>Change</th><th>Object type</th><th>Object</th>" + (WithDetails ? "<th>Details</th>" : string.Empty) + "<th>Who</th><th>When</th></tr>" + Environment.NewLine;
 	}
 
 	public string DetailRows()
 	{
-		return detailRows + "</table>" + Environment.NewLine;
+		return detailRows;
 	}
 
 	public string StatusText()
@@ -333,9 +340,10 @@ public sealed class FileSystemReport
 			: "<p>No " + (IsAccessReport ? "accesses" : "changes") + " on " + Html(serverName) + ".</p>" + Environment.NewLine;
 	}
 
+	// Closes the table that the rows of every server of the mail went into.
 	public string LogText()
 	{
-		return string.Empty;
+		return "</table>" + Environment.NewLine;
 	}
 
 	private string totalsSummary = string.Empty;
@@ -364,7 +372,7 @@ public sealed class FileSystemReport
 	public string BuildReportText()
 	{
 		AppendTotalsSummary();
-		return HeaderText() + MailInfo() + TableHeader() + DetailRows() + SummaryText();
+		return HeaderText() + MailInfo() + TableHeader() + DetailRows() + LogText() + SummaryText();
 	}
 
 	private static string AttachmentFolder()

@@ -60,6 +60,29 @@ public class AuditRunTests
 		}
 	}
 
+	// FS02 beside FS01 in the share map, and FS09 that the map does not hold.
+	[Fact]
+	public void TwoServersGiveOneTableWithTheRowsOfBothBesideAnUnknownServer()
+	{
+		using (SmtpSink sink = Prepare(null))
+		{
+			string data = Path.Combine(root, "data");
+			Directory.CreateDirectory(data);
+			File.AppendAllText(Path.Combine(root, "host", "Shares.txt"), "FS02\tdata\t" + data + "\n");
+			string[] task = { "/server:FS01", "/server:FS02", "/server:FS09", "/smtp:127.0.0.1", "/port:" + sink.Port, "/to:admin@example.com" };
+			TestEnvironment.Run(app, task);
+			ChangeTheShares();
+			File.WriteAllText(Path.Combine(data, "fs02.txt"), "x");
+			TestEnvironment.Run(app, task);
+
+			string report = sink.Messages[sink.Messages.Count - 2];
+			string table = report.Substring(report.IndexOf("<table"));
+			table = table.Substring(0, table.IndexOf("</table>"));
+			Assert.Contains("\\\\FS01\\public\\new.txt", table);
+			Assert.Contains("\\\\FS02\\data\\fs02.txt", table);
+		}
+	}
+
 	[Fact]
 	public void ExcludedPathsAreLeftOut()
 	{

@@ -60,6 +60,7 @@ public class EventTests
 		Assert.Contains("<td>Removed</td><td>Folder</td><td>\\\\FS01\\docs\\old</td><td></td><td>CONTOSO\\alice</td>", changes);
 		Assert.Contains("<td>Success</td><td>Folder</td><td>\\\\FS01\\docs\\old</td><td>Delete</td><td>CONTOSO\\alice</td>", accesses);
 		Assert.Contains("<td>Failure</td><td>File</td><td>\\\\FS01\\docs\\target.txt</td><td>Delete</td><td>CONTOSO\\bob</td>", accesses);
+		Assert.Contains("Accesses: 1 successful, 1 failed.", accesses);
 	}
 
 	[Fact]

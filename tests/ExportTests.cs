@@ -30,6 +30,9 @@ public class ExportTests
 		string report = File.ReadAllText(output);
 		Assert.Contains("<td>Added</td><td>File</td><td>\\\\FS01\\docs\\second.txt</td>", report);
 		Assert.Contains("<td>Removed</td><td>File</td><td>\\\\FS01\\docs\\first.txt</td>", report);
+		Assert.DoesNotContain("<th>Details</th>", report);
+		TestEnvironment.Run(app, "/exportreport", Arg(snapshots[0]), Arg(snapshots[2]), output, "console", "FS01", profile, "1", "0");
+		Assert.Contains("<th>Details</th>", File.ReadAllText(output));
 	}
 
 	// Snapshots of the share analysis have no changes kept beside them: the export compares the two snapshots.
