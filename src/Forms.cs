@@ -77,13 +77,16 @@ public sealed class ReportForm : Form
 	private readonly TextBox smtpServer = new TextBox();
 	private readonly TextBox smtpPort = new TextBox();
 	private readonly TextBox mailTo = new TextBox();
+	private readonly TextBox mailFrom = new TextBox();
+	private readonly ComboBox disposition = new ComboBox();
+	private readonly NumericUpDown history = new NumericUpDown();
 
 	public ReportForm(CTaskInfo task)
 	{
 		this.task = task;
 		Text = AppStartup.ProductName;
 		Icon = LocalizedText.GetIcon();
-		ClientSize = new Size(480, 330);
+		ClientSize = new Size(480, 390);
 		FormBorderStyle = FormBorderStyle.FixedDialog;
 		MaximizeBox = false;
 		DialogControls.AddLabel(this, "Servers and shares to audit:", 12, 10);
@@ -98,15 +101,27 @@ public sealed class ReportForm : Form
 		smtpPort.SetBounds(350, 184, 60, 20);
 		DialogControls.AddLabel(this, "Send reports to:", 12, 216);
 		mailTo.SetBounds(120, 214, 290, 20);
-		Controls.AddRange(new Control[] { smtpServer, smtpPort, mailTo });
-		DialogControls.AddButton(this, "E-&mail...", 12, 250, delegate { new SmtpSettingsForm(task).ShowDialog(this); });
-		DialogControls.AddButton(this, "&Wizard...", 102, 250, delegate { ResultsPage.CreateWizard(task).ShowDialog(this); });
-		DialogControls.AddButton(this, "&Save", 290, 292, OnSaveClick);
-		Button close = DialogControls.AddButton(this, "&Close", 380, 292, delegate { Close(); });
+		DialogControls.AddLabel(this, "From:", 12, 246);
+		mailFrom.SetBounds(120, 244, 290, 20);
+		DialogControls.AddLabel(this, "Report file:", 12, 276);
+		disposition.SetBounds(120, 274, 100, 22);
+		disposition.DropDownStyle = ComboBoxStyle.DropDownList;
+		disposition.Items.AddRange(new object[] { "Attach", "Link" });
+		DialogControls.AddLabel(this, "Months of snapshots kept:", 230, 276);
+		history.SetBounds(380, 274, 50, 20);
+		history.Maximum = 120;
+		Controls.AddRange(new Control[] { smtpServer, smtpPort, mailTo, mailFrom, disposition, history });
+		DialogControls.AddButton(this, "E-&mail...", 12, 310, delegate { new SmtpSettingsForm(task).ShowDialog(this); });
+		DialogControls.AddButton(this, "&Wizard...", 102, 310, delegate { ResultsPage.CreateWizard(task).ShowDialog(this); });
+		DialogControls.AddButton(this, "&Save", 290, 352, OnSaveClick);
+		Button close = DialogControls.AddButton(this, "&Close", 380, 352, delegate { Close(); });
 		CancelButton = close;
 		smtpServer.Text = task.strSmtpServer;
 		smtpPort.Text = task.iSmtpPort.ToString();
 		mailTo.Text = task.strMailTo;
+		mailFrom.Text = task.strMailFrom;
+		disposition.SelectedIndex = task.ReportDisposition == EmailReportDisposition.Link ? 1 : 0;
+		history.Value = task.bSaveHistory ? Math.Min(task.iMonthsToSave, 120) : 0;
 		ShowServers();
 	}
 
@@ -129,8 +144,9 @@ public sealed class ReportForm : Form
 		share.accessReport = settings.AccessReport;
 		share.failtureAccessReport = settings.FailureAccessReport;
 		share.changesFailureReport = settings.ChangesFailureReport;
+		// The free edition refuses every kind but the local one, yet its radio handlers set the refused kind.
 		if (settings.ServerKind != ServerType.Undefined)
-			share.ServerType = settings.ServerKind;
+			share.ServerType = AppStartup.FullVersion ? settings.ServerKind : ServerType.SERVER_LOCAL;
 		return share;
 	}
 
@@ -164,6 +180,10 @@ public sealed class ReportForm : Form
 		task.strSmtpServer = smtpServer.Text.Trim();
 		task.iSmtpPort = port;
 		task.strMailTo = mailTo.Text.Trim();
+		task.strMailFrom = mailFrom.Text.Trim();
+		task.ReportDisposition = disposition.SelectedIndex == 1 ? EmailReportDisposition.Link : EmailReportDisposition.Attach;
+		task.iMonthsToSave = (int)history.Value;
+		task.bSaveHistory = task.iMonthsToSave > 0;
 		CmdLineParser.GetParamsLineProfile(task);
 		MessageBox.Show("The task is saved; its scheduled runs use it.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
 	}

@@ -40,7 +40,34 @@ public class ConsoleTests
 		CTaskInfo.ServerShare kept = Assert.Single(SavedAndRead(task).ServerList);
 		Assert.Equal("\\\\FS01\\docs", kept.enterName);
 		Assert.True(kept.changesReport && kept.accessReport && !kept.failtureAccessReport);
-		Assert.Equal(ServerType.SERVER_FILER, kept.ServerType);
+		Assert.Equal(ServerType.SERVER_LOCAL, kept.ServerType);
+	}
+
+	[Fact]
+	public void ConsoleSavesTheSenderTheReportFileAndTheMonthsKept()
+	{
+		NetWrixLib.HostSettings.Folder = TestEnvironment.TempDir();
+		NetWrixLib.TaskScheduler.CScheduledTaskMaster.SetJobName(AppStartup.JobName);
+		CTaskInfo task = new CTaskInfo();
+		task.ServerList.Add(new CTaskInfo.ServerShare("FS01"));
+		task.strSmtpServer = "127.0.0.1";
+		task.strMailTo = "admin@example.com";
+		using (ReportForm form = new ReportForm(task))
+		{
+			Field<TextBox>(form, "mailFrom").Text = "fscr@example.com";
+			Field<ComboBox>(form, "disposition").SelectedIndex = 1;
+			Field<NumericUpDown>(form, "history").Value = 3;
+			MethodInfo save = typeof(ReportForm).GetMethod("OnSaveClick", BindingFlags.NonPublic | BindingFlags.Instance);
+			MessageBoxes.Closing(delegate { save.Invoke(form, new object[] { null, null }); });
+		}
+
+		CTaskInfo read = new CTaskInfo();
+		CmdLineParser.ParseParamsProfile("=", ref read);
+		Assert.Equal("fscr@example.com", read.strMailFrom);
+		Assert.Equal(EmailReportDisposition.Link, read.ReportDisposition);
+		Assert.Equal(3, read.iMonthsToSave);
+		using (ReportForm again = new ReportForm(read))
+			Assert.Equal(3, Field<NumericUpDown>(again, "history").Value);
 	}
 
 	[Fact]
