@@ -35,7 +35,7 @@ public static class LocalizedText
 	public static string GetText060() { return "Cannot install the agent on {0}: "; }
 	public static string GetText061() { return "Cannot save the changes to the database: "; }
 	public static string GetText062() { return "Cannot connect to the domain {0}: {1}"; }
-	public static string GetText063() { return "Check the database settings."; }
+	public static string GetText063() { return "The Before snapshot must be earlier than the After snapshot."; }
 	public static string GetText065() { return "Error: {0}"; }
 	public static string GetText071() { return "The task parameters are wrong; the audit was not run."; }
 	public static string GetText076() { return "Cannot remove the old snapshots: "; }

@@ -100,12 +100,12 @@ internal sealed class ScanReporter
                         catch (Exception ex)
                         {
                             Trace.TraceWarning("Cannot read changes from the file " + fileName + ": " + ex.ToString());
-                            continue;
+                            goto nextStep;
                         }
                         if (fsoToProcess == null) 
                         {
                             Trace.TraceWarning("File doesn't contain any data: " + fileName);
-                            continue;
+                            goto nextStep;
                         }
 
                         List<FSChangeElem> changes = fsoToProcess.fso_changes;
@@ -122,7 +122,7 @@ internal sealed class ScanReporter
 
                         ProcessChangesX(serverName, currentChangeTime, result_changes, result_access);
                         
-                        continue;
+                        goto nextStep;
                     }
                     Trace.TraceInformation("Processing server: " + currentChangeTime.ToString() + ". There are left " + currentChanges.Count.ToString());
                     FileSystemReport op1 = new FileSystemReport(cmp_fn, curnt_fn, taskInfo);
@@ -211,6 +211,7 @@ internal sealed class ScanReporter
                     break;
                 }
             }
+            nextStep:
             if (i == _newVal)
             {
                 isUnChanged = true;

@@ -126,7 +126,24 @@ public sealed class ChangeStore
 		this.task = task;
 	}
 
-	public Hashtable GetDomainDNS(List<string> logNames) { throw new NotImplementedException("ChangeStore.GetDomainDNS (issue 6)"); }
+	/// <summary>
+	/// The domains of the accounts named in the period's event files, each with its DNS name: the task's domain's
+	/// where that name's first label is the domain, else the name as the events give it. Empty with no event.
+	/// </summary>
+	public Hashtable GetDomainDNS(List<string> logNames)
+	{
+		Hashtable domains = new Hashtable(StringComparer.OrdinalIgnoreCase);
+		string taskDomain = task.strDomainName ?? string.Empty;
+		string dnsName = taskDomain.IndexOf('/') > 0 ? NetWrixLib.ADChangeSecure.DnsName(taskDomain.Substring(taskDomain.IndexOf('/') + 1)) : taskDomain;
+		foreach (string logName in logNames)
+			foreach (string line in File.ReadAllLines(logName))
+			{
+				ChangeRecord record = new ChangeRecord(line, ServerType.Windows2003);
+				if (!string.IsNullOrEmpty(record.OwnerName))
+					domains[record.OwnerName] = dnsName.StartsWith(record.OwnerName + ".", StringComparison.OrdinalIgnoreCase) ? dnsName : record.OwnerName;
+			}
+		return domains;
+	}
 }
 
 public sealed class ShareChangeProcessor

@@ -47,6 +47,31 @@ public class DatabaseTests
 		Assert.Contains("Change\t" + snapshots[2].ToString("s") + "\tFS01\tAdded\tFile\t\\\\FS01\\docs\\two.txt", all);
 	}
 
+	// The full edition compares a step whose snapshot has no changes kept beside it (as the share analysis leaves it).
+	[Fact]
+	public void OnlyTheChosenStepIsSavedAndAStepWithoutKeptChangesIsComparedInTheFullEdition()
+	{
+		ThreeRunsAndAStore();
+		AccessScanRunner.RunScan(new ScanReporter(), 0, 1, snapshots, task, "FS01");
+		string first = File.ReadAllText(Assert.Single(Directory.GetFiles(store)));
+		Assert.DoesNotContain("two.txt", first);
+
+		string dump = FSSnapFunctions.GetDumpDir(task.strLocalSavePath, AppStartup.GetProfileName(), "FS01");
+		File.Delete(Path.Combine(dump, FSSnapFunctions.ConstructFileName(snapshots[2]) + ".changes"));
+		AppStartup.FullVersion = true;
+		try
+		{
+			Assert.Empty(MessageBoxes.Closing(delegate { AccessScanRunner.RunScan(new ScanReporter(), 1, 2, snapshots, task, "FS01"); }));
+		}
+		finally
+		{
+			AppStartup.FullVersion = false;
+		}
+		string[] saved = Directory.GetFiles(store);
+		Assert.Equal(2, saved.Length);
+		Assert.Contains("Change\t" + snapshots[2].ToString("s") + "\tFS01\tAdded\tFile\t\\\\FS01\\docs\\two.txt", File.ReadAllText(saved[0]) + File.ReadAllText(saved[1]));
+	}
+
 	[Fact]
 	public void CancelStopsAfterTheStepUnderWayAndWithoutAStoreTheCheckSaysWhy()
 	{

@@ -361,19 +361,32 @@ namespace FSCRLib.ShareAnalysis
 			return new List<SharePath>(paths);
 		}
 
+		// The local paths on the servers of the nodes whose share holds the share path.
 		public List<LocalPath> ConvertSharePathToLocal(List<Node> nodes, string sharePath, bool a, bool b)
 		{
-			throw new NotImplementedException("ShareHelper.ConvertSharePathToLocal (issue 6)");
+			List<LocalPath> paths = new List<LocalPath>();
+			foreach (Node node in nodes)
+			{
+				string share = "\\\\" + node.Server + "\\" + node.Share;
+				if (node.LocalPath.Length == 0 || !(sharePath + "\\").StartsWith(share + "\\", StringComparison.OrdinalIgnoreCase))
+					continue;
+				LocalPath path = new LocalPath();
+				path.Server = node.Server;
+				path.PathOnServer = node.LocalPath + sharePath.Substring(share.Length).Replace('\\', System.IO.Path.DirectorySeparatorChar);
+				paths.Add(path);
+			}
+			return paths;
 		}
 
 		public LocalPath SelectLocalPathByServer(List<LocalPath> paths, string server)
 		{
-			throw new NotImplementedException("ShareHelper.SelectLocalPathByServer (issue 6)");
+			return paths.Find(delegate (LocalPath path) { return string.Equals(path.Server, server, StringComparison.OrdinalIgnoreCase); });
 		}
 
+		// The file-server stand-in has no volumes: no server has a volume map.
 		public FSCRLib.VolumeManagement.VolumesMap GetVolumesMapByServer(List<Node> nodes, string server)
 		{
-			throw new NotImplementedException("ShareHelper.GetVolumesMapByServer (issue 6)");
+			return null;
 		}
 	}
 }
@@ -396,7 +409,7 @@ namespace FSCRLib.VolumeManagement
 
 		public bool CheckPathEquality(string a, string b)
 		{
-			throw new NotImplementedException("VolumesAnalyzer.CheckPathEquality (issue 6)");
+			return string.Equals(Funcs.RemoveTrailingSlash(a), Funcs.RemoveTrailingSlash(b), StringComparison.OrdinalIgnoreCase);
 		}
 	}
 }
