@@ -76,9 +76,12 @@ public sealed class ResultsPage : WizardPage
 		CTaskInfo task = wizard.GetTaskInfo();
 		wizard.reportItems.Clear();
 		int problems = 0;
+		// Each task entry of a chosen server with its own report flags: a share alone, a server through its shares.
 		foreach (string server in wizard.selectedItems)
+		foreach (CTaskInfo.ServerShare entry in task.ServerList)
 		{
-			CTaskInfo.ServerShare entry = task.GetServerShareByName(server) ?? new CTaskInfo.ServerShare(server);
+			if (!CTaskInfo.ServerOf(entry.enterName).Equals(server, StringComparison.OrdinalIgnoreCase))
+				continue;
 			List<Shares.AuditProblem> found;
 			List<string> shares;
 			try

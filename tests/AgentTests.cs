@@ -4,16 +4,18 @@ using Xunit;
 
 public class AgentTests
 {
+	// A whole-server entry: the agent audits the server's shares, not its admin share.
 	[Fact]
 	public void InstalledAgentLeavesTheServersSnapshotInItsDumpFolder()
 	{
 		string root = TestEnvironment.TempDir();
-		NetWrixLib.HostSettings.Folder = TestEnvironment.HostWithShares(root, "docs", "admin");
+		NetWrixLib.HostSettings.Folder = TestEnvironment.HostWithShares(root, "docs");
+		Directory.CreateDirectory(Path.Combine(root, "admin"));
 		File.AppendAllText(Path.Combine(NetWrixLib.HostSettings.Folder, "Shares.txt"), "FS01\tADMIN$\t" + Path.Combine(root, "admin") + "\n");
 		File.WriteAllText(Path.Combine(root, "docs", "report.txt"), "q4");
 		CTaskInfo task = new CTaskInfo();
 		task.strLocalSavePath = Path.Combine(root, "repository");
-		task.ServerList.Add(new CTaskInfo.ServerShare("\\\\FS01\\docs"));
+		task.ServerList.Add(new CTaskInfo.ServerShare("FS01"));
 		AppStartup.TaskConfig = task;
 
 		AgentInstaller installer = new AgentInstaller("FS01");

@@ -52,12 +52,20 @@ public class WizardTests
 
 		task.strDomainName = "localhost:1/dc=fscr,dc=test";
 		Assert.Contains("could not be read", Assert.Single(Shares.ListAuditProblemShares(shares, task, false, true, false, false)).problemDesc);
+
+		File.AppendAllText(Path.Combine(NetWrixLib.HostSettings.Folder, "Shares.txt"), "localhost\tgone\t" + Path.Combine(NetWrixLib.HostSettings.Folder, "gone") + "\n");
+		shares[0] = "\\\\localhost\\gone";
+		Assert.Equal("the share cannot be reached", Assert.Single(Shares.ListAuditProblemShares(shares, task, true, false, false, false)).problemDesc);
 	}
 
+	// A share entry is checked alone, with its own flags, though its server has another share.
 	[Fact]
 	public void WizardGoesFromTheServersToTheirResultsAndFinishes()
 	{
 		CTaskInfo task = LocalhostTask();
+		Directory.CreateDirectory(Path.Combine(NetWrixLib.HostSettings.Folder, "extra"));
+		File.AppendAllText(Path.Combine(NetWrixLib.HostSettings.Folder, "Shares.txt"), "localhost\textra\t" + Path.Combine(NetWrixLib.HostSettings.Folder, "extra") + "\n");
+		task.ServerList[0] = new CTaskInfo.ServerShare("\\\\localhost\\docs");
 		task.ServerList[0].failtureAccessReport = true;
 		Policy(DefaultDomainPolicy, "1");
 		WizardForm wizard = ResultsPage.CreateWizard(task);

@@ -177,7 +177,7 @@ namespace FSCRLib
 				if (ServerIsShare(share.enterName) && ServerOf(share.enterName).Equals(server, StringComparison.OrdinalIgnoreCase))
 					shares.Add(share.enterName.TrimStart('\\').Substring(server.Length).Trim('\\'));
 			if (shares.Count == 0)
-				shares.AddRange(new Shares(server, this).GetShares(true, false, false, false).ConvertAll(delegate (string s) { return s.Substring(s.LastIndexOf('\\') + 1); }));
+				shares.AddRange(new Shares(server, this).GetShares(useAdminShares, false, false, false).ConvertAll(delegate (string s) { return s.Substring(s.LastIndexOf('\\') + 1); }));
 			return shares.ToArray();
 		}
 

@@ -67,7 +67,8 @@ namespace FSCRLib
 			{
 				AuditProblem problem = new AuditProblem();
 				problem.problemObject = share;
-				if (NetWrixLib.Net.FileServer.MapUncPath(share) == null)
+				string local = NetWrixLib.Net.FileServer.MapUncPath(share);
+				if (local == null || !System.IO.Directory.Exists(local))
 					problem.problemDesc = "the share cannot be reached";
 				else if (required != 0)
 					try
