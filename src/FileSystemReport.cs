@@ -256,17 +256,20 @@ public sealed class FileSystemReport
 		ArrayList sorted = new ArrayList(changes.changes);
 		sorted.Sort(new ChangeTimeComparer());
 		foreach (FSChangeElem change in sorted)
-		{
-			StringBuilder details = new StringBuilder();
-			ArrayList sortedDetails = new ArrayList(change.arrDetails);
-			sortedDetails.Sort(new ChangeDetailsComparer());
-			foreach (FSChangeDetails detail in sortedDetails)
-				details.Append(Html(detail.strPropName)).Append(": ").Append(Html(detail.strOldVal)).Append(" &rarr; ").Append(Html(detail.strNewVal)).Append("<br/>");
 			rows.Append("<tr><td>").Append(change.ctChangeType).Append("</td><td>").Append(Html(change.strObjectType)).Append("</td><td>")
-				.Append(Html(change.strObjectPath)).Append(WithDetails ? "</td><td>" + details : string.Empty).Append("</td><td>").Append(Html(Who(change)))
+				.Append(Html(change.strObjectPath)).Append(WithDetails ? "</td><td>" + Details(change) : string.Empty).Append("</td><td>").Append(Html(Who(change)))
 				.Append("</td><td>").Append(Html(change.WhenChanged)).Append("</td></tr>").Append(Environment.NewLine);
-		}
 		return rows.ToString();
+	}
+
+	private static string Details(FSChangeElem change)
+	{
+		StringBuilder details = new StringBuilder();
+		ArrayList sortedDetails = new ArrayList(change.arrDetails);
+		sortedDetails.Sort(new ChangeDetailsComparer());
+		foreach (FSChangeDetails detail in sortedDetails)
+			details.Append(Html(detail.strPropName)).Append(": ").Append(Html(detail.strOldVal)).Append(" &rarr; ").Append(Html(detail.strNewVal)).Append("<br/>");
+		return details.ToString();
 	}
 
 	private string AccessRows()

@@ -121,7 +121,7 @@ public sealed class ReportForm : Form
 		mailTo.Text = task.strMailTo;
 		mailFrom.Text = task.strMailFrom;
 		disposition.SelectedIndex = task.ReportDisposition == EmailReportDisposition.Link ? 1 : 0;
-		history.Value = task.bSaveHistory ? Math.Min(task.iMonthsToSave, 120) : 0;
+		history.Value = task.bSaveHistory ? Math.Min(task.iMonthsToSave, history.Maximum) : 0;
 		ShowServers();
 	}
 
