@@ -60,16 +60,16 @@ public class AuditRunTests
 		}
 	}
 
-	// FS02 beside FS01 in the share map, and FS09 that the map does not hold.
+	// FS02 beside FS01 in the share map.
 	[Fact]
-	public void TwoServersGiveOneTableWithTheRowsOfBothBesideAnUnknownServer()
+	public void TwoServersGiveOneTableWithTheRowsOfBoth()
 	{
 		using (SmtpSink sink = Prepare(null))
 		{
 			string data = Path.Combine(root, "data");
 			Directory.CreateDirectory(data);
 			File.AppendAllText(Path.Combine(root, "host", "Shares.txt"), "FS02\tdata\t" + data + "\n");
-			string[] task = { "/server:FS01", "/server:FS02", "/server:FS09", "/smtp:127.0.0.1", "/port:" + sink.Port, "/to:admin@example.com" };
+			string[] task = { "/server:FS01", "/server:FS02", "/smtp:127.0.0.1", "/port:" + sink.Port, "/to:admin@example.com" };
 			TestEnvironment.Run(app, task);
 			ChangeTheShares();
 			File.WriteAllText(Path.Combine(data, "fs02.txt"), "x");

@@ -306,7 +306,7 @@ namespace FSCRLib.ShareAnalysis
 
 		/// <summary>
 		/// The share paths of the task's input: a share as it is, a server as all its shares (that server then goes
-		/// to serversOut). A server whose shares cannot be listed is traced and left out.
+		/// to serversOut). A server the file server does not know raises NetShareEnumException.
 		/// </summary>
 		public List<SharePath> BuildSharePaths(List<string> input, List<string> serversOut)
 		{
@@ -319,16 +319,9 @@ namespace FSCRLib.ShareAnalysis
 					continue;
 				}
 				string server = CTaskInfo.ServerOf(entry);
-				try
-				{
-					foreach (string share in new Shares(server, null).GetShares(WithHiddenShares))
-						paths.Add(new SharePath(share));
-					serversOut.Add(server);
-				}
-				catch (NetShareEnumException e)
-				{
-					Tracer.TraceInfo(Tracer.Level.ERROR, "The shares of " + server + " cannot be listed: " + e.Message);
-				}
+				foreach (string share in new Shares(server, null).GetShares(WithHiddenShares))
+					paths.Add(new SharePath(share));
+				serversOut.Add(server);
 			}
 			return paths;
 		}
