@@ -245,7 +245,7 @@ public sealed class ChangeComparer
                     }
                     else
                     {
-                        oldPos = oldPos + oldLine.Length + 2;
+                        oldPos = oldPos + oldReader.CurrentEncoding.GetByteCount(oldLine) + 2;
                     }
 
                     if (newReader.CurrentEncoding == System.Text.Encoding.Unicode)
@@ -258,7 +258,7 @@ public sealed class ChangeComparer
                     }
                     else
                     {
-                        newPos = newPos + newLine.Length + 2;
+                        newPos = newPos + newReader.CurrentEncoding.GetByteCount(newLine) + 2;
                     }
 
                     // Try get changes
@@ -325,7 +325,7 @@ public sealed class ChangeComparer
                                 }
                                 else
                                 {
-                                    oldPos = oldPos + utf8.GetByteCount(oldLine) + 2;
+                                    oldPos = oldPos + oldReader.CurrentEncoding.GetByteCount(oldLine) + 2;
                                 }
                                 oldEntry = new StreamPosition(oldLine, lineStartOld, true);
                             }
@@ -339,7 +339,7 @@ public sealed class ChangeComparer
                                 }
                                 else
                                 {
-                                    newPos = newPos + utf8.GetByteCount(newLine) + 2;
+                                    newPos = newPos + newReader.CurrentEncoding.GetByteCount(newLine) + 2;
                                 }
                                 newEntry = new StreamPosition(newLine, lineStartNew, false);
                             }
@@ -440,7 +440,7 @@ public sealed class ChangeComparer
 
                                     if (!(AppStartup.FullVersion && !IsEmpty(domains)))
                                     {
-                                        oldSkipPrefix = oldEntry.Key;
+                                        oldSkipPrefix = oldEntry.Key + StringTable.Get(1212688901);
                                     }
                                 }
                             }
@@ -454,7 +454,7 @@ public sealed class ChangeComparer
 
                                     if (!(AppStartup.FullVersion && !IsEmpty(domains)))
                                     {
-                                        newSkipPrefix = newEntry.Key;
+                                        newSkipPrefix = newEntry.Key + StringTable.Get(1212688901);
                                     }
                                 }
                             }
@@ -537,7 +537,7 @@ public sealed class ChangeComparer
                         }
 
                         // Return objects
-                        if (resumeOld > 0)
+                        if (resumeOld >= 0)
                         {
                             oldReader.BaseStream.Seek(resumeOld, System.IO.SeekOrigin.Begin);
                             oldReader.DiscardBufferedData();
@@ -747,7 +747,7 @@ public sealed class ChangeComparer
             do
             {
                 s = _b.ReadLine();
-                if (!(string.IsNullOrEmpty(s) || s.StartsWith(StringTable.Get(1212693298))))
+                if (!(string.IsNullOrEmpty(s) || s.StartsWith(StringTable.Get(1212693298)) || s.IndexOf(StringTable.Get(1212707836)) < 0))
                 {
                     m_hProperties[s.Substring(0, s.IndexOf(StringTable.Get(1212707836))).Trim()] = s.Substring(s.IndexOf(StringTable.Get(1212707836)) + 1).Trim();
                 }

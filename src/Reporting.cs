@@ -194,7 +194,7 @@ public sealed class ShareChangeProcessor
 			{
 				string root = node.LocalPath.TrimEnd('/', '\\');
 				if (node.Server.Equals(replDN, StringComparison.OrdinalIgnoreCase) && root.Length > 0 &&
-					(local == root || local.StartsWith(root + "/") || local.StartsWith(root + "\\")))
+					(string.Equals(local, root, StringComparison.OrdinalIgnoreCase) || local.StartsWith(root + "/", StringComparison.OrdinalIgnoreCase) || local.StartsWith(root + "\\", StringComparison.OrdinalIgnoreCase)))
 				{
 					access.strObjectPath = "\\\\" + node.Server + "\\" + node.Share + local.Substring(root.Length).Replace('/', '\\');
 					break;

@@ -83,16 +83,25 @@ public sealed class SessionBatch
 	public static void WriteSnapshot(List<string> uncPaths, string file)
 	{
 		uncPaths.Sort(StringComparer.Ordinal);
-		using (StreamWriter writer = new StreamWriter(file, false, new UTF8Encoding(true)))
+		try
 		{
-			writer.NewLine = "\r\n";
-			foreach (string uncPath in uncPaths)
+			using (StreamWriter writer = new StreamWriter(file, false, new UTF8Encoding(true)))
 			{
-				string local = FileServer.MapUncPath(uncPath);
-				if (local == null || !Directory.Exists(local))
-					throw new NetShareEnumException("The share " + uncPath + " cannot be reached.");
-				WriteObject(writer, uncPath, local, new SharePath(uncPath).Folder.Length == 0 ? "Share" : StringTable.Get(1212693950));
+				writer.NewLine = "\r\n";
+				foreach (string uncPath in uncPaths)
+				{
+					string local = FileServer.MapUncPath(uncPath);
+					if (local == null || !Directory.Exists(local))
+						throw new NetShareEnumException("The share " + uncPath + " cannot be reached.");
+					WriteObject(writer, uncPath, local, new SharePath(uncPath).Folder.Length == 0 ? "Share" : StringTable.Get(1212693950));
+				}
 			}
+		}
+		catch
+		{
+			// A part of a snapshot would later be compared as the whole.
+			File.Delete(file);
+			throw;
 		}
 	}
 

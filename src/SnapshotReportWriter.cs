@@ -48,7 +48,12 @@ internal sealed class SnapshotReportWriter
         else if (String.IsNullOrEmpty(name) && !String.IsNullOrEmpty(objMessageStatus.AttachmentPath()))
             name = objMessageStatus.AttachmentPath();
 
-        if (objMessageStatus.IsMonitorOnly() && iMaxMessageWeight < iMediumMessageWeight)
+        if (objMessageStatus.CurrentStatus() == ReportStatus.Error && iMaxMessageWeight < iHighestMessageWeight)
+        {
+            strMessageHeader = objMessageStatus.HeaderText();
+            iMaxMessageWeight = iHighestMessageWeight;
+        }
+        else if (objMessageStatus.IsMonitorOnly() && iMaxMessageWeight < iMediumMessageWeight)
         {
             strMessageHeader = objMessageStatus.HeaderText();
             iMaxMessageWeight = iMediumMessageWeight;
@@ -67,11 +72,6 @@ internal sealed class SnapshotReportWriter
         {
             strMessageHeader = objMessageStatus.HeaderText();
             iMaxMessageWeight = iDoneMessageWeight;
-        }
-        else if (objMessageStatus.CurrentStatus() == ReportStatus.Error && iMaxMessageWeight < iHighestMessageWeight)
-        {
-            strMessageHeader = objMessageStatus.HeaderText();
-            iMaxMessageWeight = iHighestMessageWeight;
         }
         else if (objMessageStatus.CurrentStatus() == ReportStatus.Warning && iMaxMessageWeight < iSingleSnapshotWeight)
         {
@@ -171,7 +171,7 @@ internal sealed class SnapshotReportWriter
         {
             string line = reader.ReadLine();
 
-            if (!string.IsNullOrEmpty(line))
+            if (line != null)
             {
                 writer.WriteLine(line);
             }

@@ -36,7 +36,8 @@ namespace NetWrixLib
 				return Encoding.Unicode;
 			if (read == 3 && bom[0] == 0xEF && bom[1] == 0xBB && bom[2] == 0xBF)
 				return Encoding.UTF8;
-			return Encoding.Default;
+			// A file without a mark is in the system's code page, which has no mark of its own (Mono's may be UTF-8).
+			return Encoding.Default.GetPreamble().Length == 0 ? Encoding.Default : new UTF8Encoding(false);
 		}
 
 		public static bool IsInWildcards(string value, string pattern)

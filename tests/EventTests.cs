@@ -35,6 +35,7 @@ public class EventTests
 		Assert.Equal("alice", record.ServerName);
 	}
 
+	// The security log may write a path in other letter case than the share map.
 	[Fact]
 	public void AuditRunNamesWhoRemovedAnObjectAndReportsTheAccesses()
 	{
@@ -51,7 +52,7 @@ public class EventTests
 			DateTime now = DateTime.UtcNow;
 			File.WriteAllLines(Path.Combine(dump, RepositoryLib.Repository.EventFileName("FS01", now, 1)), new string[] {
 				Event("Success Audit", "CONTOSO\\alice", Path.Combine(docs, "old"), "DELETE", now),
-				Event("Failure Audit", "CONTOSO\\bob", Path.Combine(docs, "target.txt"), "DELETE", now) });
+				Event("Failure Audit", "CONTOSO\\bob", Path.Combine(docs.ToUpperInvariant(), "target.txt"), "DELETE", now) });
 			System.Threading.Thread.Sleep(1100);
 		});
 
