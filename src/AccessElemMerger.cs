@@ -20,10 +20,9 @@ public sealed class AccessElemMerger
         {
             FSAccessElem changes_old = m_hashALAccessARR[changeEntry];
 
-            bool bRes = true;
-
             foreach (DictionaryEntry _cur in changeEntry.hWhenChanged)
             {
+                bool bRes = true;
                 foreach (DictionaryEntry _old in changes_old.hWhenChanged)
                 {
                     DateTime dt = (DateTime)_cur.Key;

@@ -139,7 +139,7 @@ internal sealed class AccessEventLoader
 		}
 
 		//	3. Read current IAD
-		StreamReader reader;
+		StreamReader reader = null;
 		try
 		{
 			Encoding enc = AD_Utils.DetectEncoding( _path_to_last_state );
@@ -171,6 +171,8 @@ internal sealed class AccessEventLoader
 		}
 		catch( Exception )
 		{
+			if( reader != null )
+				reader.Close();
 		}
 
 		return arrDB;

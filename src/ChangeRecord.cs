@@ -123,7 +123,7 @@ internal sealed class ChangeRecord
             switch (index)
             {
                 case 0:
-                    Size = Convert.ToInt32(tmpArray[1]);
+                    Size = Convert.ToInt64(tmpArray[1]);
                     break;
                 case 1:
                     if (tmpArray[1].CompareTo(StringTable.Get(1212693424)) == 0)
@@ -220,7 +220,7 @@ internal sealed class ChangeRecord
             switch (index)
             {
                 case 0:
-                    Size = Convert.ToInt32(tmpArray[1]);
+                    Size = Convert.ToInt64(tmpArray[1]);
                     break;
                 case 1:
                     if (tmpArray[1].CompareTo(StringTable.Get(1212693424)) == 0)
@@ -321,7 +321,7 @@ internal sealed class ChangeRecord
             switch (index)
             {
                 case 0:
-                    Size = Convert.ToInt32(tmpArray[1]);
+                    Size = Convert.ToInt64(tmpArray[1]);
                     break;
                 case 1:
                     if (tmpArray[1].CompareTo(StringTable.Get(1212693424)) == 0)
@@ -420,7 +420,7 @@ internal sealed class ChangeRecord
             switch (index)
             {
                 case 0:
-                    Size = Convert.ToInt32(tmpArray[1]);
+                    Size = Convert.ToInt64(tmpArray[1]);
                     break;
                 case 1:
                     if (tmpArray[1].CompareTo(StringTable.Get(1212693424)) == 0)
@@ -517,7 +517,7 @@ internal sealed class ChangeRecord
             switch (index)
             {
                 case 0:
-                    Size = Convert.ToInt32(tmpArray[1]);
+                    Size = Convert.ToInt64(tmpArray[1]);
                     break;
                 case 1:
                     if (tmpArray[1].CompareTo(StringTable.Get(1212693424)) == 0)
@@ -612,7 +612,7 @@ internal sealed class ChangeRecord
             switch (index)
             {
                 case 0:
-                    Size = Convert.ToInt32(tmpArray[1]);
+                    Size = Convert.ToInt64(tmpArray[1]);
                     break;
                 case 1:
                     if (tmpArray[1].CompareTo(StringTable.Get(1212693424)) == 0)

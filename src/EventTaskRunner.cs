@@ -181,6 +181,7 @@ internal sealed class EventTaskRunner
                 string msg = DateTime.Now.ToString() + StringTable.axn(1212687568) +
                     m_mainCard + StringTable.axn(1212679530) + errorText + StringTable.axn(1212687568) +
                     errorCode + StringTable.axn(1212679303);
+                throw new ApplicationException(msg);
             }
             else
             {
@@ -198,6 +199,7 @@ internal sealed class EventTaskRunner
             string errorMessage = m_mainCard + StringTable.axn(1212679515) + warning +
                 StringTable.axn(1212681217) + ex.ToString();
             System.Diagnostics.Trace.TraceInformation(errorMessage);
+            throw;
         }
     }
 
@@ -254,13 +256,17 @@ internal sealed class EventTaskRunner
             ChangesManager csm = new ChangesManager(saveFolder, eSessionProvider.FileSystem);
             csm.SaveChanges<FSObjects>(objects, changesFileName);
             System.GC.Collect();
-            accessReport.ReleaseDumps();
-            changesReport.ReleaseDumps();
         }
         catch (Exception ex)
         {
             System.Diagnostics.Trace.TraceInformation(StringTable.axn(1212679472));
             System.Diagnostics.Trace.TraceInformation(ex.ToString());
+            throw;
+        }
+        finally
+        {
+            accessReport.ReleaseDumps();
+            changesReport.ReleaseDumps();
         }
     }
 

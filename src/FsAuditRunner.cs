@@ -132,7 +132,7 @@ internal sealed class FsAuditRunner
                 }
             }
 
-            if (AppStartup.TaskConfig.ProcMode == CTaskInfo.ProcessingMode.ProcessSnapshots)
+            else if (AppStartup.TaskConfig.ProcMode == CTaskInfo.ProcessingMode.ProcessSnapshots)
             {
                 CTaskInfo info2 = new CTaskInfo();
                 CTaskInfo.ProcessingMode newMode = CTaskInfo.ProcessingMode.Scheduling;
@@ -315,6 +315,7 @@ internal sealed class FsAuditRunner
             }
 
             // Check the accessibility of the shares located on the particular computer and make additional report if needed
+            int problemsBefore = problemShares.Count;
             try
             {
                 Shares shares = new Shares(serverName, AppStartup.TaskConfig);
@@ -360,7 +361,7 @@ internal sealed class FsAuditRunner
                         problemShares.AddRange(Shares.ListAuditProblemShares(share_nodes, TaskInfo, false, true, false, false));
                     }
                 }
-                if (problemShares.Count != 0)
+                if (problemShares.Count != problemsBefore)
                 {
                     saarprevdump.SetMonitorOnly(true);
                     saar.SetMonitorOnly(true);

@@ -62,18 +62,21 @@ internal sealed class GroupPolicyAuditor {
             return action;
         }
 
-        this.Execute_Computer_GPO_WMI_Search(ObjectName, searcher, results);
-        var inheritanceAllowed = this.Execute_Computer_GPO_IPSec_Search(ObjectName, searcher, results);
-        if (inheritanceAllowed) {
-            this.Execute_Computer_GPO_IPSec_Search_Whole(ObjectName, searcher, results);
-        }
-        this.Execute_GPO_LgpDomin_Computer_OU_Search(ObjectName, searcher, results);
-        this.Execute_GPO_LgpDomin_Computer_Search(GPOPath, domainName);
-        this.Execute_GPO_LgpDomin_OU_Search(GPOPath, domainName);
-        entry.Dispose();
-        searcher.Dispose();
-        if (results != null) {
-            results.Dispose();
+        try {
+            this.Execute_Computer_GPO_WMI_Search(ObjectName, searcher, ref results);
+            var inheritanceAllowed = this.Execute_Computer_GPO_IPSec_Search(ObjectName, searcher, ref results);
+            if (inheritanceAllowed) {
+                this.Execute_Computer_GPO_IPSec_Search_Whole(ObjectName, searcher, ref results);
+            }
+            this.Execute_GPO_LgpDomin_Computer_OU_Search(ObjectName, searcher, ref results);
+            this.Execute_GPO_LgpDomin_Computer_Search(GPOPath, domainName);
+            this.Execute_GPO_LgpDomin_OU_Search(GPOPath, domainName);
+        } finally {
+            entry.Dispose();
+            searcher.Dispose();
+            if (results != null) {
+                results.Dispose();
+            }
         }
         this.ADlist_GPO = this.DeleteDublicates(this.ADlist_GPO);
 
@@ -113,6 +116,9 @@ internal sealed class GroupPolicyAuditor {
             try {
                 searcher.Filter = StringTable.axn(1212678595) + ADlist_AutoMigrationWMIService[index] + "))";
                 searcher.PropertiesToLoad.AddRange(this.Fill_Search_OU_PropertiesToLoad(QueryKind.Link));
+                if (results != null) {
+                    results.Dispose();
+                }
                 results = searcher.FindAll();
                 if (results != null) {
                     foreach (SearchResult result in results) {
@@ -182,7 +188,7 @@ internal sealed class GroupPolicyAuditor {
                                     if (strCandidateArray[i].StartsWith("filters=", StringComparison.OrdinalIgnoreCase)) {
                                         break;
                                     }
-                                    ADlist_AutoMigrationWMIService.Add(strCandidateArray[i].Substring(3));
+                                    ADlist_AutoMigrationWMIService.Add(strCandidateArray[i].Substring(4));
                                 }
                             }
                         }
@@ -191,10 +197,10 @@ internal sealed class GroupPolicyAuditor {
                             throw new Exception(comExc.Message);
                         }
                         Trace.TraceWarning("Execute_Computer_GPO_IPSec_Search: Exception occured" + comExc.Message + comExc.InnerException);
-                        return;
+                        continue;
                     } catch (Exception exception) {
                         Trace.TraceWarning("Execute_Computer_GPO_IPSec_Search: Exception occured" + exception.Message + exception.InnerException);
-                        return;
+                        continue;
                     }
                 }
             }
@@ -209,13 +215,16 @@ internal sealed class GroupPolicyAuditor {
         }
     }
 
-    private void Execute_GPO_LgpDomin_Computer_OU_Search(string ObjectName, DirectorySearcher objSearcher, SearchResultCollection objResults) {
+    private void Execute_GPO_LgpDomin_Computer_OU_Search(string ObjectName, DirectorySearcher objSearcher, ref SearchResultCollection objResults) {
         int lCandidatesCount = ADlist_GPO.Count;
         for (int i = 0; i < lCandidatesCount; i++) {
             try {
                 objSearcher.Filter = StringTable.axn(1212678595) + ADlist_GPO[i] + "))";
                 objSearcher.PropertiesToLoad.Clear();
                 objSearcher.PropertiesToLoad.AddRange(this.Fill_Search_OU_PropertiesToLoad(QueryKind.PolicyState));
+                if (objResults != null) {
+                    objResults.Dispose();
+                }
                 objResults = objSearcher.FindAll();
                 if (objResults != null) {
                     foreach (SearchResult result in objResults) {
@@ -249,12 +258,15 @@ internal sealed class GroupPolicyAuditor {
         }
     }
 
-    private bool Execute_Computer_GPO_IPSec_Search(string ObjectName, DirectorySearcher objSearcher, SearchResultCollection objResults) {
+    private bool Execute_Computer_GPO_IPSec_Search(string ObjectName, DirectorySearcher objSearcher, ref SearchResultCollection objResults) {
         for (int index = 0; index < ADlist_CompLevel.Count; index++) {
             try {
                 objSearcher.Filter = StringTable.axn(1212678885) + ADlist_CompLevel[index] + "))";
                 objSearcher.PropertiesToLoad.Clear();
                 objSearcher.PropertiesToLoad.AddRange(this.Fill_Search_OU_PropertiesToLoad(QueryKind.LinkAndOptions));
+                if (objResults != null) {
+                    objResults.Dispose();
+                }
                 objResults = objSearcher.FindAll();
                 if (objResults != null) {
                     foreach (SearchResult result in objResults) {
@@ -295,11 +307,14 @@ internal sealed class GroupPolicyAuditor {
         return true;
     }
 
-    private void Execute_Computer_GPO_IPSec_Search_Whole(string ObjectName, DirectorySearcher objSearcher, SearchResultCollection objResults) {
+    private void Execute_Computer_GPO_IPSec_Search_Whole(string ObjectName, DirectorySearcher objSearcher, ref SearchResultCollection objResults) {
         try {
             objSearcher.Filter = "(objectCategory=domainDNS)";
             objSearcher.PropertiesToLoad.Clear();
             objSearcher.PropertiesToLoad.AddRange(this.Fill_Search_OU_PropertiesToLoad(QueryKind.PolicyState));
+            if (objResults != null) {
+                objResults.Dispose();
+            }
             objResults = objSearcher.FindAll();
             if (objResults != null) {
                 foreach (SearchResult result in objResults) {
@@ -319,7 +334,7 @@ internal sealed class GroupPolicyAuditor {
         }
     }
 
-    private void Execute_Computer_GPO_WMI_Search(string ObjectName, DirectorySearcher objSearcher, SearchResultCollection objResults) {
+    private void Execute_Computer_GPO_WMI_Search(string ObjectName, DirectorySearcher objSearcher, ref SearchResultCollection objResults) {
         try {
             objSearcher.Filter = string.Concat(new string[] { StringTable.axn(1212678985), this.ComputerFilterPart, StringTable.axn(1212678944), ObjectName, "))" });
             objSearcher.PropertiesToLoad.AddRange(this.Fill_Search_OU_PropertiesToLoad(QueryKind.ComputerFilter));
@@ -339,10 +354,10 @@ internal sealed class GroupPolicyAuditor {
                             throw new Exception(comExc.Message);
                         }
                         Trace.TraceWarning("Execute_Computer_GPO_IPSec_Search: Exception occured" + comExc.Message + comExc.InnerException);
-                        return;
+                        continue;
                     } catch (Exception exception) {
                         Trace.TraceWarning("Execute_Computer_GPO_IPSec_Search: Exception occured" + exception.Message + exception.InnerException);
-                        return;
+                        continue;
                     }
                 }
             }

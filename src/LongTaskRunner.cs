@@ -49,6 +49,7 @@ internal sealed class LongTaskRunner : NetWrixLib.ILongTask
 
 	public void CancelTask()
 	{
+		this.cancelled = true;
 		reporter.SetCancelled(true);
 	}
 }

@@ -83,6 +83,43 @@ public class AuditRunTests
 		}
 	}
 
+	// localhost is in the local directory (src/directory/start.sh) with a policy that audits changes; FS01 is not.
+	[Fact]
+	public void AuditProblemsOfOneServerLeaveTheNextServersReportWhole()
+	{
+		using (SmtpSink sink = Prepare(null))
+		{
+			string data = Path.Combine(root, "data");
+			Directory.CreateDirectory(data);
+			File.AppendAllText(Path.Combine(root, "host", "Shares.txt"), "localhost\tdata\t" + data + "\n");
+			string policy = Path.Combine(root, "host", "Policies", "{31B2F340-016D-11D2-945F-00C04FB984F9}");
+			Directory.CreateDirectory(policy);
+			File.WriteAllText(Path.Combine(policy, "GptTmpl.inf"), "[Application Log]\r\n" + StringTable.axn(1212687762) + "=1\r\n", System.Text.Encoding.Unicode);
+			string[] task = { "/server:FS01", "/server:localhost", "/domain:localhost%3A3890%2Fdc%3Dfscr%2Cdc%3Dtest", "/smtp:127.0.0.1", "/port:" + sink.Port, "/to:admin@example.com", "/disposition:Link" };
+			TestEnvironment.Run(app, task);
+			ChangeTheShares();
+			File.WriteAllText(Path.Combine(data, "new.txt"), "x");
+			TestEnvironment.Run(app, task);
+
+			string report = sink.Messages[sink.Messages.Count - 2];
+			Assert.Contains("FS01: the audit settings are incomplete.", report);
+			Assert.Contains("The report of localhost is in the attached file.", report);
+		}
+	}
+
+	// The scheduled task's line says Scheduling: a run that saves changes leaves it to process the snapshots next.
+	[Fact]
+	public void RunThatSavesChangesSetsTheNextModeOfTheScheduledTask()
+	{
+		using (SmtpSink sink = Prepare(null))
+		{
+			string tasks = Path.Combine(root, "host", "ScheduledTasks.txt");
+			File.WriteAllText(tasks, "File Server Change Reporter\t" + string.Join(" ", Task(sink, "Attach")) + " /mode:Scheduling\n");
+			TestEnvironment.Run(app, string.Join(" ", Task(sink, "Attach")), "/mode:SaveChanges");
+			Assert.Contains("/mode:ProcessSnapshots", File.ReadAllText(tasks));
+		}
+	}
+
 	[Fact]
 	public void ExcludedPathsAreLeftOut()
 	{

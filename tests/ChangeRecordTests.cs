@@ -18,12 +18,12 @@ public class ChangeRecordTests
 	public void WindowsFileRecordParsesIntoItsFields()
 	{
 		string message = StringTable.Get(1212693374) + StringTable.Get(1212693298) + StringTable.Get(1212693353) + StringTable.Get(1212693298) +
-			Record("1212693282", "120", "1212693289", StringTable.Get(1212693432), "1212693278", "2026-12-01 10:20:30",
+			Record("1212693282", "3000000000", "1212693289", StringTable.Get(1212693432), "1212693278", "2026-12-01 10:20:30",
 				"1212693253", "CONTOSO\\alice", "1212693490", "C:\\Data\\report.txt", "1212693451", StringTable.Get(1212693746));
 
 		ChangeRecord record = new ChangeRecord(message, ServerType.Windows2003);
 
-		Assert.Equal(120, record.Size);
+		Assert.Equal(3000000000L, record.Size);
 		Assert.Equal(EventType.Success, record.EventKind);
 		Assert.Equal(new DateTime(2026, 12, 1, 10, 20, 30), record.ChangeTime);
 		Assert.Equal("CONTOSO", record.OwnerName);

@@ -91,5 +91,9 @@ public class EventTests
 		FSAccessElem access = Assert.Single(kept.fso_access);
 		Assert.Equal("CONTOSO\\carol", access.WhoChanged);
 		Assert.Equal("\\\\FS01\\docs\\report.txt", access.strObjectPath);
+
+		// A saved file that the collect engine cannot read is reported, not imported.
+		messages = MessageBoxes.Closing(delegate { new EventTaskRunner().ProcessTasks(new List<string> { saved + ".gone" }, dump, "FS01", task); });
+		Assert.Contains(LocalizedText.GetText167(), messages);
 	}
 }
