@@ -111,8 +111,8 @@ public sealed class ReportForm : Form
 		history.SetBounds(380, 274, 50, 20);
 		history.Maximum = 120;
 		Controls.AddRange(new Control[] { smtpServer, smtpPort, mailTo, mailFrom, disposition, history });
-		DialogControls.AddButton(this, "E-&mail...", 12, 310, delegate { new SmtpSettingsForm(task).ShowDialog(this); });
-		DialogControls.AddButton(this, "&Wizard...", 102, 310, delegate { ResultsPage.CreateWizard(task).ShowDialog(this); });
+		DialogControls.AddButton(this, "E-&mail...", 12, 310, delegate { using (SmtpSettingsForm form = new SmtpSettingsForm(task)) form.ShowDialog(this); });
+		DialogControls.AddButton(this, "&Wizard...", 102, 310, delegate { using (WizardForm wizard = ResultsPage.CreateWizard(task)) wizard.ShowDialog(this); });
 		DialogControls.AddButton(this, "&Save", 290, 352, OnSaveClick);
 		Button close = DialogControls.AddButton(this, "&Close", 380, 352, delegate { Close(); });
 		CancelButton = close;

@@ -354,9 +354,10 @@ public sealed class ReportExportForm : Form
             {
                 case EmailReportDisposition.EmailHTML:
                     builder.Append(LocalizedText.GetText141());
-                    StreamWriter writer = new StreamWriter(fileName);
-                    writer.Write(builder.ToString().Replace(StringTable.GetString(1212691890), string.Empty));
-                    writer.Close();
+                    using (StreamWriter writer = new StreamWriter(fileName))
+                    {
+                        writer.Write(builder.ToString().Replace(StringTable.GetString(1212691890), string.Empty));
+                    }
                     if (!isExportMode)
                     {
                         try
@@ -665,7 +666,7 @@ public sealed class ReportExportForm : Form
         this.closeButton.Text = StringTable.GetString(1212692367);
         this.closeButton.UseVisualStyleBackColor = true;
         this.closeButton.Click += new EventHandler(this.OnCloseClick);
-        this.generateButton.DialogResult = DialogResult.Cancel;
+        this.generateButton.DialogResult = DialogResult.None;
         this.generateButton.ImageAlign = ContentAlignment.MiddleRight;
         this.generateButton.Location = new Point(0x10c, 0xa1);
         this.generateButton.Name = StringTable.GetString(1212680314);

@@ -109,7 +109,7 @@ public sealed class ShareAnalysisForm : Form
             mtask.ServerList.Clear();
             for (int i = 0; i < serverGrid.RowCount - 1; i++)
             {
-                mtask.ServerList.Add(new CTaskInfo.ServerShare(serverGrid.Rows[i].Cells[0].Value.ToString()));
+                mtask.ServerList.Add(new CTaskInfo.ServerShare(Convert.ToString(serverGrid.Rows[i].Cells[0].Value)));
             }
             mtask.useAdminShares = getSnapshots.Checked;
 

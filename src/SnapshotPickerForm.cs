@@ -221,8 +221,9 @@ public sealed class SnapshotPickerForm : Form
                         MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(LocalizedText.GetText061() + ex.Message, MessageCaptions.ayo(), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             Cursor.Current = oldCursor;
         }
@@ -437,7 +438,7 @@ public sealed class SnapshotPickerForm : Form
         // 
         // b_OK
         // 
-        this.b_OK.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+        this.b_OK.DialogResult = System.Windows.Forms.DialogResult.None;
         this.b_OK.Location = new System.Drawing.Point(267, 167);
         this.b_OK.Name = "b_OK";
         this.b_OK.Size = new System.Drawing.Size(75, 23);
@@ -448,7 +449,7 @@ public sealed class SnapshotPickerForm : Form
         // 
         // b_Browse
         // 
-        this.b_Browse.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+        this.b_Browse.DialogResult = System.Windows.Forms.DialogResult.None;
         this.b_Browse.Location = new System.Drawing.Point(267, 138);
         this.b_Browse.Name = "b_Browse";
         this.b_Browse.Size = new System.Drawing.Size(75, 23);
@@ -615,9 +616,9 @@ internal sealed class ChangeDetailsComparer : IComparer
     public int Compare(object x, object y)
     {
         int retVal = 0;
-        if (((FSChangeDetails)x).who != null)
+        if (((FSChangeDetails)x).who != null || ((FSChangeDetails)y).who != null)
         {
-            retVal = ((FSChangeDetails)x).who.CompareTo(((FSChangeDetails)y).who);
+            retVal = string.Compare(((FSChangeDetails)x).who, ((FSChangeDetails)y).who);
         }
         if (retVal == 0)
         {

@@ -67,7 +67,7 @@ public sealed class ResultsPage : WizardPage
 		Button details = new Button();
 		details.SetBounds(350, 210, 100, 26);
 		details.Text = "&Details...";
-		details.Click += delegate { new ReportDialog(wizard.reportItems).ShowDialog(this); };
+		details.Click += delegate { using (ReportDialog dialog = new ReportDialog(wizard.reportItems)) dialog.ShowDialog(this); };
 		Controls.AddRange(new Control[] { results, details });
 	}
 
