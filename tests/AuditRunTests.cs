@@ -92,9 +92,8 @@ public class AuditRunTests
 			string data = Path.Combine(root, "data");
 			Directory.CreateDirectory(data);
 			File.AppendAllText(Path.Combine(root, "host", "Shares.txt"), "localhost\tdata\t" + data + "\n");
-			string policy = Path.Combine(root, "host", "Policies", "{31B2F340-016D-11D2-945F-00C04FB984F9}");
-			Directory.CreateDirectory(policy);
-			File.WriteAllText(Path.Combine(policy, "GptTmpl.inf"), "[Application Log]\r\n" + StringTable.axn(1212687762) + "=1\r\n", System.Text.Encoding.Unicode);
+			NetWrixLib.HostSettings.Folder = Path.Combine(root, "host");
+			WizardTests.Policy(WizardTests.DefaultDomainPolicy, "1");
 			string[] task = { "/server:FS01", "/server:localhost", "/domain:localhost%3A3890%2Fdc%3Dfscr%2Cdc%3Dtest", "/smtp:127.0.0.1", "/port:" + sink.Port, "/to:admin@example.com", "/disposition:Link" };
 			TestEnvironment.Run(app, task);
 			ChangeTheShares();

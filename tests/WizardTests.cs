@@ -10,7 +10,7 @@ using Xunit;
 // localhost of the domain fscr.test gets the Default Domain Policy and the file servers' policy.
 public class WizardTests
 {
-	private const string DefaultDomainPolicy = "{31B2F340-016D-11D2-945F-00C04FB984F9}";
+	internal const string DefaultDomainPolicy = "{31B2F340-016D-11D2-945F-00C04FB984F9}";
 	private const string FileServersPolicy = "{6AC1786C-016F-11D2-945F-00C04FB984F9}";
 
 	private static CTaskInfo LocalhostTask()
@@ -29,7 +29,7 @@ public class WizardTests
 	}
 
 	// The policy's template audits file-system objects with the given setting (1 success, 2 failure).
-	private static void Policy(string guid, string auditing)
+	internal static void Policy(string guid, string auditing)
 	{
 		string folder = Path.Combine(Path.Combine(NetWrixLib.HostSettings.Folder, "Policies"), guid);
 		Directory.CreateDirectory(folder);
