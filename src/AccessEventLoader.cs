@@ -21,7 +21,7 @@ internal sealed class AccessEventLoader
 
 	public ProgressBarF progressBar = null;
 
-	readonly string _exception_str = StringTable.axn(1212693919);
+	readonly string _exception_str = StringTable.GetString(1212693919);
 	string _path_to_last_state = string.Empty;
 
 	public AccessEventLoader( string strPathToState, CTaskInfo oInfo )
@@ -45,7 +45,7 @@ internal sealed class AccessEventLoader
 		if( e.Size < 0 )
 			return false;
 
-		return !string.IsNullOrEmpty( e.ServerName ) && !e.ServerName.EndsWith( StringTable.axn(1212694142) );
+		return !string.IsNullOrEmpty( e.ServerName ) && !e.ServerName.EndsWith( StringTable.GetString(1212694142) );
 
 	}
 
@@ -233,7 +233,7 @@ internal sealed class AccessEventLoader
 
 		//	This part fills the attribute line   
 		//
-		string attrLine = AD_Utils.UnescapeString(rec.OwnerName + StringTable.axn(1212688901) + rec.ServerName);
+		string attrLine = AD_Utils.UnescapeString(rec.OwnerName + StringTable.GetString(1212688901) + rec.ServerName);
 
 		element.etEventType = rec.EventKind;
 

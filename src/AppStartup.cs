@@ -247,7 +247,7 @@ internal static class AppStartup
 				}
 				else
 				{
-					if (args.Length > 0 && args[0].CompareTo(StringTable.axn(1212682103)) == 0)
+					if (args.Length > 0 && args[0].CompareTo(StringTable.GetString(1212682103)) == 0)
 					{//synch mode						
 						if (args.Length > 8)
 						{
@@ -292,10 +292,10 @@ internal static class AppStartup
 
 								if (string.IsNullOrEmpty(strEmailLauncher))
 								{
-									strEmailLauncher = StringTable.axn(1212682065);
+									strEmailLauncher = StringTable.GetString(1212682065);
 								};
 
-								if (strEmailLauncher == StringTable.axn(1212682065))
+								if (strEmailLauncher == StringTable.GetString(1212682065))
 								{
 									ReportExportForm.defaultFolder = LocalizedText.GetText146();
 								}
@@ -389,14 +389,14 @@ internal static class AppStartup
 
 	static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
 	{
-		string strError = StringTable.axn(1212678309) + sender.ToString() + Environment.NewLine + e.ExceptionObject.ToString();
+		string strError = StringTable.GetString(1212678309) + sender.ToString() + Environment.NewLine + e.ExceptionObject.ToString();
 		System.Diagnostics.Trace.TraceInformation(strError);
 		System.Diagnostics.Trace.TraceInformation(e.IsTerminating.ToString());
 	}
 
 	static void Application_ThreadException(object sender, System.Threading.ThreadExceptionEventArgs e)
 	{
-		string strError = StringTable.axn(1212678276) + sender.ToString() + Environment.NewLine + e.Exception.ToString();
+		string strError = StringTable.GetString(1212678276) + sender.ToString() + Environment.NewLine + e.Exception.ToString();
 		System.Diagnostics.Trace.TraceInformation(strError);
 	}
 	#endregion

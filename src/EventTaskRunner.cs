@@ -28,26 +28,26 @@ internal sealed class EventTaskRunner
         m_mainCard = sTargetCard;
 
         string temporaryFolder = Funcs.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        List<string> dataDirEvtFiles = new List<string>(Directory.GetFiles(dataDir, StringTable.axn(1212679161)));
+        List<string> dataDirEvtFiles = new List<string>(Directory.GetFiles(dataDir, StringTable.GetString(1212679161)));
         FileInfo latestEvtFile = new FileInfo(dataDirEvtFiles[dataDirEvtFiles.Count - 1]);
         dataDirEvtFiles.Sort();
 
         Directory.CreateDirectory(temporaryFolder);
         // construct needed paths and variables
-        string hardcodedCardName = StringTable.axn(1212679140);
-        string hardcodedConfigName = StringTable.axn(1212679106);
-        string filterFileName = Funcs.Combine(temporaryFolder, hardcodedCardName + StringTable.axn(1212679096));
-        string saveFileName = Funcs.Combine(temporaryFolder, hardcodedConfigName + StringTable.axn(1212679096));
-        string saveConfigName = saveFileName + StringTable.axn(1212679076);
+        string hardcodedCardName = StringTable.GetString(1212679140);
+        string hardcodedConfigName = StringTable.GetString(1212679106);
+        string filterFileName = Funcs.Combine(temporaryFolder, hardcodedCardName + StringTable.GetString(1212679096));
+        string saveFileName = Funcs.Combine(temporaryFolder, hardcodedConfigName + StringTable.GetString(1212679096));
+        string saveConfigName = saveFileName + StringTable.GetString(1212679076);
         // create Config & Card in temporary folder
         if (dirs.Count > 0)
         {
             #region prepare config and card info for search
             // verify if the config file exists in the data folder and copy it to the temporary folder
-            string configFileName = Funcs.Combine(Directory.GetParent(dataDirEvtFiles[0]).FullName, StringTable.axn(1212679061));
+            string configFileName = Funcs.Combine(Directory.GetParent(dataDirEvtFiles[0]).FullName, StringTable.GetString(1212679061));
             if (File.Exists(configFileName))
             {
-                File.Copy(configFileName, Funcs.Combine(temporaryFolder, StringTable.axn(1212679061)));
+                File.Copy(configFileName, Funcs.Combine(temporaryFolder, StringTable.GetString(1212679061)));
             }
             File.Copy(dataDirEvtFiles[dataDirEvtFiles.Count - 1], filterFileName);
             File.Copy(dataDirEvtFiles[dataDirEvtFiles.Count - 1], saveFileName);
@@ -65,17 +65,17 @@ internal sealed class EventTaskRunner
                 TransformEventFileToChanges(filterFileName, saveFileName, temporaryFolder, task);
                 // save .wmchanges file in openned repository
                 SaveToDB(saveConfigName, dataDir);
-                System.Diagnostics.Trace.TraceInformation(item + StringTable.axn(1212679048));
+                System.Diagnostics.Trace.TraceInformation(item + StringTable.GetString(1212679048));
             }
             catch (Exception exc)
             {
                 errorHappened.Add(item);
 
-                System.Diagnostics.Trace.TraceWarning(StringTable.axn(1212679272) + item + StringTable.axn(1212687568) + exc.ToString());
+                System.Diagnostics.Trace.TraceWarning(StringTable.GetString(1212679272) + item + StringTable.GetString(1212687568) + exc.ToString());
             }
         }
 
-        System.Diagnostics.Trace.TraceInformation(StringTable.axn(1212679242));
+        System.Diagnostics.Trace.TraceInformation(StringTable.GetString(1212679242));
         if (errorHappened.Count == 0)
         {
             MessageBox.Show(MessageTexts.aaa(), MessageTexts.aay(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -97,7 +97,7 @@ internal sealed class EventTaskRunner
     /// <param name="tempDirPath"></param>
     private void DeleteEventFiles(string tempDirPath)
     {
-        string[] fileArr = Directory.GetFiles(tempDirPath, StringTable.axn(1212679205));
+        string[] fileArr = Directory.GetFiles(tempDirPath, StringTable.GetString(1212679205));
         foreach (string file in fileArr)
         {
             File.Delete(file);
@@ -121,7 +121,7 @@ internal sealed class EventTaskRunner
             string eventID = string.Format(StringLookup.GetErrorText(), StringLookup.GetLabelText(), StringLookup.GetHintText(),
                 StringLookup.GetSubjectText(), StringLookup.GetBodyText());
             string eventMask = string.Empty;
-            ChangeSet objFlt = new ChangeSet(StringTable.axn(1212679191));
+            ChangeSet objFlt = new ChangeSet(StringTable.GetString(1212679191));
             eventMask = string.Format(StringLookup.GetHeaderText(), objFlt.aea());
             string eventFilter =
                 string.Format(StringLookup.GetFooterText(), eventID, eventMask);
@@ -135,7 +135,7 @@ internal sealed class EventTaskRunner
 
             config.SetLoadFromEvtFile(originalFile);
             config.SetSavePath(savePath);
-            config.SetEventLog(StringTable.axn(1212679408));
+            config.SetEventLog(StringTable.GetString(1212679408));
 
             config.SetLastPosition(position, recordCount);
 
@@ -149,7 +149,7 @@ internal sealed class EventTaskRunner
             ICollectSession session = engine.CreateSession(m_mainCard, false);
             string id = session.AddTask(strTaskSpec);
 
-            System.Diagnostics.Trace.TraceInformation(StringTable.axn(1212679393));
+            System.Diagnostics.Trace.TraceInformation(StringTable.GetString(1212679393));
 
             session.Run(StringLookup.GetPagesDialogTitle());
 
@@ -157,7 +157,7 @@ internal sealed class EventTaskRunner
 
             string strResult = session.GetTaskResult(id);
 
-            System.Diagnostics.Trace.TraceInformation(StringTable.axn(1212679370));
+            System.Diagnostics.Trace.TraceInformation(StringTable.GetString(1212679370));
 
             ITaskResult result = new TaskResultClass();
 
@@ -171,24 +171,24 @@ internal sealed class EventTaskRunner
             if (!string.IsNullOrEmpty(warning))
             {
                 string msg = DateTime.Now.ToString() +
-                    StringTable.axn(1212687568) + m_mainCard + StringTable.axn(1212679312) + warning + StringTable.axn(1212679303);
+                    StringTable.GetString(1212687568) + m_mainCard + StringTable.GetString(1212679312) + warning + StringTable.GetString(1212679303);
 
                 System.Diagnostics.Trace.TraceWarning(msg);
             }
 
             if (errorCode != 0 && !string.IsNullOrEmpty(errorText))
             {
-                string msg = DateTime.Now.ToString() + StringTable.axn(1212687568) +
-                    m_mainCard + StringTable.axn(1212679530) + errorText + StringTable.axn(1212687568) +
-                    errorCode + StringTable.axn(1212679303);
+                string msg = DateTime.Now.ToString() + StringTable.GetString(1212687568) +
+                    m_mainCard + StringTable.GetString(1212679530) + errorText + StringTable.GetString(1212687568) +
+                    errorCode + StringTable.GetString(1212679303);
                 throw new ApplicationException(msg);
             }
             else
             {
                 if (errorCode != 0)
                 {
-                    string msg = m_mainCard + StringTable.axn(1212679530) + errorText +
-                        StringTable.axn(1212681217) + errorCode + StringTable.axn(1212679303);
+                    string msg = m_mainCard + StringTable.GetString(1212679530) + errorText +
+                        StringTable.GetString(1212681217) + errorCode + StringTable.GetString(1212679303);
 
                     System.Diagnostics.Trace.TraceInformation(msg);
                 }
@@ -196,8 +196,8 @@ internal sealed class EventTaskRunner
         }
         catch (COMException ex)
         {
-            string errorMessage = m_mainCard + StringTable.axn(1212679515) + warning +
-                StringTable.axn(1212681217) + ex.ToString();
+            string errorMessage = m_mainCard + StringTable.GetString(1212679515) + warning +
+                StringTable.GetString(1212681217) + ex.ToString();
             System.Diagnostics.Trace.TraceInformation(errorMessage);
             throw;
         }
@@ -259,7 +259,7 @@ internal sealed class EventTaskRunner
         }
         catch (Exception ex)
         {
-            System.Diagnostics.Trace.TraceInformation(StringTable.axn(1212679472));
+            System.Diagnostics.Trace.TraceInformation(StringTable.GetString(1212679472));
             System.Diagnostics.Trace.TraceInformation(ex.ToString());
             throw;
         }
@@ -272,12 +272,12 @@ internal sealed class EventTaskRunner
 
     private void SaveToDB(string saveFileName, string destinationFolder)
     {
-        string[] checkTempWmchanges = Directory.GetFiles(destinationFolder, StringTable.axn(1212679455));
+        string[] checkTempWmchanges = Directory.GetFiles(destinationFolder, StringTable.GetString(1212679455));
 
         #region some Type conversions
         ChangesManager csm = new ChangesManager(Directory.GetParent(saveFileName).FullName, eSessionProvider.FileSystem);
 
-        List<DateTime> sAvDates = csm.GetAvailableChanges(destinationFolder, StringTable.axn(1212678191));
+        List<DateTime> sAvDates = csm.GetAvailableChanges(destinationFolder, StringTable.GetString(1212678191));
 
         ChangesManager csm_target = new ChangesManager(destinationFolder, eSessionProvider.FileSystem);
 
@@ -286,7 +286,7 @@ internal sealed class EventTaskRunner
         #region Iterate trough each Object in transform result
         FSObjects filteredChanges = null;
         DateTime prevTime = DateTime.MinValue;
-        FSObjects curr = csm.ReadChanges<FSObjects>(new System.IO.FileInfo(saveFileName).Name.Replace(StringTable.axn(1212679076), string.Empty));
+        FSObjects curr = csm.ReadChanges<FSObjects>(new System.IO.FileInfo(saveFileName).Name.Replace(StringTable.GetString(1212679076), string.Empty));
 
         Dictionary<object, object> curObjs = new Dictionary<object, object>(new SerializedObjectComparer());
         Dictionary<object, object> curAccs = new Dictionary<object, object>(new SerializedObjectComparer());
@@ -308,10 +308,10 @@ internal sealed class EventTaskRunner
                 {
                     filteredChanges.fso_changes = ConstructChangesFromHT<FSChangeElem>(curObjs);
                     csm_target.SaveChanges(filteredChanges,
-                        csm_target.ConstructChangesFileName(prevTime, StringTable.axn(1212678191)));
+                        csm_target.ConstructChangesFileName(prevTime, StringTable.GetString(1212678191)));
                     System.GC.Collect();
 
-                    System.Diagnostics.Trace.TraceInformation(StringTable.axn(1212679439) + prevTime);
+                    System.Diagnostics.Trace.TraceInformation(StringTable.GetString(1212679439) + prevTime);
                 }
 
                 filteredChanges = new FSObjects(new List<FSChangeElem>(),
@@ -323,30 +323,30 @@ internal sealed class EventTaskRunner
                 prevTime = truncated.AddSeconds((double)prevTime.Second);
                 nwChangeDt = prevTime;
                 GenerateChainAndSave(filteredChanges, curObjs, curAccs);
-                csm_target.SaveChanges(filteredChanges, csm_target.ConstructChangesFileName(prevTime, StringTable.axn(1212678191)));
+                csm_target.SaveChanges(filteredChanges, csm_target.ConstructChangesFileName(prevTime, StringTable.GetString(1212678191)));
                 System.GC.Collect();
 
-                sAvDates = csm.GetAvailableChanges(destinationFolder, StringTable.axn(1212678191));
+                sAvDates = csm.GetAvailableChanges(destinationFolder, StringTable.GetString(1212678191));
 
-                System.Diagnostics.Trace.TraceInformation(StringTable.axn(1212679676) + prevTime + StringTable.axn(1212679636) + nwChangeDt);
+                System.Diagnostics.Trace.TraceInformation(StringTable.GetString(1212679676) + prevTime + StringTable.GetString(1212679636) + nwChangeDt);
             }
             if (nwChangeDt != prevTime)
             {
                 if (filteredChanges != null)
                 {
                     filteredChanges.fso_changes = ConstructChangesFromHT<FSChangeElem>(curObjs);
-                    csm_target.SaveChanges(filteredChanges, csm_target.ConstructChangesFileName(prevTime, StringTable.axn(1212678191)));
+                    csm_target.SaveChanges(filteredChanges, csm_target.ConstructChangesFileName(prevTime, StringTable.GetString(1212678191)));
                     System.GC.Collect();
 
-                    System.Diagnostics.Trace.TraceInformation(StringTable.axn(1212679439) + prevTime);
+                    System.Diagnostics.Trace.TraceInformation(StringTable.GetString(1212679439) + prevTime);
                 }
 
-                filteredChanges = csm_target.ReadChanges<FSObjects>(csm_target.ConstructChangesFileName(nwChangeDt, StringTable.axn(1212678191)));
+                filteredChanges = csm_target.ReadChanges<FSObjects>(csm_target.ConstructChangesFileName(nwChangeDt, StringTable.GetString(1212678191)));
                 prevTime = nwChangeDt;
 
                 GenerateChainAndSave(filteredChanges, curObjs, curAccs);
-                System.Diagnostics.Trace.TraceInformation(prevTime + StringTable.axn(1212679616) + filteredChanges.fso_changes +
-                    StringTable.axn(1212679612) + filteredChanges.fso_access);
+                System.Diagnostics.Trace.TraceInformation(prevTime + StringTable.GetString(1212679616) + filteredChanges.fso_changes +
+                    StringTable.GetString(1212679612) + filteredChanges.fso_access);
             }
             // in either case, process current
             curObjs[curChange] = curChange;
@@ -359,11 +359,11 @@ internal sealed class EventTaskRunner
                     getNWChangeDtOf2007(curChange.when, sAvDates), newFrgs);
                 foreach (DateTime dt in newFrgs.Keys)
                 {
-                    System.Diagnostics.Trace.TraceInformation(prevTime + StringTable.axn(1212679569) + dt);
-                    csm_target.SaveChanges(newFrgs[dt], csm_target.ConstructChangesFileName(dt, StringTable.axn(1212678191)));
+                    System.Diagnostics.Trace.TraceInformation(prevTime + StringTable.GetString(1212679569) + dt);
+                    csm_target.SaveChanges(newFrgs[dt], csm_target.ConstructChangesFileName(dt, StringTable.GetString(1212678191)));
                 }
 
-                sAvDates = csm.GetAvailableChanges(destinationFolder, StringTable.axn(1212678191));
+                sAvDates = csm.GetAvailableChanges(destinationFolder, StringTable.GetString(1212678191));
 
                 filteredChanges = null;
                 prevTime = DateTime.MinValue;
@@ -374,11 +374,11 @@ internal sealed class EventTaskRunner
         if (filteredChanges != null)
         {
             filteredChanges.fso_changes = ConstructChangesFromHT<FSChangeElem>(curObjs);
-            csm_target.SaveChanges(filteredChanges, csm_target.ConstructChangesFileName(prevTime, StringTable.axn(1212678191)));
+            csm_target.SaveChanges(filteredChanges, csm_target.ConstructChangesFileName(prevTime, StringTable.GetString(1212678191)));
             System.GC.Collect();
 
-            System.Diagnostics.Trace.TraceInformation(prevTime + StringTable.axn(1212679562) + filteredChanges.fso_changes +
-                StringTable.axn(1212679612) + filteredChanges.fso_access);
+            System.Diagnostics.Trace.TraceInformation(prevTime + StringTable.GetString(1212679562) + filteredChanges.fso_changes +
+                StringTable.GetString(1212679612) + filteredChanges.fso_access);
         }
 
         // below the same processing for the access records
@@ -395,10 +395,10 @@ internal sealed class EventTaskRunner
                 {
                     // change all to FSObject collections and access
                     filteredChanges.fso_access = ConstructChangesFromHT<FSAccessElem>(curAccs);
-                    csm_target.SaveChanges(filteredChanges, csm_target.ConstructChangesFileName(prevTime, StringTable.axn(1212678191)));
+                    csm_target.SaveChanges(filteredChanges, csm_target.ConstructChangesFileName(prevTime, StringTable.GetString(1212678191)));
                     System.GC.Collect();
 
-                    System.Diagnostics.Trace.TraceInformation(StringTable.axn(1212679439) + prevTime);
+                    System.Diagnostics.Trace.TraceInformation(StringTable.GetString(1212679439) + prevTime);
                 }
                 filteredChanges = new FSObjects(new List<FSChangeElem>(),
                     new List<FSAccessElem>());
@@ -409,12 +409,12 @@ internal sealed class EventTaskRunner
                 prevTime = truncated.AddSeconds((double)prevTime.Second);
                 nwChangeDt = prevTime;
                 GenerateChainAndSave(filteredChanges, curObjs, curAccs);
-                csm_target.SaveChanges(filteredChanges, csm_target.ConstructChangesFileName(prevTime, StringTable.axn(1212678191)));
+                csm_target.SaveChanges(filteredChanges, csm_target.ConstructChangesFileName(prevTime, StringTable.GetString(1212678191)));
                 System.GC.Collect();
 
-                sAvDates = csm.GetAvailableChanges(destinationFolder, StringTable.axn(1212678191));
+                sAvDates = csm.GetAvailableChanges(destinationFolder, StringTable.GetString(1212678191));
 
-                System.Diagnostics.Trace.TraceInformation(StringTable.axn(1212679676) + prevTime + StringTable.axn(1212679636) + nwChangeDt);
+                System.Diagnostics.Trace.TraceInformation(StringTable.GetString(1212679676) + prevTime + StringTable.GetString(1212679636) + nwChangeDt);
             }
             if (nwChangeDt != prevTime)
             {
@@ -422,18 +422,18 @@ internal sealed class EventTaskRunner
                 if (filteredChanges != null)
                 {
                     filteredChanges.fso_access = ConstructChangesFromHT<FSAccessElem>(curAccs);
-                    csm_target.SaveChanges(filteredChanges, csm_target.ConstructChangesFileName(prevTime, StringTable.axn(1212678191)));
+                    csm_target.SaveChanges(filteredChanges, csm_target.ConstructChangesFileName(prevTime, StringTable.GetString(1212678191)));
                     System.GC.Collect();
 
-                    System.Diagnostics.Trace.TraceInformation(StringTable.axn(1212679439) + prevTime);
+                    System.Diagnostics.Trace.TraceInformation(StringTable.GetString(1212679439) + prevTime);
                 }
 
-                filteredChanges = csm_target.ReadChanges<FSObjects>(csm_target.ConstructChangesFileName(nwChangeDt, StringTable.axn(1212678191)));
+                filteredChanges = csm_target.ReadChanges<FSObjects>(csm_target.ConstructChangesFileName(nwChangeDt, StringTable.GetString(1212678191)));
 
                 prevTime = nwChangeDt;
                 GenerateChainAndSave(filteredChanges, curObjs, curAccs);
-                System.Diagnostics.Trace.TraceInformation(prevTime + StringTable.axn(1212679616) + filteredChanges.fso_changes +
-                    StringTable.axn(1212679612) + filteredChanges.fso_access);
+                System.Diagnostics.Trace.TraceInformation(prevTime + StringTable.GetString(1212679616) + filteredChanges.fso_changes +
+                    StringTable.GetString(1212679612) + filteredChanges.fso_access);
             }
             // in either case, process current
             curAccs[curObject] = curObject;
@@ -446,12 +446,12 @@ internal sealed class EventTaskRunner
                     getNWChangeDtOf2007(objDates[0], sAvDates), newFrgs);
                 foreach (DateTime dt in newFrgs.Keys)
                 {
-                    System.Diagnostics.Trace.TraceInformation(prevTime + StringTable.axn(1212679569) + dt);
-                    csm_target.SaveChanges(newFrgs[dt], csm_target.ConstructChangesFileName(dt, StringTable.axn(1212678191)));
+                    System.Diagnostics.Trace.TraceInformation(prevTime + StringTable.GetString(1212679569) + dt);
+                    csm_target.SaveChanges(newFrgs[dt], csm_target.ConstructChangesFileName(dt, StringTable.GetString(1212678191)));
                     System.GC.Collect();
                 }
 
-                sAvDates = csm.GetAvailableChanges(destinationFolder, StringTable.axn(1212678191));
+                sAvDates = csm.GetAvailableChanges(destinationFolder, StringTable.GetString(1212678191));
 
                 filteredChanges = null;
                 prevTime = DateTime.MinValue;
@@ -461,11 +461,11 @@ internal sealed class EventTaskRunner
         if (filteredChanges != null)
         {
             filteredChanges.fso_access = ConstructChangesFromHT<FSAccessElem>(curAccs);
-            csm_target.SaveChanges(filteredChanges, csm_target.ConstructChangesFileName(prevTime, StringTable.axn(1212678191)));
+            csm_target.SaveChanges(filteredChanges, csm_target.ConstructChangesFileName(prevTime, StringTable.GetString(1212678191)));
             System.GC.Collect();
 
-            System.Diagnostics.Trace.TraceInformation(prevTime + StringTable.axn(1212679791) + filteredChanges.fso_changes +
-                StringTable.axn(1212679612) + filteredChanges.fso_access);
+            System.Diagnostics.Trace.TraceInformation(prevTime + StringTable.GetString(1212679791) + filteredChanges.fso_changes +
+                StringTable.GetString(1212679612) + filteredChanges.fso_access);
         }
         #endregion
     }

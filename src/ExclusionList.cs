@@ -35,7 +35,7 @@ public sealed class ExclusionList
 					{
 						line = line.Trim();
 
-						if ((!line.StartsWith(StringTable.axn(1212693298))) && (!string.IsNullOrEmpty(line)))
+						if ((!line.StartsWith(StringTable.GetString(1212693298))) && (!string.IsNullOrEmpty(line)))
 						{
 							listSkipUser.Add( line.Trim() );
 						}
@@ -45,7 +45,7 @@ public sealed class ExclusionList
 			}
 		
 		}catch(Exception ex){
-			System.Diagnostics.Trace.TraceWarning(StringTable.axn(1212708835) + ex.ToString());
+			System.Diagnostics.Trace.TraceWarning(StringTable.GetString(1212708835) + ex.ToString());
 		}
 
 		return listSkipUser;

@@ -267,7 +267,7 @@ public sealed class StatusForm : Form
 			return;
 		}
 		string dataDir = FSSnapFunctions.GetDumpDir(AppStartup.TaskConfig.strLocalSavePath, AppStartup.GetProfileName(), servers.Text);
-		if (!Directory.Exists(dataDir) || Directory.GetFiles(dataDir, StringTable.axn(1212679161)).Length == 0)
+		if (!Directory.Exists(dataDir) || Directory.GetFiles(dataDir, StringTable.GetString(1212679161)).Length == 0)
 		{
 			MessageBox.Show("No events of " + servers.Text + " have been collected into its data folder yet, so there is nothing to import them into.", Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			return;

@@ -22,7 +22,7 @@ internal sealed class GroupPolicyAuditor {
     private List<string> ADlist_CompLevel = new List<string>();
     private List<string> ADlist_GPO = new List<string>();
     private List<string> ADlist_AutoMigrationWMIService = new List<string>();
-    private string ComputerFilterPart = StringTable.axn(1212678486);
+    private string ComputerFilterPart = StringTable.GetString(1212678486);
 
     internal GroupPolicyAuditor(string Domain) {
         this.Domain = Domain;
@@ -105,7 +105,7 @@ internal sealed class GroupPolicyAuditor {
 
         try {
             string rootDomainName = NetWrixLib.ADChangeSecure.GetRootDomainDName(domainName);
-            entry = new DirectoryEntry(StringTable.axn(1212687529) + rootDomainName);
+            entry = new DirectoryEntry(StringTable.GetString(1212687529) + rootDomainName);
             searcher = new DirectorySearcher(entry);
         } catch (Exception exception) {
             Trace.TraceError("GetAuditAction: Can't get domain " + this.GetDomain() + "\r\n" + exception.ToString());
@@ -114,7 +114,7 @@ internal sealed class GroupPolicyAuditor {
 
         for (int index = 0; index < ADlist_AutoMigrationWMIService.Count; index++) {
             try {
-                searcher.Filter = StringTable.axn(1212678595) + ADlist_AutoMigrationWMIService[index] + "))";
+                searcher.Filter = StringTable.GetString(1212678595) + ADlist_AutoMigrationWMIService[index] + "))";
                 searcher.PropertiesToLoad.AddRange(this.Fill_Search_OU_PropertiesToLoad(QueryKind.Link));
                 if (results != null) {
                     results.Dispose();
@@ -130,7 +130,7 @@ internal sealed class GroupPolicyAuditor {
                             if (string.IsNullOrEmpty(strGPLink)) {
                                 continue;
                             }
-                            string[] lCandidates = strGPLink.Split(StringTable.axn(1212688101).ToCharArray());
+                            string[] lCandidates = strGPLink.Split(StringTable.GetString(1212688101).ToCharArray());
                             for (int i = 0; i < lCandidates.Length; i++) {
                                 var flag3 = lCandidates[i].ToLower().Contains("cn={") && lCandidates[i].ToLower().Contains("}");
                                 if (flag3) {
@@ -148,7 +148,7 @@ internal sealed class GroupPolicyAuditor {
                     }
                 }
             } catch (Exception exception) {
-                Trace.TraceError(StringTable.axn(1212678724) + this.GetDomain() + "\r\n" + exception.ToString());
+                Trace.TraceError(StringTable.GetString(1212678724) + this.GetDomain() + "\r\n" + exception.ToString());
             }
         }
 
@@ -166,7 +166,7 @@ internal sealed class GroupPolicyAuditor {
 
         try {
             string rootDomainName = NetWrixLib.ADChangeSecure.GetRootDomainDName(domainName);
-            entry = new DirectoryEntry(StringTable.axn(1212687529) + rootDomainName);
+            entry = new DirectoryEntry(StringTable.GetString(1212687529) + rootDomainName);
             searcher = new DirectorySearcher(entry);
         } catch (Exception exception) {
             Trace.TraceError("GetAuditAction: Can't get domain " + this.GetDomain() + "\r\n" + exception.ToString());
@@ -174,7 +174,7 @@ internal sealed class GroupPolicyAuditor {
         }
 
         try {
-            searcher.Filter = StringTable.axn(1212678595) + ObjectName + "))";
+            searcher.Filter = StringTable.GetString(1212678595) + ObjectName + "))";
             searcher.PropertiesToLoad.AddRange(this.Fill_Search_OU_PropertiesToLoad(QueryKind.HostFilter));
             results = searcher.FindAll();
             if (results != null) {
@@ -182,7 +182,7 @@ internal sealed class GroupPolicyAuditor {
                     try {
                         string strGPLink = result.Properties["gpcwqlfilter"][0].ToString();
                         if (!string.IsNullOrEmpty(strGPLink) && strGPLink.Contains("filters=")) {
-                            string[] strCandidateArray = strGPLink.Split(StringTable.axn(1212688101).ToCharArray());
+                            string[] strCandidateArray = strGPLink.Split(StringTable.GetString(1212688101).ToCharArray());
                             for (int i = 0; i < strCandidateArray.Length; i++) {
                                 if (strCandidateArray[i].StartsWith("GPO:", StringComparison.OrdinalIgnoreCase)) {
                                     if (strCandidateArray[i].StartsWith("filters=", StringComparison.OrdinalIgnoreCase)) {
@@ -205,7 +205,7 @@ internal sealed class GroupPolicyAuditor {
                 }
             }
         } catch (Exception exception) {
-            Trace.TraceError(StringTable.axn(1212678724) + this.GetDomain() + "\r\n" + exception.ToString());
+            Trace.TraceError(StringTable.GetString(1212678724) + this.GetDomain() + "\r\n" + exception.ToString());
         }
 
         entry.Dispose();
@@ -219,7 +219,7 @@ internal sealed class GroupPolicyAuditor {
         int lCandidatesCount = ADlist_GPO.Count;
         for (int i = 0; i < lCandidatesCount; i++) {
             try {
-                objSearcher.Filter = StringTable.axn(1212678595) + ADlist_GPO[i] + "))";
+                objSearcher.Filter = StringTable.GetString(1212678595) + ADlist_GPO[i] + "))";
                 objSearcher.PropertiesToLoad.Clear();
                 objSearcher.PropertiesToLoad.AddRange(this.Fill_Search_OU_PropertiesToLoad(QueryKind.PolicyState));
                 if (objResults != null) {
@@ -261,7 +261,7 @@ internal sealed class GroupPolicyAuditor {
     private bool Execute_Computer_GPO_IPSec_Search(string ObjectName, DirectorySearcher objSearcher, ref SearchResultCollection objResults) {
         for (int index = 0; index < ADlist_CompLevel.Count; index++) {
             try {
-                objSearcher.Filter = StringTable.axn(1212678885) + ADlist_CompLevel[index] + "))";
+                objSearcher.Filter = StringTable.GetString(1212678885) + ADlist_CompLevel[index] + "))";
                 objSearcher.PropertiesToLoad.Clear();
                 objSearcher.PropertiesToLoad.AddRange(this.Fill_Search_OU_PropertiesToLoad(QueryKind.LinkAndOptions));
                 if (objResults != null) {
@@ -272,15 +272,15 @@ internal sealed class GroupPolicyAuditor {
                     foreach (SearchResult result in objResults) {
                         try {
                             string strGPLink = result.Properties["gplink"][0].ToString();
-                            string[] lCandidates = strGPLink.Split(StringTable.axn(1212688101).ToCharArray());
+                            string[] lCandidates = strGPLink.Split(StringTable.GetString(1212688101).ToCharArray());
                             for (int i = 0; i < lCandidates.Length; i++) {
                                 var flag3 = lCandidates[i].ToLower().Contains("cn={") && lCandidates[i].ToLower().Contains("}");
                                 if (flag3) {
                                     ADlist_GPO.Add("cn={" + lCandidates[i].Substring(lCandidates[i].IndexOf("cn={", StringComparison.OrdinalIgnoreCase) + 4, (lCandidates[i].LastIndexOf("}") - lCandidates[i].IndexOf("cn={", StringComparison.OrdinalIgnoreCase)) - 4) + "}");
                                 }
                             }
-                            if (result.Properties.Contains(StringTable.axn(1212678864))) {
-                                string strOptions = result.Properties[StringTable.axn(1212678864)][0].ToString();
+                            if (result.Properties.Contains(StringTable.GetString(1212678864))) {
+                                string strOptions = result.Properties[StringTable.GetString(1212678864)][0].ToString();
                                 if (!string.IsNullOrEmpty(strOptions) && strOptions.Equals("2")) {
                                     return false;
                                 }
@@ -318,7 +318,7 @@ internal sealed class GroupPolicyAuditor {
             objResults = objSearcher.FindAll();
             if (objResults != null) {
                 foreach (SearchResult result in objResults) {
-                    string strGPOName = result.Properties[StringTable.axn(1212678803)][0].ToString();
+                    string strGPOName = result.Properties[StringTable.GetString(1212678803)][0].ToString();
                     if (!string.IsNullOrEmpty(strGPOName)) {
                         ADlist_GPO.Add(strGPOName);
                     }
@@ -336,16 +336,16 @@ internal sealed class GroupPolicyAuditor {
 
     private void Execute_Computer_GPO_WMI_Search(string ObjectName, DirectorySearcher objSearcher, ref SearchResultCollection objResults) {
         try {
-            objSearcher.Filter = string.Concat(new string[] { StringTable.axn(1212678985), this.ComputerFilterPart, StringTable.axn(1212678944), ObjectName, "))" });
+            objSearcher.Filter = string.Concat(new string[] { StringTable.GetString(1212678985), this.ComputerFilterPart, StringTable.GetString(1212678944), ObjectName, "))" });
             objSearcher.PropertiesToLoad.AddRange(this.Fill_Search_OU_PropertiesToLoad(QueryKind.ComputerFilter));
             objResults = objSearcher.FindAll();
             if (objResults != null) {
                 foreach (SearchResult result in objResults) {
                     try {
                         string strGPLink = result.Properties["gpcwqlfilter"][0].ToString();
-                        string[] strCandidateArray = strGPLink.Split(StringTable.axn(1212688101).ToCharArray());
+                        string[] strCandidateArray = strGPLink.Split(StringTable.GetString(1212688101).ToCharArray());
                         for (int i = 0; i < strCandidateArray.Length; i++) {
-                            if (strCandidateArray[i].StartsWith(StringTable.axn(1212678939), StringComparison.OrdinalIgnoreCase)) {
+                            if (strCandidateArray[i].StartsWith(StringTable.GetString(1212678939), StringComparison.OrdinalIgnoreCase)) {
                                 ADlist_CompLevel.Add(strCandidateArray[i].Substring(3));
                             }
                         }
@@ -362,7 +362,7 @@ internal sealed class GroupPolicyAuditor {
                 }
             }
         } catch (Exception exception) {
-            Trace.TraceError(StringTable.axn(1212678724) + this.GetDomain() + "\r\n" + exception.ToString());
+            Trace.TraceError(StringTable.GetString(1212678724) + this.GetDomain() + "\r\n" + exception.ToString());
         }
     }
 
@@ -417,7 +417,7 @@ internal sealed class GroupPolicyAuditor {
         string functionReturnValue;
         if (WhoseObjectType == SettingFlag.None) {
             sectionName = "Application Log";
-            matchedRegistryKey = StringTable.axn(1212687762);
+            matchedRegistryKey = StringTable.GetString(1212687762);
         }
         functionReturnValue = matchedRegistryKey;
         return functionReturnValue;
@@ -432,10 +432,10 @@ internal sealed class GroupPolicyAuditor {
                 break;
             case QueryKind.LinkAndOptions:
                 LDAPProperties.Add("gplink");
-                LDAPProperties.Add(StringTable.axn(1212678864));
+                LDAPProperties.Add(StringTable.GetString(1212678864));
                 break;
             case QueryKind.PolicyState:
-                LDAPProperties.Add(StringTable.axn(1212678803));
+                LDAPProperties.Add(StringTable.GetString(1212678803));
                 LDAPProperties.Add("versionNumber");
                 break;
             case QueryKind.HostFilter:

@@ -11,10 +11,10 @@ internal sealed class ShareMembers
     public ShareMembers(string label, string members)
     {
         this.Label = label;
-        bool flag = label.CompareTo(StringTable.axn(1212684867)) == 0;
+        bool flag = label.CompareTo(StringTable.GetString(1212684867)) == 0;
         if (flag)
         {
-            members = members.Replace(StringTable.axn(1212688101), StringTable.axn(1212708795));
+            members = members.Replace(StringTable.GetString(1212688101), StringTable.GetString(1212708795));
         }
         this.Members = members;
         this.m_entries = new Hashtable();
@@ -49,7 +49,7 @@ internal sealed class ShareMembers
         }
         foreach (DictionaryEntry entry in other.m_entries)
         {
-            bool flag = entry.Value.ToString() == StringTable.axn(1212687687);
+            bool flag = entry.Value.ToString() == StringTable.GetString(1212687687);
             if (flag)
             {
                 added = added + entry.Key.ToString() + ";";

@@ -200,7 +200,7 @@ public sealed class SnapshotPickerForm : Form
 
         var checkResult = DB_Utils.CheckDBVersionBeforeSaveProductChanges(
             MessageCaptions.ayl(),
-            AppStartup.JobName + StringTable.axn(1212688901) + AppStartup.GetProfileName(),
+            AppStartup.JobName + StringTable.GetString(1212688901) + AppStartup.GetProfileName(),
             AppStartup.DefaultWorkerLimit);
         if (checkResult)
         {
@@ -231,7 +231,7 @@ public sealed class SnapshotPickerForm : Form
         {
             if (!String.IsNullOrEmpty(DB_Utils.UncompatibleDB))
             {
-                MessageBox.Show(LocalizedText.GetText092() + StringTable.axn(1212687568) + DB_Utils.UncompatibleDB,
+                MessageBox.Show(LocalizedText.GetText092() + StringTable.GetString(1212687568) + DB_Utils.UncompatibleDB,
                     LocalizedText.GetText167(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
             else
@@ -246,7 +246,7 @@ public sealed class SnapshotPickerForm : Form
     private void b_Browse_Click(object sender, EventArgs e)
     {
         DB_Utils.ConfigureDB(MessageCaptions.ayl(),
-            AppStartup.JobName + StringTable.axn(1212688901) + AppStartup.GetProfileName(),
+            AppStartup.JobName + StringTable.GetString(1212688901) + AppStartup.GetProfileName(),
             false,
             AppStartup.DefaultWorkerLimit,
             AppStartup.DefaultIoLimit,
@@ -259,7 +259,7 @@ public sealed class SnapshotPickerForm : Form
         l_Update.LinkVisited = true;
         try
         {
-            Process.Start(StringTable.axn(1212690509));
+            Process.Start(StringTable.GetString(1212690509));
         }
         catch (Exception)
         {
@@ -271,7 +271,7 @@ public sealed class SnapshotPickerForm : Form
         l_WBtemplate.LinkVisited = true;
         try
         {
-            Process.Start(StringTable.axn(1212692192));
+            Process.Start(StringTable.GetString(1212692192));
         }
         catch (Exception)
         {
@@ -304,7 +304,7 @@ public sealed class SnapshotPickerForm : Form
         l_LearnMore.LinkVisited = true;
         try
         {
-            Process.Start(StringTable.axn(1212692076));
+            Process.Start(StringTable.GetString(1212692076));
         }
         catch (Exception)
         {

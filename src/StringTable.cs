@@ -312,9 +312,4 @@ public static class StringTable
 	{
 		return Table[id];
 	}
-
-	public static string axn(int id)
-	{
-		return Table[id];
-	}
 }

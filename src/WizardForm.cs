@@ -183,7 +183,7 @@ public sealed class WizardForm : Form
 		this._panel1.Controls.Add(this._buttonClose);
 		this._panel1.Controls.Add(this._buttonCancel);
 		this._panel1.Location = new System.Drawing.Point(0, 315);
-		this._panel1.Name = StringTable.axn(1212694092);
+		this._panel1.Name = StringTable.GetString(1212694092);
 		this._panel1.Size = new System.Drawing.Size(497, 40);
 		this._panel1.TabIndex = 0;
 		// 
@@ -191,10 +191,10 @@ public sealed class WizardForm : Form
 		// 
 		this._buttonRestore.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
 		this._buttonRestore.Location = new System.Drawing.Point(310, 7);
-		this._buttonRestore.Name = StringTable.axn(1212694050);
+		this._buttonRestore.Name = StringTable.GetString(1212694050);
 		this._buttonRestore.Size = new System.Drawing.Size(75, 23);
 		this._buttonRestore.TabIndex = 1;
-		this._buttonRestore.Text = StringTable.axn(1212694039);
+		this._buttonRestore.Text = StringTable.GetString(1212694039);
 		this._buttonRestore.UseVisualStyleBackColor = true;
 		this._buttonRestore.Click += new System.EventHandler(ProcessNext);
 		// 
@@ -202,10 +202,10 @@ public sealed class WizardForm : Form
 		// 
 		this._buttonSave.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
 		this._buttonSave.Location = new System.Drawing.Point(310, 7);
-		this._buttonSave.Name = StringTable.axn(1212694018);
+		this._buttonSave.Name = StringTable.GetString(1212694018);
 		this._buttonSave.Size = new System.Drawing.Size(75, 23);
 		this._buttonSave.TabIndex = 0;
-		this._buttonSave.Text = StringTable.axn(1212694257);
+		this._buttonSave.Text = StringTable.GetString(1212694257);
 		this._buttonSave.UseVisualStyleBackColor = true;
 		//
 		this._buttonSave.Click += new System.EventHandler( (x,x2)=>
@@ -221,10 +221,10 @@ public sealed class WizardForm : Form
 		// 
 		this._buttonClose.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
 		this._buttonClose.Location = new System.Drawing.Point(229, 7);
-		this._buttonClose.Name = StringTable.axn(1212694268);
+		this._buttonClose.Name = StringTable.GetString(1212694268);
 		this._buttonClose.Size = new System.Drawing.Size(75, 23);
 		this._buttonClose.TabIndex = 3;
-		this._buttonClose.Text = StringTable.axn(1212694227);
+		this._buttonClose.Text = StringTable.GetString(1212694227);
 		this._buttonClose.UseVisualStyleBackColor = true;
 		this._buttonClose.Click += new System.EventHandler(ProcessBack);
 		// 
@@ -232,10 +232,10 @@ public sealed class WizardForm : Form
 		// 
 		this._buttonCancel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
 		this._buttonCancel.Location = new System.Drawing.Point(407, 7);
-		this._buttonCancel.Name = StringTable.axn(1212694238);
+		this._buttonCancel.Name = StringTable.GetString(1212694238);
 		this._buttonCancel.Size = new System.Drawing.Size(75, 23);
 		this._buttonCancel.TabIndex = 2;
-		this._buttonCancel.Text = StringTable.axn(1212688247);
+		this._buttonCancel.Text = StringTable.GetString(1212688247);
 		this._buttonCancel.UseVisualStyleBackColor = true;
 		this._buttonCancel.Click += new System.EventHandler(ProcessCancel_Click);
 		// 
@@ -243,7 +243,7 @@ public sealed class WizardForm : Form
 		// 
 		this._panelViewers.Controls.Add(this._pictureBox1);
 		this._panelViewers.Location = new System.Drawing.Point(0, 0);
-		this._panelViewers.Name = StringTable.axn(1212694195);
+		this._panelViewers.Name = StringTable.GetString(1212694195);
 		this._panelViewers.Size = new System.Drawing.Size(497, 316);
 		this._panelViewers.TabIndex = 2;
 		// 
@@ -253,7 +253,7 @@ public sealed class WizardForm : Form
 		this._pictureBox1.Image = LocalizedText.GetBitmap();
 		this._pictureBox1.Location = new System.Drawing.Point(0, 0);
 		this._pictureBox1.Margin = new System.Windows.Forms.Padding(0);
-		this._pictureBox1.Name = StringTable.axn(1212694179);
+		this._pictureBox1.Name = StringTable.GetString(1212694179);
 		this._pictureBox1.Size = new System.Drawing.Size(166, 315);
 		this._pictureBox1.TabIndex = 43;
 		this._pictureBox1.TabStop = false;
@@ -262,7 +262,7 @@ public sealed class WizardForm : Form
 		// 
 		this._hLine.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
 		this._hLine.Location = new System.Drawing.Point(53, 314);
-		this._hLine.Name = StringTable.axn(1212694162);
+		this._hLine.Name = StringTable.GetString(1212694162);
 		this._hLine.Size = new System.Drawing.Size(428, 2);
 		this._hLine.TabIndex = 1;
 		// 
@@ -275,11 +275,11 @@ public sealed class WizardForm : Form
 		this.Controls.Add(this._panel1);
 		this.Controls.Add(this._panelViewers);
 		FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
-		this.Icon = ((System.Drawing.Icon)( resources.GetObject(StringTable.axn(1212693099)))); 
+		this.Icon = ((System.Drawing.Icon)( resources.GetObject(StringTable.GetString(1212693099)))); 
 		MaximizeBox = false;
-		this.Name = StringTable.axn(1212694145);
+		this.Name = StringTable.GetString(1212694145);
 		StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-		this.Text = StringTable.axn(1212694391);
+		this.Text = StringTable.GetString(1212694391);
 		this.Load += new System.EventHandler(GeneralForm_Load);
 		this.FormClosing += 
 			new System.Windows.Forms.FormClosingEventHandler( (x,e) =>
@@ -431,7 +431,7 @@ public sealed class WizardForm : Form
 	private void ShowModalPages(int iIndex)
 	{
 		if(iIndex < 0 || iIndex >= _arrPages.Count )
-			throw new ArgumentOutOfRangeException(StringTable.axn(1212694353));
+			throw new ArgumentOutOfRangeException(StringTable.GetString(1212694353));
 
 		WizardPage page = _arrPages[iIndex];
 
@@ -534,7 +534,7 @@ public sealed class WizardForm : Form
 		WizardPage bpTemp = GetFirstNamedPageByName( name );
 
 		if(bpTemp == null)
-			throw new Exception(string.Format(StringTable.axn(1212694337),name));
+			throw new Exception(string.Format(StringTable.GetString(1212694337),name));
 
 		OpenActivePage( bpTemp );
 	}

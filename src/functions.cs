@@ -218,9 +218,9 @@ public sealed class ObjectPathInfo
     public string GetSecurityDescriptor()
     {
         string strRes = string.Empty;
-        if (properties.Contains(StringTable.axn(1212708763)))
+        if (properties.Contains(StringTable.GetString(1212708763)))
         {
-            strRes = ((ShareMembers)properties[StringTable.axn(1212708763)]).Members;
+            strRes = ((ShareMembers)properties[StringTable.GetString(1212708763)]).Members;
         }
         return strRes;
     }
@@ -350,12 +350,12 @@ public sealed class ObjectPathInfo
 
             properties[ca.Label] = ca;
 
-            if (ca.Label.CompareTo(StringTable.axn(1212696688)) == 0)
+            if (ca.Label.CompareTo(StringTable.GetString(1212696688)) == 0)
             {
                 string[] arrParts = arrVl[1].Split(';');
                 objectType = arrParts[arrParts.Length - 1];
             }
-            else if (ca.Label.CompareTo(StringTable.axn(1212696678)) == 0)
+            else if (ca.Label.CompareTo(StringTable.GetString(1212696678)) == 0)
             {
                 string[] arrParts = arrVl[1].Split(';');
                 localObjectPath = AD_Utils.UnescapeString(arrParts[arrParts.Length - 1].Replace("\\\\", "\\"));
@@ -427,7 +427,7 @@ public sealed class ObjectPathInfo
                 det.strPropName = oldMember.Label;
                 det.strOldVal_Full = oldMember.Members;
                 det.strOldVal = oldMember.Members;
-                det.strNewVal = StringTable.axn(1212696661);
+                det.strNewVal = StringTable.GetString(1212696661);
                 det.bNewEmpty = true;
                 det.WhenChanged = newInfo.GetWhenChanged();
                 change.arrDetails.Add(det);
@@ -441,7 +441,7 @@ public sealed class ObjectPathInfo
             if (newMember.Modified)
                 continue;
 
-            if (newMember.Label.ToLower().CompareTo(StringTable.axn(1212696641)) == 0)
+            if (newMember.Label.ToLower().CompareTo(StringTable.GetString(1212696641)) == 0)
                 continue;
 
             change.ctChangeType = ChangeType.Modified;
@@ -454,8 +454,8 @@ public sealed class ObjectPathInfo
 
             det = new FSChangeDetails();
             det.strPropName = newMember.Label;
-            det.strOldVal_Full = StringTable.axn(1212696661);
-            det.strOldVal = StringTable.axn(1212696661);
+            det.strOldVal_Full = StringTable.GetString(1212696661);
+            det.strOldVal = StringTable.GetString(1212696661);
             det.bOldEmpty = true;
             det.strNewVal = newMember.Members;
             det.WhenChanged = newInfo.GetWhenChanged();
@@ -479,9 +479,9 @@ public sealed class ObjectPathInfo
         {
             FSChangeDetails det = (FSChangeDetails)change.arrDetails[i];
 
-            bRet = !(det.strPropName.ToLower() == StringTable.axn(1212696624)) ||
-                !(det.strOldVal.ToLower() == StringTable.axn(1212696614)) ||
-                !(det.strNewVal.ToLower() == StringTable.axn(1212707424));
+            bRet = !(det.strPropName.ToLower() == StringTable.GetString(1212696624)) ||
+                !(det.strOldVal.ToLower() == StringTable.GetString(1212696614)) ||
+                !(det.strNewVal.ToLower() == StringTable.GetString(1212707424));
 
             if (!bRet)
                 break;

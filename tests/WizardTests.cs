@@ -33,7 +33,7 @@ public class WizardTests
 	{
 		string folder = Path.Combine(Path.Combine(NetWrixLib.HostSettings.Folder, "Policies"), guid);
 		Directory.CreateDirectory(folder);
-		File.WriteAllText(Path.Combine(folder, "GptTmpl.inf"), "[Application Log]\r\n" + StringTable.axn(1212687762) + "=" + auditing + "\r\n", Encoding.Unicode);
+		File.WriteAllText(Path.Combine(folder, "GptTmpl.inf"), "[Application Log]\r\n" + StringTable.GetString(1212687762) + "=" + auditing + "\r\n", Encoding.Unicode);
 	}
 
 	[Fact]
