@@ -6,8 +6,8 @@ using NetWrix.ChangeReporterProviderLib;
 internal static class AppStartup
 {
 	#region Strings
-	public	static  readonly string ProductName = MessageCaptions.ayo();
-	public	static	readonly string JobName = MessageCaptions.aym();
+	public	static  readonly string ProductName = MessageCaptions.GetProductName();
+	public	static	readonly string JobName = MessageCaptions.GetJobName();
 	#endregion
 
 	#region Vars
@@ -332,7 +332,7 @@ internal static class AppStartup
 		}
 		catch (System.Exception err)
 		{
-			string	strErrMessage = MessageCaptions.ayn() + err.Message + Environment.NewLine + err.StackTrace + Environment.NewLine;
+			string	strErrMessage = MessageCaptions.GetUnexpectedErrorText() + err.Message + Environment.NewLine + err.StackTrace + Environment.NewLine;
 			System.Diagnostics.Trace.TraceInformation(strErrMessage);
 			if (bTaskBegun)
 			{

@@ -78,7 +78,7 @@ internal sealed class EventTaskRunner
         System.Diagnostics.Trace.TraceInformation(StringTable.GetString(1212679242));
         if (errorHappened.Count == 0)
         {
-            MessageBox.Show(MessageTexts.aaa(), MessageTexts.aay(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            MessageBox.Show(MessageTexts.GetEventsImportedText(), MessageTexts.GetEventImportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         }
         else
         {
@@ -87,7 +87,7 @@ internal sealed class EventTaskRunner
             {
                 strErr += Environment.NewLine + item;
             }
-            MessageBox.Show(MessageTexts.zx() + strErr, LocalizedText.GetText167(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+            MessageBox.Show(MessageTexts.GetEventImportError() + strErr, LocalizedText.GetText167(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
         }
     }
 

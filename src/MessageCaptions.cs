@@ -3,10 +3,9 @@
 /// </summary>
 public static class MessageCaptions
 {
-	public static string ayo() { return "File Server Change Reporter"; }
-	public static string aym() { return "File Server Change Reporter"; }
-	public static string ayn() { return "Unexpected error: "; }
-	public static string ayl() { return "FSCR"; }
+	public static string GetProductName() { return "File Server Change Reporter"; }
+	public static string GetJobName() { return "File Server Change Reporter"; }
+	public static string GetUnexpectedErrorText() { return "Unexpected error: "; }
 	public static string GetDbType() { return "FSCR"; }
 	public static string GetProductKey() { return "FSCR"; }
 	public static string GetCaption() { return "File Server Change Reporter"; }

@@ -3,11 +3,11 @@
 /// </summary>
 public static class MessageTexts
 {
-	public static string aaa() { return "The events were imported."; }
-	public static string aay() { return "Event import"; }
-	public static string zx() { return "Cannot import the events: "; }
-	public static string zw() { return "Edit server or share"; }
-	public static string aaj() { return "Select a share"; }
+	public static string GetEventsImportedText() { return "The events were imported."; }
+	public static string GetEventImportCaption() { return "Event import"; }
+	public static string GetEventImportError() { return "Cannot import the events: "; }
+	public static string GetShareDialogCaption() { return "Edit server or share"; }
+	public static string GetSelectShareTitle() { return "Select a share"; }
 	public static string GetAuditProblemsHeader() { return "Objects with incomplete audit settings:"; }
 	public static string GetComputerPrefix() { return "\\\\"; }
 	public static string GetLocalText() { return "Local: "; }

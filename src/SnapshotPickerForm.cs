@@ -116,7 +116,7 @@ public sealed class SnapshotPickerForm : Form
                 LocalizedText.GetText062(),
                 taskInf.strDomainName,
                 ex.Message);
-            MessageBox.Show(msg, MessageCaptions.ayo(),
+            MessageBox.Show(msg, MessageCaptions.GetProductName(),
                 MessageBoxButtons.OK, MessageBoxIcon.Error);
 
             Close();
@@ -191,7 +191,7 @@ public sealed class SnapshotPickerForm : Form
         //inv chk
         if (cBeforeSnap.SelectedIndex >= cAfterSnap.SelectedIndex)
         {
-            MessageBox.Show(LocalizedText.GetText061() + LocalizedText.GetText063(), MessageCaptions.ayo(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+            MessageBox.Show(LocalizedText.GetText061() + LocalizedText.GetText063(), MessageCaptions.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Error);
             return;
         }
 
@@ -199,7 +199,7 @@ public sealed class SnapshotPickerForm : Form
         int iSecond = cAfterSnap.SelectedIndex;
 
         var checkResult = DB_Utils.CheckDBVersionBeforeSaveProductChanges(
-            MessageCaptions.ayl(),
+            MessageCaptions.GetDbType(),
             AppStartup.JobName + StringTable.GetString(1212688901) + AppStartup.GetProfileName(),
             AppStartup.DefaultWorkerLimit);
         if (checkResult)
@@ -213,17 +213,17 @@ public sealed class SnapshotPickerForm : Form
                 if (expClass.GetCancelled() || expClass.ProgressBar.doCancel)
                 {
                     MessageBox.Show(LocalizedText.GetText092(),
-                        MessageCaptions.ayo(), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        MessageCaptions.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
                 else
                 {
-                    MessageBox.Show(LocalizedText.GetText055(), MessageCaptions.ayo(),
+                    MessageBox.Show(LocalizedText.GetText055(), MessageCaptions.GetProductName(),
                         MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
             }
             catch (Exception ex)
             {
-                MessageBox.Show(LocalizedText.GetText061() + ex.Message, MessageCaptions.ayo(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(LocalizedText.GetText061() + ex.Message, MessageCaptions.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             Cursor.Current = oldCursor;
         }
@@ -245,7 +245,7 @@ public sealed class SnapshotPickerForm : Form
 
     private void b_Browse_Click(object sender, EventArgs e)
     {
-        DB_Utils.ConfigureDB(MessageCaptions.ayl(),
+        DB_Utils.ConfigureDB(MessageCaptions.GetDbType(),
             AppStartup.JobName + StringTable.GetString(1212688901) + AppStartup.GetProfileName(),
             false,
             AppStartup.DefaultWorkerLimit,

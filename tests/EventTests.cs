@@ -85,7 +85,7 @@ public class EventTests
 
 		List<string> messages = MessageBoxes.Closing(delegate { new EventTaskRunner().ProcessTasks(new List<string> { saved }, dump, "FS01", task); });
 
-		Assert.Contains(MessageTexts.aay(), messages);
+		Assert.Contains(MessageTexts.GetEventImportCaption(), messages);
 		sessioninterfaces.ChangesManager.ChangesManager manager = new sessioninterfaces.ChangesManager.ChangesManager(dump, sessioninterfaces.eSessionProvider.ChangesManager);
 		FSObjects kept = manager.ReadChanges<FSObjects>(manager.ConstructChangesFileName(snapshots[1], FSSnapFunctions.GetSnapshotFileExt()));
 		FSAccessElem access = Assert.Single(kept.fso_access);
