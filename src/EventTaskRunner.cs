@@ -118,13 +118,13 @@ internal sealed class EventTaskRunner
 
         try
         {
-            string eventID = string.Format(StringLookup.GetErrorText(), StringLookup.GetLabelText(), StringLookup.GetHintText(),
-                StringLookup.GetSubjectText(), StringLookup.GetBodyText());
+            string eventID = string.Format(StringLookup.GetEventIdFilterFormat(), StringLookup.GetObjectOpenEventId(), StringLookup.GetObjectOpenForDeleteEventId(),
+                StringLookup.GetObjectDeletedEventId(), StringLookup.GetObjectAccessEventId());
             string eventMask = string.Empty;
             ChangeSet objFlt = new ChangeSet(StringTable.GetString(1212679191));
-            eventMask = string.Format(StringLookup.GetHeaderText(), objFlt.aea());
+            eventMask = string.Format(StringLookup.GetAccessMaskFilterFormat(), objFlt.aea());
             string eventFilter =
-                string.Format(StringLookup.GetFooterText(), eventID, eventMask);
+                string.Format(StringLookup.GetEventFilterFormat(), eventID, eventMask);
             string savePath = tempDirPath;
             UInt32 position = 1;
             UInt32 recordCount = UInt32.MaxValue;

@@ -14,13 +14,13 @@ public static class MessageCaptions
 	public static string GetLicenseKeyName() { return "File Server Change Reporter\\License"; }
 	public static string GetLicenseAbsenceValueName() { return "LicenseAbsent"; }
 	// The event filter: "{footer}" = eventID;mask, eventID = the ids of the file-access events.
-	public static string GetFooterText() { return "{0};{1}"; }
-	public static string GetErrorText() { return "EventID={0},{1},{2},{3}"; }
-	public static string GetLabelText() { return "560"; }
-	public static string GetHintText() { return "563"; }
-	public static string GetSubjectText() { return "564"; }
-	public static string GetBodyText() { return "4663"; }
-	public static string GetHeaderText() { return "Mask={0}"; }
+	public static string GetEventFilterFormat() { return "{0};{1}"; }
+	public static string GetEventIdFilterFormat() { return "EventID={0},{1},{2},{3}"; }
+	public static string GetObjectOpenEventId() { return "560"; }
+	public static string GetObjectOpenForDeleteEventId() { return "563"; }
+	public static string GetObjectDeletedEventId() { return "564"; }
+	public static string GetObjectAccessEventId() { return "4663"; }
+	public static string GetAccessMaskFilterFormat() { return "Mask={0}"; }
 	public static string GetTooltipText() { return "File Server Change Reporter"; }
 	public static string GetStatusText() { return "Ready"; }
 }

@@ -9,39 +9,39 @@ using NetWrix.ChangeReporterProviderLib;
 
 public sealed class StringLookup
 {
-	static public string GetHeaderText()
+	static public string GetAccessMaskFilterFormat()
 	{
-		string strRet = MessageCaptions.GetHeaderText();
+		string strRet = MessageCaptions.GetAccessMaskFilterFormat();
 		return strRet;
 	}
 
-	static public string GetFooterText()
+	static public string GetEventFilterFormat()
 	{
-		string strRet = MessageCaptions.GetFooterText();
+		string strRet = MessageCaptions.GetEventFilterFormat();
 		return strRet;
 	}
 
-	static public string GetSubjectText()
+	static public string GetObjectDeletedEventId()
 	{
-		string strRet = MessageCaptions.GetSubjectText();
+		string strRet = MessageCaptions.GetObjectDeletedEventId();
 		return strRet;
 	}
 
-	static public string GetBodyText()
+	static public string GetObjectAccessEventId()
 	{
-		string strRet = MessageCaptions.GetBodyText();
+		string strRet = MessageCaptions.GetObjectAccessEventId();
 		return strRet;
 	}
 
-	static public string GetLabelText()
+	static public string GetObjectOpenEventId()
 	{
-		string strRet = MessageCaptions.GetLabelText();
+		string strRet = MessageCaptions.GetObjectOpenEventId();
 		return strRet;
 	}
 
-	static public string GetHintText()
+	static public string GetObjectOpenForDeleteEventId()
 	{
-		string strRet = MessageCaptions.GetHintText();
+		string strRet = MessageCaptions.GetObjectOpenForDeleteEventId();
 		return strRet;
 	}
 
@@ -57,9 +57,9 @@ public sealed class StringLookup
 		return strRet;
 	}
 
-	static public string GetErrorText()
+	static public string GetEventIdFilterFormat()
 	{
-		string strRet = MessageCaptions.GetErrorText();
+		string strRet = MessageCaptions.GetEventIdFilterFormat();
 		return strRet;
 	}
 
