@@ -131,11 +131,11 @@ internal sealed class AccessEventLoader
 			DumpReader oFSEventFileInfo = new DumpReader(strPaths[i]); 
 
 			//	1.2 Process current DC and fill arrDB;
-			string IAD_FullFilePath = oFSEventFileInfo.ym();
+			string IAD_FullFilePath = oFSEventFileInfo.CopyForParsing();
 			
 			arrDB.AddRange( _ADGetIAD( IAD_FullFilePath, strChangesPath ) );
 			
-			oFSEventFileInfo.yn();
+			oFSEventFileInfo.DeleteCopy();
 		}
 
 		//	3. Read current IAD

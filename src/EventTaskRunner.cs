@@ -122,7 +122,7 @@ internal sealed class EventTaskRunner
                 StringLookup.GetObjectDeletedEventId(), StringLookup.GetObjectAccessEventId());
             string eventMask = string.Empty;
             ChangeSet objFlt = new ChangeSet(StringTable.GetString(1212679191));
-            eventMask = string.Format(StringLookup.GetAccessMaskFilterFormat(), objFlt.aea());
+            eventMask = string.Format(StringLookup.GetAccessMaskFilterFormat(), objFlt.GetChangingAccesses());
             string eventFilter =
                 string.Format(StringLookup.GetEventFilterFormat(), eventID, eventMask);
             string savePath = tempDirPath;

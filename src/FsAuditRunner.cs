@@ -201,14 +201,14 @@ internal sealed class FsAuditRunner
 
         try
         {
-            _fssnaplist.Clean();
+            _fssnaplist.TakeSnapshots();
 
             try
             {
                 int ind;
                 for (ind = 0; ind < _fssnaplist.LocalFileNames().Count; ++ind)
                 {
-                    SessionBatch.AddNewFileName(_fssnaplist.LocalFileNames()[ind],
+                    SessionBatch.DeleteOldSnapshots(_fssnaplist.LocalFileNames()[ind],
                         (TaskInfo.bSaveHistory == true) ? TaskInfo.iMonthsToSave * (int)31 : 0);
                 }
             }

@@ -110,7 +110,7 @@ public sealed class ChangeSet
 		System.Diagnostics.Trace.TraceInformation(name + ": " + accessCount + " accesses");
 	}
 
-	public string aea()
+	public string GetChangingAccesses()
 	{
 		return string.Join(",", new string[] { StringTable.Get(1212693545), StringTable.Get(1212693681), StringTable.Get(1212693746), StringTable.Get(1212693757),
 			StringTable.Get(1212693736), StringTable.Get(1212693723), StringTable.Get(1212693511), StringTable.Get(1212693524) });
@@ -224,7 +224,7 @@ public sealed class DumpReader
 	private string copy;
 
 	// A copy of the event file to parse, so that the repository may rotate the file meanwhile.
-	public string ym()
+	public string CopyForParsing()
 	{
 		string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
@@ -233,7 +233,7 @@ public sealed class DumpReader
 		return copy;
 	}
 
-	public void yn()
+	public void DeleteCopy()
 	{
 		if (copy != null)
 			Directory.Delete(Path.GetDirectoryName(copy), true);

@@ -54,7 +54,7 @@ public sealed class SessionBatch
 	/// <summary>
 	/// Takes the snapshots of the task's share paths, one file a server, at one time.
 	/// </summary>
-	public void Clean()
+	public void TakeSnapshots()
 	{
 		DateTime now = DateTime.UtcNow;
 		SortedDictionary<string, List<SharePath>> servers = new SortedDictionary<string, List<SharePath>>(StringComparer.OrdinalIgnoreCase);
@@ -148,20 +148,20 @@ public sealed class SessionBatch
 	/// <summary>
 	/// The share analysis: the snapshots of the servers of the task, with their admin shares when the task says so.
 	/// </summary>
-	public void bad()
+	public void AnalyzeShares()
 	{
 		ShareHelper helper = new ShareHelper();
 		helper.WithHiddenShares = task.useAdminShares;
 		task.SharePaths = helper.BuildSharePaths(task.GetUserInput(), new List<string>());
 		task.NodeList = helper.BuildNodeList(task.SharePaths);
-		Clean();
+		TakeSnapshots();
 	}
 
 	/// <summary>
 	/// Drops the snapshots of the same server (and the changes kept beside them) taken more than the given number of
 	/// days before this one; none when the task keeps no history.
 	/// </summary>
-	public static void AddNewFileName(string fileName, int daysToKeep)
+	public static void DeleteOldSnapshots(string fileName, int daysToKeep)
 	{
 		if (daysToKeep <= 0)
 			return;

@@ -121,7 +121,7 @@ public sealed class ShareAnalysisForm : Form
             {
                 SessionBatch mainInstance = new SessionBatch(mtask);
 
-                mainInstance.bad();
+                mainInstance.AnalyzeShares();
 
                 loadSnapshotServers();
                 loadSnapshotMoments();

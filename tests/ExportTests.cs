@@ -45,10 +45,10 @@ public class ExportTests
 		task.strLocalSavePath = Path.Combine(root, "repository");
 		task.ServerList.Add(new CTaskInfo.ServerShare("FS01"));
 		AppStartup.TaskConfig = task;
-		new SessionBatch(task).bad();
+		new SessionBatch(task).AnalyzeShares();
 		System.Threading.Thread.Sleep(1100);
 		File.WriteAllText(Path.Combine(root, "docs", "added.txt"), "new");
-		new SessionBatch(task).bad();
+		new SessionBatch(task).AnalyzeShares();
 		var dates = FSSnapFunctions.GetAvailableSnapshotsByMO(task.strLocalSavePath, task.profileName, "FS01");
 		string output = Path.Combine(root, "report.mht");
 

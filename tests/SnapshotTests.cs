@@ -20,7 +20,7 @@ public class SnapshotTests
 		AppStartup.TaskConfig = task;
 
 		SessionBatch batch = new SessionBatch(task);
-		batch.bad();
+		batch.AnalyzeShares();
 
 		Assert.Single(batch.LocalFileNames());
 		List<string> keys = new List<string>();
@@ -44,7 +44,7 @@ public class SnapshotTests
 		// A share that cannot be reached leaves no part of its server's snapshot to be compared later.
 		File.AppendAllText(Path.Combine(NetWrixLib.HostSettings.Folder, "Shares.txt"), "FS02\tdata\t" + root + "\nFS02\tgone\t" + Path.Combine(root, "gone") + "\n");
 		task.ServerList[0] = new CTaskInfo.ServerShare("FS02");
-		Assert.Throws<NetShareEnumException>(delegate { new SessionBatch(task).bad(); });
+		Assert.Throws<NetShareEnumException>(delegate { new SessionBatch(task).AnalyzeShares(); });
 		Assert.Empty(Directory.GetFiles(FSSnapFunctions.GetDumpDir(task.strLocalSavePath, AppStartup.GetProfileName(), "FS02")));
 	}
 
