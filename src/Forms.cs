@@ -11,16 +11,11 @@ using FSCRLib;
 /// </summary>
 public abstract class WizardPage : UserControl
 {
-	// Activated.
-	public virtual void __nd2b43db8146b0d0bb26a7040(CancelEventArgs e) { }
-	// Next.
-	public virtual void __n78688414bbb099b420d20309(TextCancelEventArgs e) { }
-	// Back.
-	public virtual void __n8ddb5072fad40d622fc9068a(TextCancelEventArgs e) { }
-	// Finish.
-	public virtual void __n7e064f57131b54d81a9595e8(CancelEventArgs e) { }
-	// Closing.
-	public virtual void __n19bc771ced645f9fb3aaa794(CancelEventArgs e) { }
+	public virtual void OnActivate(CancelEventArgs e) { }
+	public virtual void OnNext(TextCancelEventArgs e) { }
+	public virtual void OnBack(TextCancelEventArgs e) { }
+	public virtual void OnFinish(CancelEventArgs e) { }
+	public virtual void OnClosing(CancelEventArgs e) { }
 }
 
 /// <summary>

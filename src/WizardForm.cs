@@ -30,9 +30,9 @@ public sealed class WizardForm : Form
 	//
 	private Panel _panel1;
 
-	private Button _buttonRestore;
-	private Button _buttonSave;
-	private Button _buttonClose;
+	private Button _buttonFinish;
+	private Button _buttonNext;
+	private Button _buttonBack;
 	private Button _buttonCancel;
 	private HLine _hLine;
 	private Panel _panelViewers;
@@ -163,9 +163,9 @@ public sealed class WizardForm : Form
 		//
 		System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(WizardForm));
 		this._panel1 = new System.Windows.Forms.Panel();
-		this._buttonRestore = new System.Windows.Forms.Button();
-		this._buttonSave = new System.Windows.Forms.Button();
-		this._buttonClose = new System.Windows.Forms.Button();
+		this._buttonFinish = new System.Windows.Forms.Button();
+		this._buttonNext = new System.Windows.Forms.Button();
+		this._buttonBack = new System.Windows.Forms.Button();
 		this._buttonCancel = new System.Windows.Forms.Button();
 		this._panelViewers = new System.Windows.Forms.Panel();
 		this._pictureBox1 = new System.Windows.Forms.PictureBox();
@@ -178,55 +178,55 @@ public sealed class WizardForm : Form
 		// _panel1
 		// 
 		this._panel1.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-		this._panel1.Controls.Add(this._buttonRestore);
-		this._panel1.Controls.Add(this._buttonSave);
-		this._panel1.Controls.Add(this._buttonClose);
+		this._panel1.Controls.Add(this._buttonFinish);
+		this._panel1.Controls.Add(this._buttonNext);
+		this._panel1.Controls.Add(this._buttonBack);
 		this._panel1.Controls.Add(this._buttonCancel);
 		this._panel1.Location = new System.Drawing.Point(0, 315);
 		this._panel1.Name = StringTable.GetString(1212694092);
 		this._panel1.Size = new System.Drawing.Size(497, 40);
 		this._panel1.TabIndex = 0;
 		// 
-		// _buttonRestore
+		// _buttonFinish
 		// 
-		this._buttonRestore.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-		this._buttonRestore.Location = new System.Drawing.Point(310, 7);
-		this._buttonRestore.Name = StringTable.GetString(1212694050);
-		this._buttonRestore.Size = new System.Drawing.Size(75, 23);
-		this._buttonRestore.TabIndex = 1;
-		this._buttonRestore.Text = StringTable.GetString(1212694039);
-		this._buttonRestore.UseVisualStyleBackColor = true;
-		this._buttonRestore.Click += new System.EventHandler(ProcessNext);
+		this._buttonFinish.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+		this._buttonFinish.Location = new System.Drawing.Point(310, 7);
+		this._buttonFinish.Name = StringTable.GetString(1212694050);
+		this._buttonFinish.Size = new System.Drawing.Size(75, 23);
+		this._buttonFinish.TabIndex = 1;
+		this._buttonFinish.Text = StringTable.GetString(1212694039);
+		this._buttonFinish.UseVisualStyleBackColor = true;
+		this._buttonFinish.Click += new System.EventHandler(ProcessFinish);
 		// 
-		// _buttonSave
+		// _buttonNext
 		// 
-		this._buttonSave.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-		this._buttonSave.Location = new System.Drawing.Point(310, 7);
-		this._buttonSave.Name = StringTable.GetString(1212694018);
-		this._buttonSave.Size = new System.Drawing.Size(75, 23);
-		this._buttonSave.TabIndex = 0;
-		this._buttonSave.Text = StringTable.GetString(1212694257);
-		this._buttonSave.UseVisualStyleBackColor = true;
+		this._buttonNext.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+		this._buttonNext.Location = new System.Drawing.Point(310, 7);
+		this._buttonNext.Name = StringTable.GetString(1212694018);
+		this._buttonNext.Size = new System.Drawing.Size(75, 23);
+		this._buttonNext.TabIndex = 0;
+		this._buttonNext.Text = StringTable.GetString(1212694257);
+		this._buttonNext.UseVisualStyleBackColor = true;
 		//
-		this._buttonSave.Click += new System.EventHandler( (x,x2)=>
+		this._buttonNext.Click += new System.EventHandler( (sender, e)=>
 		{
-			TextCancelEventArgs temp = GetActiveModalPageThroughEvent(1);
+			TextCancelEventArgs eNext = GetPageChangeEvent(1);
 
-			_activePage.__n78688414bbb099b420d20309(temp);
-			Review(temp);
+			_activePage.OnNext(eNext);
+			GoToRequestedPage(eNext);
 		});
 
 		// 
-		// _buttonClose
+		// _buttonBack
 		// 
-		this._buttonClose.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-		this._buttonClose.Location = new System.Drawing.Point(229, 7);
-		this._buttonClose.Name = StringTable.GetString(1212694268);
-		this._buttonClose.Size = new System.Drawing.Size(75, 23);
-		this._buttonClose.TabIndex = 3;
-		this._buttonClose.Text = StringTable.GetString(1212694227);
-		this._buttonClose.UseVisualStyleBackColor = true;
-		this._buttonClose.Click += new System.EventHandler(ProcessBack);
+		this._buttonBack.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+		this._buttonBack.Location = new System.Drawing.Point(229, 7);
+		this._buttonBack.Name = StringTable.GetString(1212694268);
+		this._buttonBack.Size = new System.Drawing.Size(75, 23);
+		this._buttonBack.TabIndex = 3;
+		this._buttonBack.Text = StringTable.GetString(1212694227);
+		this._buttonBack.UseVisualStyleBackColor = true;
+		this._buttonBack.Click += new System.EventHandler(ProcessBack);
 		// 
 		// _buttonCancel
 		// 
@@ -282,11 +282,11 @@ public sealed class WizardForm : Form
 		this.Text = StringTable.GetString(1212694391);
 		this.Load += new System.EventHandler(GeneralForm_Load);
 		this.FormClosing += 
-			new System.Windows.Forms.FormClosingEventHandler( (x,e) =>
+			new System.Windows.Forms.FormClosingEventHandler( (sender, e) =>
 		{
 			if( !this._buttonCancel.Enabled )
 				e.Cancel = true;
-			else if( !this._buttonRestore.Enabled )
+			else if( !this._buttonFinish.Enabled )
 			{
 				OnClosingRequest( e );
 			}
@@ -345,7 +345,7 @@ public sealed class WizardForm : Form
 	/// <param name="page"></param>
 	public void GoToPage( PageKind page )
 	{
-		ShowModalPages( (int)page );
+		ShowPage( (int)page );
 	}
 
 	/// <summary>
@@ -354,29 +354,29 @@ public sealed class WizardForm : Form
 	/// <param name="availability"></param>
 	public void ApplyButtonFlags( ButtonFlags availability )
 	{
-		_buttonClose.Enabled	= !( ( availability & ButtonFlags.Backward ) == 0 );
+		_buttonBack.Enabled	= !( ( availability & ButtonFlags.Backward ) == 0 );
 		_buttonCancel.Enabled	= !( ( availability & ButtonFlags.Cancel ) == 0 );
 		
 		if( !( ( availability & ButtonFlags.Finish ) == 0 ) )
 		{
-			_buttonRestore.Visible	=	true;
-			_buttonRestore.Enabled	=	true;
+			_buttonFinish.Visible	=	true;
+			_buttonFinish.Enabled	=	true;
 
 			//	Not visible
-			_buttonSave.Visible		=	false;
-			_buttonSave.Enabled		=	false;
+			_buttonNext.Visible		=	false;
+			_buttonNext.Enabled		=	false;
 
-			AcceptButton			=	_buttonRestore;
+			AcceptButton			=	_buttonFinish;
 		}
 		else
 		{
-			_buttonRestore.Visible	=	 false;
-			_buttonRestore.Enabled	=	 false;
+			_buttonFinish.Visible	=	 false;
+			_buttonFinish.Enabled	=	 false;
 
-			_buttonSave.Visible		=	 true;
-			_buttonSave.Enabled		= !( ( availability & ButtonFlags.Forward ) == 0 );
+			_buttonNext.Visible		=	 true;
+			_buttonNext.Enabled		= !( ( availability & ButtonFlags.Forward ) == 0 );
 
-			AcceptButton			=	_buttonSave;
+			AcceptButton			=	_buttonNext;
 		}
 	}
 	//
@@ -421,14 +421,14 @@ public sealed class WizardForm : Form
 	{
 		if(_arrPages.Count > 0)
 		{
-			ShowModalPages();
-			ShowModalPages(0);
+			SizePages();
+			ShowPage(0);
 		}
 		else
 			ApplyButtonFlags( 0 );
 	}
 
-	private void ShowModalPages(int iIndex)
+	private void ShowPage(int iIndex)
 	{
 		if(iIndex < 0 || iIndex >= _arrPages.Count )
 			throw new ArgumentOutOfRangeException(StringTable.GetString(1212694353));
@@ -443,24 +443,24 @@ public sealed class WizardForm : Form
 	/// <summary>
 	/// Opens new active page, restores the previous one if the page refuses to show
 	/// </summary>
-	/// <param name="validationPage"></param>
-	private void OpenActivePage( WizardPage validationPage )
+	/// <param name="page"></param>
+	private void OpenActivePage( WizardPage page )
 	{
 		WizardPage prevPage = _activePage;
 
-		if( !_panelViewers.Controls.Contains( validationPage ) )
-			_panelViewers.Controls.Add( validationPage );
+		if( !_panelViewers.Controls.Contains( page ) )
+			_panelViewers.Controls.Add( page );
 		
-		validationPage.Visible = true;
+		page.Visible = true;
 
-		_activePage = validationPage;
+		_activePage = page;
 
 		CancelEventArgs e = new CancelEventArgs();
-		validationPage.__nd2b43db8146b0d0bb26a7040( e );
+		page.OnActivate( e );
 
 		if( e.Cancel )
 		{
-			validationPage.Visible = false;
+			page.Visible = false;
 			_activePage = prevPage;
 		}
 
@@ -472,7 +472,7 @@ public sealed class WizardForm : Form
 	/// <summary>
 	/// Sizes all pages and the form to the biggest page
 	/// </summary>
-	private void ShowModalPages()
+	private void SizePages()
 	{
 		//
 		//	Determine the biggest size
@@ -539,10 +539,10 @@ public sealed class WizardForm : Form
 		OpenActivePage( bpTemp );
 	}
 
-	private TextCancelEventArgs GetActiveModalPageThroughEvent(int iIndexes)
+	private TextCancelEventArgs GetPageChangeEvent(int offset)
 	{
 		int activeIndex = IndexOfActivePage();
-		int needIndex = activeIndex + iIndexes;
+		int needIndex = activeIndex + offset;
 
 		if( needIndex < 0 || needIndex >= _arrPages.Count )
 			needIndex = activeIndex;
@@ -555,7 +555,7 @@ public sealed class WizardForm : Form
 		return eNext;
 	}
 
-	private void Review( TextCancelEventArgs e )
+	private void GoToRequestedPage( TextCancelEventArgs e )
 	{
 		if( !e.Cancel )
 			GoToByName( e.GetText() );
@@ -572,15 +572,15 @@ public sealed class WizardForm : Form
 
 	private void ProcessBack( object sender, EventArgs e)
 	{
-		TextCancelEventArgs eBack = GetActiveModalPageThroughEvent(-1);
-		_activePage.__n8ddb5072fad40d622fc9068a(eBack);
-		Review(eBack);
+		TextCancelEventArgs eBack = GetPageChangeEvent(-1);
+		_activePage.OnBack(eBack);
+		GoToRequestedPage(eBack);
 	}
 
-	private void ProcessNext( object sender, EventArgs e )
+	private void ProcessFinish( object sender, EventArgs e )
 	{
 		CancelEventArgs	validationEvent = new CancelEventArgs();
-		_activePage.__n7e064f57131b54d81a9595e8(validationEvent);
+		_activePage.OnFinish(validationEvent);
 
 		if(validationEvent.Cancel)
 			return;
@@ -600,7 +600,7 @@ public sealed class WizardForm : Form
 	/// <param name="e"></param>
 	protected void OnClosingRequest( CancelEventArgs e )
 	{
-		GetActive().__n19bc771ced645f9fb3aaa794( e );
+		GetActive().OnClosing( e );
 	}
 	
 	#endregion

@@ -28,12 +28,12 @@ public sealed class ServersPage : WizardPage
 		Controls.AddRange(new Control[] { label, servers });
 	}
 
-	public override void __nd2b43db8146b0d0bb26a7040(CancelEventArgs e)
+	public override void OnActivate(CancelEventArgs e)
 	{
 		wizard.ApplyButtonFlags(ButtonFlags.Forward | ButtonFlags.Cancel);
 	}
 
-	public override void __n78688414bbb099b420d20309(TextCancelEventArgs e)
+	public override void OnNext(TextCancelEventArgs e)
 	{
 		wizard.selectedItems.Clear();
 		foreach (object server in servers.CheckedItems)
@@ -71,7 +71,7 @@ public sealed class ResultsPage : WizardPage
 		Controls.AddRange(new Control[] { results, details });
 	}
 
-	public override void __nd2b43db8146b0d0bb26a7040(CancelEventArgs e)
+	public override void OnActivate(CancelEventArgs e)
 	{
 		CTaskInfo task = wizard.GetTaskInfo();
 		wizard.reportItems.Clear();

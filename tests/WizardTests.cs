@@ -69,9 +69,9 @@ public class WizardTests
 		task.ServerList[0].failtureAccessReport = true;
 		Policy(DefaultDomainPolicy, "1");
 		WizardForm wizard = ResultsPage.CreateWizard(task);
-		Button next = (Button)typeof(WizardForm).GetField("_buttonSave", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard);
-		Button back = (Button)typeof(WizardForm).GetField("_buttonClose", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard);
-		Button finish = (Button)typeof(WizardForm).GetField("_buttonRestore", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard);
+		Button next = (Button)typeof(WizardForm).GetField("_buttonNext", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard);
+		Button back = (Button)typeof(WizardForm).GetField("_buttonBack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard);
+		Button finish = (Button)typeof(WizardForm).GetField("_buttonFinish", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard);
 		wizard.Show();
 		CheckedListBox servers = (CheckedListBox)wizard.GetPages()[0].Controls[1];
 
