@@ -5,20 +5,20 @@ internal sealed class LongTaskRunner : NetWrixLib.ILongTask
 {
 	private NetWrixLib.ProgressBarF progressBar;
 	private ScanReporter reporter;
-	private System.Int32 filesCount;
-	private System.Int32 filesProcessed;
+	private System.Int32 lowerBound;
+	private System.Int32 upperBound;
 	private System.Collections.Generic.List<System.DateTime> timeCollection;
 	private FSCRLib.CTaskInfo taskInfo;
 	private System.Boolean cancelled = false;
-	private System.String outPath = System.String.Empty;
+	private System.String serverName = System.String.Empty;
 
-	public LongTaskRunner(NetWrixLib.ProgressBarF p, ScanReporter reporter, System.Int32 cAccountsCount, System.Int32 cAccountsProcessed, System.Int32 cFilesCount, System.Int32 cFilesProcessed, System.Collections.Generic.List<System.DateTime> cTimeCollection, FSCRLib.CTaskInfo cTaskInfo, System.String out_path)
+	public LongTaskRunner(NetWrixLib.ProgressBarF p, ScanReporter reporter, System.Int32 currentPass, System.Int32 totalPasses, System.Int32 lowerBound, System.Int32 upperBound, System.Collections.Generic.List<System.DateTime> cTimeCollection, FSCRLib.CTaskInfo cTaskInfo, System.String serverName)
 	{
-		this.filesCount = cFilesCount;
-		this.filesProcessed = cFilesProcessed;
+		this.lowerBound = lowerBound;
+		this.upperBound = upperBound;
 		this.timeCollection = cTimeCollection;
 		this.taskInfo = cTaskInfo;
-		this.outPath = out_path;
+		this.serverName = serverName;
 
 		if (p != null)
 		{
@@ -27,8 +27,8 @@ internal sealed class LongTaskRunner : NetWrixLib.ILongTask
 
 		this.reporter = reporter;
 
-		reporter.ItemsTotal = cAccountsCount;
-		reporter.ItemsDone = cAccountsProcessed;
+		reporter.ItemsTotal = currentPass;
+		reporter.ItemsDone = totalPasses;
 	}
 
 	public System.Boolean IsCancelRequested()
@@ -38,7 +38,7 @@ internal sealed class LongTaskRunner : NetWrixLib.ILongTask
 
 	public void RunTask()
 	{
-		reporter.ProcessSnapshots(this.filesCount, this.filesProcessed, this.timeCollection, this.taskInfo, this.outPath);
+		reporter.ProcessSnapshots(this.lowerBound, this.upperBound, this.timeCollection, this.taskInfo, this.serverName);
 		if (progressBar != null)
 		{
 

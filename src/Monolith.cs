@@ -56,16 +56,16 @@ internal sealed class ScanReporter
     }
 
     internal void ProcessSnapshots(
-        int i, 
-        int n, 
+        int lowerBound, 
+        int upperBound, 
         List<DateTime> currentChanges, 
         FSCRLib.CTaskInfo taskInfo,
         string serverName)
     {
         DateTime currentChangeTime = default(DateTime); 
         string cmp_fn = "", curnt_fn = "";
-        int _newVal = 0;
-        bool isUnChanged = false;
+        int index = 0;
+        bool inRange = false;
 
         string curServerDumpDir = FSSnapFunctions.GetDumpDir(
             taskInfo.strLocalSavePath,
@@ -78,13 +78,13 @@ internal sealed class ScanReporter
         foreach (DateTime change in currentChanges)
         {
             currentChangeTime = change;
-            if (isUnChanged == true)
+            if (inRange == true)
             {
                 try
                 {
                     string pathDump = FSSnapFunctions.GetDumpDir(taskInfo.strLocalSavePath, AppStartup.GetProfileName(), serverName);
-                    cmp_fn = pathDump + Path.DirectorySeparatorChar + FSSnapFunctions.ConstructFileName(currentChanges[_newVal - 1]);
-                    curnt_fn = pathDump + Path.DirectorySeparatorChar + FSSnapFunctions.ConstructFileName(currentChanges[_newVal]);
+                    cmp_fn = pathDump + Path.DirectorySeparatorChar + FSSnapFunctions.ConstructFileName(currentChanges[index - 1]);
+                    curnt_fn = pathDump + Path.DirectorySeparatorChar + FSSnapFunctions.ConstructFileName(currentChanges[index]);
 
                     FSChanges result_changes = null;
                     FSAccesses result_access = null;
@@ -212,16 +212,16 @@ internal sealed class ScanReporter
                 }
             }
             nextStep:
-            if (i == _newVal)
+            if (lowerBound == index)
             {
-                isUnChanged = true;
+                inRange = true;
             }
-            if (n == _newVal)
+            if (upperBound == index)
             {
-                isUnChanged = false;
+                inRange = false;
                 break;
             }
-            _newVal++;
+            index++;
         }
     }
 
@@ -246,7 +246,7 @@ internal sealed class AgentInstaller
  
     public string ResultFilePath, LastError;
 
-    int retVal = 20;
+    int startAttempts = 20;
 
     public AgentInstaller(string hostname)
     { ServerName = hostname; }
@@ -319,7 +319,7 @@ internal sealed class AgentInstaller
 
                 Trace.TraceInformation("!-- Trying to start the agent <<" + ServerName);
                 int count = 0;
-                while (count < retVal)
+                while (count < startAttempts)
                 {
                     try
                     {
@@ -329,7 +329,7 @@ internal sealed class AgentInstaller
                     catch (Exception ex)
                     {
                         Trace.TraceWarning("Service <<{0}>> was installed but wasn't running. Attempt {1} - Message: {2}", ServerName, count, ex.Message);
-                        if (count != retVal - 1)
+                        if (count != startAttempts - 1)
                         {
                             System.Threading.Thread.Sleep(15000);
                         }
