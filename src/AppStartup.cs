@@ -257,11 +257,11 @@ internal static class AppStartup
 							TaskConfig.strLocalSavePath = System.IO.Directory.GetParent(args[6]).Parent.FullName.Replace('#', ' ');
 							string strLogTime = args[1];
 							string strCheckTime = args[2];
-							string strShowControl = args[3];
+							string strFileName = args[3];
 							string strEmailLauncher = args[4];
-							string strSessionID = args[5];
+							string strServerName = args[5];
 							string strProfilePath = args[6];
-							string strRights = args[7];
+							string strReportType = args[7];
 							string strReportDisposition = args[8];
 							string strNextScheduledTime = string.Empty;
 							string strCurrentScheduledTime = string.Empty;
@@ -273,7 +273,7 @@ internal static class AppStartup
 							};
 							strLogTime = strLogTime.Replace(Shared_Methods.strSpacePlaceHolder, Shared_Methods.strSpace);
 							strCheckTime = strCheckTime.Replace(Shared_Methods.strSpacePlaceHolder, Shared_Methods.strSpace);
-							strShowControl = strShowControl.Replace(Shared_Methods.strSpacePlaceHolder, Shared_Methods.strSpace);
+							strFileName = strFileName.Replace(Shared_Methods.strSpacePlaceHolder, Shared_Methods.strSpace);
 							strProfilePath = strProfilePath.Replace(Shared_Methods.strSpacePlaceHolder, Shared_Methods.strSpace);
 							DateTime testLogTime;
 							DateTime testCheckTime;
@@ -288,7 +288,7 @@ internal static class AppStartup
                                 if (!string.IsNullOrEmpty(strCurrentScheduledTime))
                                     ReportExportForm.exportEndDate = Convert.ToDateTime(strCurrentScheduledTime);
                                 
-								ReportExportForm.selectedSnapshotName = strSessionID;
+								ReportExportForm.exportServerName = strServerName;
 
 								if (string.IsNullOrEmpty(strEmailLauncher))
 								{
@@ -299,9 +299,9 @@ internal static class AppStartup
 								{
 									ReportExportForm.defaultFolder = LocalizedText.GetText146();
 								}
-								ReportExportForm.defaultFileName = strShowControl;
-								ReportExportForm.placeholderText = strProfilePath;
-								int iCompareIndex = Convert.ToInt32(strRights);
+								ReportExportForm.exportFileName = strFileName;
+								ReportExportForm.exportProfilePath = strProfilePath;
+								int iCompareIndex = Convert.ToInt32(strReportType);
 								if (!FullVersion && iCompareIndex == 2)
 								{
 									iCompareIndex = 1;
@@ -312,9 +312,9 @@ internal static class AppStartup
 								System.Diagnostics.Trace.TraceInformation(
 									"LogTime=" + strLogTime + "; " +
 									"CheckTime=" + strCheckTime + "; " +
-									"ShowControl=" + strShowControl + "; " +
+									"ShowControl=" + strFileName + "; " +
 									"strEmailLauncher=" + strEmailLauncher + "; " +
-									"strRights=" + strRights
+									"strRights=" + strReportType
 								);
 								ReportExportForm wrkFrm = new ReportExportForm(TaskConfig);
 							}

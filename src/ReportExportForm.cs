@@ -26,9 +26,9 @@ public sealed class ReportExportForm : Form
     public static DateTime exportStartDate = DateTime.MinValue;
     public static DateTime exportEndDate = DateTime.MinValue;
     public static string defaultFolder = string.Empty;
-    public static string defaultFileName = string.Empty;
-    public static string selectedSnapshotName = string.Empty;
-    public static string placeholderText = string.Empty;
+    public static string exportFileName = string.Empty;
+    public static string exportServerName = string.Empty;
+    public static string exportProfilePath = string.Empty;
     public static int defaultCompareIndex = 0;
     private ComboBox fromDateComboBox;
     private ComboBox toDateComboBox;
@@ -66,10 +66,8 @@ public sealed class ReportExportForm : Form
             this.generateButton.Image = Funcs.GetTriangleBitmap();
             this.TaskInfo = taskInfo;
             this.disposition = taskInfo.ReportDisposition;
-            IntPtr handle = base.Handle;
-            About.AppendSystemMenu(handle.ToInt32());
-            bool isWorking = AppStartup.FullVersion;
-            if (isWorking)
+            About.AppendSystemMenu(base.Handle.ToInt32());
+            if (AppStartup.FullVersion)
             {
                 this.trialInfoLabel.Visible = false;
                 this.purchaseLinkLabel.Visible = false;
@@ -79,7 +77,7 @@ public sealed class ReportExportForm : Form
             base.CancelButton = this.closeButton;
             this.noteLabel.Text = LocalizedText.GetText027();
             this.iconPictureBox.Image = LocalizedText.GetIcon().ToBitmap();
-            if (isWorking)
+            if (AppStartup.FullVersion)
             {
                 this.reportTypeComboBox.Items.Add(LocalizedText.GetText162());
                 this.reportTypeComboBox.Items.Add(LocalizedText.GetText164());
@@ -94,8 +92,8 @@ public sealed class ReportExportForm : Form
             this.reportTypeComboBox.SelectedIndex = 0;
             if (isExportMode)
             {
-                this.serverComboBox.Items.Add(selectedSnapshotName);
-                this.serverComboBox.Text = selectedSnapshotName;
+                this.serverComboBox.Items.Add(exportServerName);
+                this.serverComboBox.Text = exportServerName;
                 this.fromDateComboBox.Items.Add(FromDate.ToString());
                 this.fromDateComboBox.Text = FromDate.ToString();
                 this.toDateComboBox.Items.Add(ToDate.ToString());
@@ -107,18 +105,15 @@ public sealed class ReportExportForm : Form
             }
             else
             {
-                bool flag2;
                 string text;
-                flag2 = this.LoadSnapshotServers();
-                if (!flag2 && (this.snapshotServers.Length == 0))
+                if (!this.LoadSnapshotServers() && (this.snapshotServers.Length == 0))
                 {
                     text = CScheduledTaskMaster.GetReportWarningNoSnapshots();
                     MessageBox.Show(text, LocalizedText.GetText167(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     base.Close();
                     return;
                 }
-                flag2 = this.LoadSnapshotDates();
-                if (!flag2)
+                if (!this.LoadSnapshotDates())
                 {
                     text = CScheduledTaskMaster.GetReportWarningNoSnapshots();
                     MessageBox.Show(text, LocalizedText.GetText167(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -140,8 +135,7 @@ public sealed class ReportExportForm : Form
 
     public EmailReportDisposition GetDisposition()
     {
-        EmailReportDisposition disposition = this.disposition;
-        return disposition;
+        return this.disposition;
     }
 
     private bool LoadSnapshotServers()
@@ -222,14 +216,14 @@ public sealed class ReportExportForm : Form
         }
         if (isExportMode)
         {
-            dialog.FileName = defaultFileName;
+            dialog.FileName = exportFileName;
         }
         string fileName = dialog.FileName;
         Cursor current = Cursor.Current;
         Cursor.Current = Cursors.WaitCursor;
-        string serverName = string.Empty;
-        string empty = string.Empty;
-        string str4 = string.Empty;
+        string fromDump = string.Empty;
+        string toDump = string.Empty;
+        string lastChangesFile = string.Empty;
         string dumpDir = FSSnapFunctions.GetDumpDir(this.TaskInfo.strLocalSavePath, this.TaskInfo.profileName, this.serverComboBox.Text);
         ChangesManager manager = new ChangesManager(dumpDir, eSessionProvider.ChangesManager);
         list = manager.GetAvailableChanges(dumpDir, FSSnapFunctions.GetSnapshotFileExt());
@@ -241,24 +235,24 @@ public sealed class ReportExportForm : Form
         if (list.Contains(this.snapshotDates[this.fromDateComboBox.SelectedIndex]) && list.Contains(this.snapshotDates[this.toDateComboBox.SelectedIndex]))
         {
             int fromIndex = (this.fromDateComboBox.SelectedIndex == (this.fromDateComboBox.Items.Count - 1)) ? this.fromDateComboBox.SelectedIndex : (this.fromDateComboBox.SelectedIndex + 1);
-            str4 = MergeChangesFiles(this.snapshotDates, objects, dumpDir, this.snapshotDates[fromIndex], this.snapshotDates[this.toDateComboBox.SelectedIndex]);
+            lastChangesFile = MergeChangesFiles(this.snapshotDates, objects, dumpDir, this.snapshotDates[fromIndex], this.snapshotDates[this.toDateComboBox.SelectedIndex]);
         }
         else if (!list.Contains(this.snapshotDates[this.fromDateComboBox.SelectedIndex]) && list.Contains(this.snapshotDates[this.toDateComboBox.SelectedIndex]))
         {
-            serverName = FSSnapFunctions.GetDumpDir(this.TaskInfo.strLocalSavePath, this.TaskInfo.profileName, this.serverComboBox.Text) + Path.DirectorySeparatorChar + FSSnapFunctions.ConstructFileName(this.snapshotDates[this.fromDateComboBox.SelectedIndex]);
+            fromDump = FSSnapFunctions.GetDumpDir(this.TaskInfo.strLocalSavePath, this.TaskInfo.profileName, this.serverComboBox.Text) + Path.DirectorySeparatorChar + FSSnapFunctions.ConstructFileName(this.snapshotDates[this.fromDateComboBox.SelectedIndex]);
             int index = this.snapshotDates.IndexOf(list[0]);
             if (index > 0)
             {
-                empty = FSSnapFunctions.GetDumpDir(this.TaskInfo.strLocalSavePath, this.TaskInfo.profileName, this.serverComboBox.Text) + Path.DirectorySeparatorChar + FSSnapFunctions.ConstructFileName(this.snapshotDates[index - 1]);
-                AppendChangesToObjects(objects, serverName, empty);
+                toDump = FSSnapFunctions.GetDumpDir(this.TaskInfo.strLocalSavePath, this.TaskInfo.profileName, this.serverComboBox.Text) + Path.DirectorySeparatorChar + FSSnapFunctions.ConstructFileName(this.snapshotDates[index - 1]);
+                AppendChangesToObjects(objects, fromDump, toDump);
             }
-            str4 = MergeChangesFiles(this.snapshotDates, objects, dumpDir, this.snapshotDates[index], this.snapshotDates[this.toDateComboBox.SelectedIndex]);
+            lastChangesFile = MergeChangesFiles(this.snapshotDates, objects, dumpDir, this.snapshotDates[index], this.snapshotDates[this.toDateComboBox.SelectedIndex]);
         }
         else
         {
-            serverName = FSSnapFunctions.GetDumpDir(this.TaskInfo.strLocalSavePath, this.TaskInfo.profileName, this.serverComboBox.Text) + Path.DirectorySeparatorChar + FSSnapFunctions.ConstructFileName(this.snapshotDates[this.fromDateComboBox.SelectedIndex]);
-            empty = FSSnapFunctions.GetDumpDir(this.TaskInfo.strLocalSavePath, this.TaskInfo.profileName, this.serverComboBox.Text) + Path.DirectorySeparatorChar + FSSnapFunctions.ConstructFileName(this.snapshotDates[this.toDateComboBox.SelectedIndex]);
-            AppendChangesToObjects(objects, serverName, empty);
+            fromDump = FSSnapFunctions.GetDumpDir(this.TaskInfo.strLocalSavePath, this.TaskInfo.profileName, this.serverComboBox.Text) + Path.DirectorySeparatorChar + FSSnapFunctions.ConstructFileName(this.snapshotDates[this.fromDateComboBox.SelectedIndex]);
+            toDump = FSSnapFunctions.GetDumpDir(this.TaskInfo.strLocalSavePath, this.TaskInfo.profileName, this.serverComboBox.Text) + Path.DirectorySeparatorChar + FSSnapFunctions.ConstructFileName(this.snapshotDates[this.toDateComboBox.SelectedIndex]);
+            AppendChangesToObjects(objects, fromDump, toDump);
         }
         FileSystemReport report = null;
         this.TaskInfo.ReportDisposition = this.disposition;
@@ -266,13 +260,13 @@ public sealed class ReportExportForm : Form
         report.ChangeResult().changes = new ArrayList(objects.fso_changes);
         report.accessSet.changes = new ArrayList(objects.fso_access);
         report.workingType = ProductWorkingType.Undefined;
-        if (string.IsNullOrEmpty(str4))
+        if (string.IsNullOrEmpty(lastChangesFile))
         {
-            report.SetServerName(FSSnapFunctions.GetServerNameByPathDump(serverName));
+            report.SetServerName(FSSnapFunctions.GetServerNameByPathDump(fromDump));
         }
         else
         {
-            report.SetServerName(FSSnapFunctions.GetServerNameByPathDump(str4));
+            report.SetServerName(FSSnapFunctions.GetServerNameByPathDump(lastChangesFile));
         }
         report.SetApplyFilter(true);
         if (this.reportTypeComboBox.SelectedIndex == 0)
@@ -302,7 +296,7 @@ public sealed class ReportExportForm : Form
         string arg = string.Empty;
         if (isExportMode)
         {
-            arg = MessageTexts.GetPeriodText() + this.fromDateComboBox.Text + StringTable.GetString(1212691721) + this.toDateComboBox.Text + StringTable.GetString(1212691959) + selectedSnapshotName;
+            arg = MessageTexts.GetPeriodText() + this.fromDateComboBox.Text + StringTable.GetString(1212691721) + this.toDateComboBox.Text + StringTable.GetString(1212691959) + exportServerName;
         }
         else
         {
@@ -396,24 +390,22 @@ public sealed class ReportExportForm : Form
     {
         ChangesManager manager = new ChangesManager(dumpDir, eSessionProvider.ChangesManager);
         List<DateTime> fromtoDateChanges = manager.GetfromDatetoDateChanges(dates, fromDate, toDate);
-        List<string> list2 = new List<string>();
-        string str = string.Empty;
-        string str2 = string.Empty;
+        List<string> changesFiles = new List<string>();
+        string lastChangesPath = string.Empty;
         foreach (DateTime time in fromtoDateChanges)
         {
-            str = manager.ConstructChangesFileName(time, FSSnapFunctions.GetSnapshotFileExt());
-            list2.Add(str);
+            changesFiles.Add(manager.ConstructChangesFileName(time, FSSnapFunctions.GetSnapshotFileExt()));
         }
-        foreach (string str3 in list2)
+        foreach (string changesFile in changesFiles)
         {
             FSObjects objects = null;
             try
             {
-                objects = manager.ReadChanges<FSObjects>(str3);
+                objects = manager.ReadChanges<FSObjects>(changesFile);
             }
             catch (Exception exception)
             {
-                Trace.TraceWarning(StringTable.GetString(1212691875) + str3 + StringTable.GetString(1212687568) + exception.ToString());
+                Trace.TraceWarning(StringTable.GetString(1212691875) + changesFile + StringTable.GetString(1212687568) + exception.ToString());
             }
             if (objects != null)
             {
@@ -426,9 +418,9 @@ public sealed class ReportExportForm : Form
                     target.fso_changes.AddRange(objects.fso_changes);
                 }
             }
-            str2 = Path.Combine(dumpDir, str3);
+            lastChangesPath = Path.Combine(dumpDir, changesFile);
         }
-        return str2;
+        return lastChangesPath;
     }
 
     public static void AppendChangesToObjects(FSObjects target, string fromDump, string toDump)
@@ -456,12 +448,9 @@ public sealed class ReportExportForm : Form
         try
         {
             base.WndProc(ref m);
-            bool flag = m.Msg == 0x112;
-            if (flag)
+            if (m.Msg == 0x112)
             {
-                IntPtr wParam = m.WParam;
-                flag = wParam.ToInt32() == 0x307;
-                if (flag)
+                if (m.WParam.ToInt32() == 0x307)
                 {
                     About.Show();
                 }

@@ -56,8 +56,8 @@ public class ExportTests
 		ReportExportForm.isExportMode = true;
 		ReportExportForm.FromDate = dates[0];
 		ReportExportForm.ToDate = dates[1];
-		ReportExportForm.selectedSnapshotName = "FS01";
-		ReportExportForm.defaultFileName = output;
+		ReportExportForm.exportServerName = "FS01";
+		ReportExportForm.exportFileName = output;
 		ReportExportForm.defaultCompareIndex = 0;
 		try
 		{
