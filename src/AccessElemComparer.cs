@@ -6,15 +6,14 @@ public sealed class AccessElemComparer : IComparer<NetWrixLib.DataBase.FS.FSAcce
 {
     public int Compare(NetWrixLib.DataBase.FS.FSAccessElem a, NetWrixLib.DataBase.FS.FSAccessElem b)
     {
-        var ala = new ArrayList(((NetWrixLib.DataBase.FS.FSAccessElem)a).hWhenChanged.Keys);
+        var ala = new ArrayList(a.hWhenChanged.Keys);
         ala.Sort();
         var  dt1 = (DateTime)ala[0];
 
-        var alb = new ArrayList(((NetWrixLib.DataBase.FS.FSAccessElem)b).hWhenChanged.Keys);
+        var alb = new ArrayList(b.hWhenChanged.Keys);
         alb.Sort();
         var dt2 = (DateTime)alb[0];
 
-        int result = dt1.CompareTo(dt2);
-        return result;
+        return dt1.CompareTo(dt2);
     }
 }

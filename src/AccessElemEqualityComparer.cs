@@ -26,11 +26,9 @@ public sealed class AccessElemEqualityComparer : IEqualityComparer<FSAccessElem>
 
     public int GetHashCode(FSAccessElem obj)
     {
-        int hashcode = (int)obj.etEventType ^ 
+        return (int)obj.etEventType ^ 
             obj.WhoChanged.ToLower().GetHashCode() ^ 
             obj.strObjectPath_Local.ToLower().GetHashCode();
-
-         return hashcode.GetHashCode();
     }
     #endregion
 }

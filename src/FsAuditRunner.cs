@@ -108,13 +108,13 @@ internal sealed class FsAuditRunner
 
             if (TaskInfo.ProcMode == CTaskInfo.ProcessingMode.SaveChanges)
             {
-                CTaskInfo info2 = new CTaskInfo();
+                CTaskInfo profileInfo = new CTaskInfo();
                 CTaskInfo.ProcessingMode newMode = CTaskInfo.ProcessingMode.CollectData;
                 try
                 {
-                    CmdLineParser.ParseParamsProfile(StringTable.Get(1212707836) + TaskInfo.profileName, ref info2);
-                    Trace.TraceInformation("Current profile mode: " + info2.ProcMode.ToString());
-                    if (info2.ProcMode == CTaskInfo.ProcessingMode.Scheduling)
+                    CmdLineParser.ParseParamsProfile(StringTable.Get(1212707836) + TaskInfo.profileName, ref profileInfo);
+                    Trace.TraceInformation("Current profile mode: " + profileInfo.ProcMode.ToString());
+                    if (profileInfo.ProcMode == CTaskInfo.ProcessingMode.Scheduling)
                         newMode = CTaskInfo.ProcessingMode.ProcessSnapshots;
                 }
                 catch
@@ -134,13 +134,13 @@ internal sealed class FsAuditRunner
 
             else if (AppStartup.TaskConfig.ProcMode == CTaskInfo.ProcessingMode.ProcessSnapshots)
             {
-                CTaskInfo info2 = new CTaskInfo();
+                CTaskInfo profileInfo = new CTaskInfo();
                 CTaskInfo.ProcessingMode newMode = CTaskInfo.ProcessingMode.Scheduling;
                 try
                 {
-                    CmdLineParser.ParseParamsProfile(StringTable.Get(1212707836) + TaskInfo.profileName, ref info2);
-                    Trace.TraceInformation("Current profile mode: " + info2.ProcMode.ToString());
-                    if (info2.ProcMode == CTaskInfo.ProcessingMode.CollectData)
+                    CmdLineParser.ParseParamsProfile(StringTable.Get(1212707836) + TaskInfo.profileName, ref profileInfo);
+                    Trace.TraceInformation("Current profile mode: " + profileInfo.ProcMode.ToString());
+                    if (profileInfo.ProcMode == CTaskInfo.ProcessingMode.CollectData)
                         newMode = CTaskInfo.ProcessingMode.SaveChanges;
                 }
                 catch
@@ -209,7 +209,7 @@ internal sealed class FsAuditRunner
                 for (ind = 0; ind < _fssnaplist.LocalFileNames().Count; ++ind)
                 {
                     SessionBatch.DeleteOldSnapshots(_fssnaplist.LocalFileNames()[ind],
-                        (TaskInfo.bSaveHistory == true) ? TaskInfo.iMonthsToSave * (int)31 : 0);
+                        (TaskInfo.bSaveHistory == true) ? TaskInfo.iMonthsToSave * 31 : 0);
                 }
             }
             catch (Exception exc)

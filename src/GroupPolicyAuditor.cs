@@ -45,8 +45,7 @@ internal sealed class GroupPolicyAuditor {
         try {
             NetWrixLib.AD_Utils.GetDomainParameters(this.GetDomain(), ref domainName, ref strLdapDomainName);
             IPHostEntry hostEntry = Dns.GetHostEntry(ObjectName);
-            var flag = hostEntry.HostName.EndsWith(domainName, StringComparison.OrdinalIgnoreCase);
-            if (!flag) {
+            if (!hostEntry.HostName.EndsWith(domainName, StringComparison.OrdinalIgnoreCase)) {
                 ObjectName = hostEntry.HostName + "." + domainName;
             }
         } catch (Exception exception) {
@@ -82,14 +81,13 @@ internal sealed class GroupPolicyAuditor {
 
         for (int index = 0; index < this.ADlist_GPO.Count; index++) {
             try {
-                PolicyDCTemplateFile file1 = new PolicyDCTemplateFile(domainName, domainName, this.ADlist_GPO[index]);
-                file1.ReadFile();
-                var flag2 = file1.Read_Success && file1.Is_Unicode;
-                if (flag2) {
+                PolicyDCTemplateFile templateFile = new PolicyDCTemplateFile(domainName, domainName, this.ADlist_GPO[index]);
+                templateFile.ReadFile();
+                if (templateFile.Read_Success && templateFile.Is_Unicode) {
                     string sectionName = string.Empty;
                     string lineName = string.Empty;
                     string matchedRegistryKey = this.GetMatchedRegistryKey(WhoseObjectType, ref sectionName, ref lineName);
-                    this.SetDetectedAction(file1.GetValue(matchedRegistryKey, sectionName, lineName), ref action);
+                    this.SetDetectedAction(templateFile.GetValue(matchedRegistryKey, sectionName, lineName), ref action);
                 }
             } catch (Exception exception) {
                 Trace.TraceWarning("GPO_SetAuditAction: Searching finished with error" + exception.ToString());
@@ -132,8 +130,7 @@ internal sealed class GroupPolicyAuditor {
                             }
                             string[] lCandidates = strGPLink.Split(StringTable.GetString(1212688101).ToCharArray());
                             for (int i = 0; i < lCandidates.Length; i++) {
-                                var flag3 = lCandidates[i].ToLower().Contains("cn={") && lCandidates[i].ToLower().Contains("}");
-                                if (flag3) {
+                                if (lCandidates[i].ToLower().Contains("cn={") && lCandidates[i].ToLower().Contains("}")) {
                                     ADlist_GPO.Add("cn={" + lCandidates[i].Substring(lCandidates[i].IndexOf("cn={", StringComparison.OrdinalIgnoreCase) + 4, (lCandidates[i].LastIndexOf("}") - lCandidates[i].IndexOf("cn={", StringComparison.OrdinalIgnoreCase)) - 4) + "}");
                                 }
                             }
@@ -230,8 +227,7 @@ internal sealed class GroupPolicyAuditor {
                     foreach (SearchResult result in objResults) {
                         try {
                             string strGPLCompLevel = result.Properties["versionNumber"][0].ToString();
-                            var flag2 = !string.IsNullOrEmpty(strGPLCompLevel) && (strGPLCompLevel.Equals("1") || strGPLCompLevel.Equals("0"));
-                            if (flag2) {
+                            if (!string.IsNullOrEmpty(strGPLCompLevel) && (strGPLCompLevel.Equals("1") || strGPLCompLevel.Equals("0"))) {
                                 ADlist_GPO.RemoveAt(i);
                                 i--;
                                 lCandidatesCount--;
@@ -274,8 +270,7 @@ internal sealed class GroupPolicyAuditor {
                             string strGPLink = result.Properties["gplink"][0].ToString();
                             string[] lCandidates = strGPLink.Split(StringTable.GetString(1212688101).ToCharArray());
                             for (int i = 0; i < lCandidates.Length; i++) {
-                                var flag3 = lCandidates[i].ToLower().Contains("cn={") && lCandidates[i].ToLower().Contains("}");
-                                if (flag3) {
+                                if (lCandidates[i].ToLower().Contains("cn={") && lCandidates[i].ToLower().Contains("}")) {
                                     ADlist_GPO.Add("cn={" + lCandidates[i].Substring(lCandidates[i].IndexOf("cn={", StringComparison.OrdinalIgnoreCase) + 4, (lCandidates[i].LastIndexOf("}") - lCandidates[i].IndexOf("cn={", StringComparison.OrdinalIgnoreCase)) - 4) + "}");
                                 }
                             }
@@ -369,18 +364,15 @@ internal sealed class GroupPolicyAuditor {
     private List<string> DeleteDublicates(List<string> inputStringList) {
         List<string> RetArray = new List<string>();
         for (int i = 0; i < inputStringList.Count; i++) {
-            var flag = !RetArray.Contains(inputStringList[i]);
-            if (flag) {
+            if (!RetArray.Contains(inputStringList[i])) {
                 RetArray.Add(inputStringList[i]);
             }
         }
-        List<string> functionReturnValue = RetArray;
-        return functionReturnValue;
+        return RetArray;
     }
 
     private void SetDetectedAction(string strValue, ref PolicyMode oPassedValue) {
-        var flag = string.IsNullOrEmpty(strValue);
-        if (!flag) {
+        if (!string.IsNullOrEmpty(strValue)) {
             switch (strValue) {
                 case "3":
                     break;
@@ -414,18 +406,15 @@ internal sealed class GroupPolicyAuditor {
     private string GetMatchedRegistryKey(SettingFlag WhoseObjectType, ref string sectionName, ref string lineName) {
         string matchedRegistryKey = string.Empty;
         lineName = string.Empty;
-        string functionReturnValue;
         if (WhoseObjectType == SettingFlag.None) {
             sectionName = "Application Log";
             matchedRegistryKey = StringTable.GetString(1212687762);
         }
-        functionReturnValue = matchedRegistryKey;
-        return functionReturnValue;
+        return matchedRegistryKey;
     }
 
     private string[] Fill_Search_OU_PropertiesToLoad(QueryKind iPropertyVal) {
         List<string> LDAPProperties = new List<string>();
-        string[] functionReturnValue;
         switch (iPropertyVal) {
             case QueryKind.ComputerFilter:
                 LDAPProperties.Add("gpcwqlfilter");
@@ -445,14 +434,12 @@ internal sealed class GroupPolicyAuditor {
                 LDAPProperties.Add("gplink");
                 break;
         }
-        functionReturnValue = LDAPProperties.ToArray();
-        return functionReturnValue;
+        return LDAPProperties.ToArray();
     }
 
     public void ApplyPolicyState(PolicyMode detectedMode, int requiredMode, string Description) {
         string strFullAccountName = DateTime.Now.ToString() + "\r\n" + Description + "\r\n";
-        var flag = (int)detectedMode == requiredMode;
-        if (!flag) {
+        if ((int)detectedMode != requiredMode) {
             switch (requiredMode) {
                 case 1:
                     if (!(detectedMode == PolicyMode.Both || detectedMode == PolicyMode.Failure)) {
@@ -489,17 +476,14 @@ internal sealed class GroupPolicyAuditor {
     }
 
     public string GetSecondaryValue() {
-        string strRet = this.Name_Pre;
-        return strRet;
+        return this.Name_Pre;
     }
 
     public string GetPrimaryValue() {
-        string strRet = this.ID_Pre;
-        return strRet;
+        return this.ID_Pre;
     }
 
     public string GetDomain() {
-        string strRet = this.Domain;
-        return strRet;
+        return this.Domain;
     }
 }

@@ -30,8 +30,7 @@ public sealed class ScanOptions
 
     public int GetFirstValue()
     {
-        int xret = excelSplitByUser;
-        return xret;
+        return excelSplitByUser;
     }
 
     public void SetFirstValue(int x)
@@ -41,8 +40,7 @@ public sealed class ScanOptions
 
     public int GetSecondValue()
     {
-        int xret = excelSplitByFolder;
-        return xret;
+        return excelSplitByFolder;
     }
 
     public void SetSecondValue(int x)
@@ -52,8 +50,7 @@ public sealed class ScanOptions
 
     public int GetThirdValue()
     {
-        int xret = excelSplitNumber;
-        return xret;
+        return excelSplitNumber;
     }
 
     public void SetThirdValue(int x)
@@ -63,8 +60,7 @@ public sealed class ScanOptions
 
     public bool GetFlag()
     {
-        bool xret = bExportToExcel;
-        return xret;
+        return bExportToExcel;
     }
 
     public void SetFlag(bool x)

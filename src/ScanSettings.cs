@@ -197,7 +197,6 @@ public sealed class ChangeTimeComparer2 : IComparer<FSChangeElem>
 {
 	public int Compare(FSChangeElem left, FSChangeElem right)
 	{
-		int comparison = left.when.CompareTo(right.when);
-		return comparison;
+		return left.when.CompareTo(right.when);
 	}
 }

@@ -40,8 +40,7 @@ public sealed class SessionState
 
 	public int GetCurrentIndex()
 	{
-		int intRet = currentIndex;
-		return intRet;
+		return currentIndex;
 	}
 
 	public void SetCurrentIndex( int value )
@@ -51,8 +50,7 @@ public sealed class SessionState
 	
 	public int GetUpperBound()
 	{
-		int intRet = upperBound;
-		return intRet;
+		return upperBound;
 	}
 
 	public void SetUpperBound( int value )
@@ -62,8 +60,7 @@ public sealed class SessionState
 
 	public int GetLowerBound()
 	{
-		int intRet = lowerBound;
-		return intRet;
+		return lowerBound;
 	}
 
 	public void SetLowerBound( int value )
@@ -73,8 +70,7 @@ public sealed class SessionState
 
 	public ScanSettings GetOptions()
 	{
-		ScanSettings objRet = options;
-		return objRet;
+		return options;
 	}
 
 	public void SetOptions( ScanSettings value )
@@ -84,8 +80,7 @@ public sealed class SessionState
 
 	public bool GetIsCancelled() 
 	{
-		bool bres = isCancelled;
-		return bres;
+		return isCancelled;
 	}
 
 	public void SetIsCancelled( bool value )
@@ -95,8 +90,7 @@ public sealed class SessionState
 
 	public bool GetIsCompleted()
 	{
-		bool bres = isCompleted;
-		return bres;
+		return isCompleted;
 	}
 
 	public void SetIsCompleted( bool value )
@@ -106,8 +100,7 @@ public sealed class SessionState
 
 	public bool GetIsActive()
 	{
-		bool bres = isActive;
-		return bres;
+		return isActive;
 	}
 
 	public void SetIsActive( bool value )
@@ -117,8 +110,7 @@ public sealed class SessionState
 
 	public bool GetIsRunning()
 	{
-		bool bres = isRunning;
-		return bres;
+		return isRunning;
 	}
 
 	public void SetIsRunning( bool value )
@@ -128,8 +120,7 @@ public sealed class SessionState
 
 	public int GetTotalItems()
 	{
-		int intRet = totalItems;
-		return intRet;
+		return totalItems;
 	}
 
 	public void SetTotalItems( int value )
@@ -139,8 +130,7 @@ public sealed class SessionState
 
 	public bool GetIsPaused()
 	{
-		bool bres = isPaused;
-		return bres;
+		return isPaused;
 	}
 
 	public void SetIsPaused( bool value )
@@ -150,8 +140,7 @@ public sealed class SessionState
 
 	public int GetErrorCount()
 	{
-		int intRet = errorCount;
-		return intRet;
+		return errorCount;
 	}
 
 	public void SetErrorCount( int value )
@@ -161,8 +150,7 @@ public sealed class SessionState
 
 	public bool GetIsLocked()
 	{
-		bool bres = isLocked;
-		return bres;
+		return isLocked;
 	}
 
 	public void SetIsLocked( bool value )
@@ -172,8 +160,7 @@ public sealed class SessionState
 
 	public int GetLastIndex()
 	{
-		int intRet = lastIndex;
-		return intRet;
+		return lastIndex;
 	}
 
 	public void SetLastIndex( int value )
@@ -183,8 +170,7 @@ public sealed class SessionState
 
 	public bool GetIsEnabled()
 	{
-		bool bres = isEnabled;
-		return bres;
+		return isEnabled;
 	}
 
 	public void SetIsEnabled( bool value )
@@ -194,8 +180,7 @@ public sealed class SessionState
 
 	public int GetRetryCount()
 	{
-		int intRet = retryCount;
-		return intRet;
+		return retryCount;
 	}
 
 	public void SetRetryCount( int value )
@@ -205,8 +190,7 @@ public sealed class SessionState
 
 	public int GetMaxValue()
 	{
-		int intRet = maxValue;
-		return intRet;
+		return maxValue;
 	}
 
 	public void SetMaxValue( int value )
@@ -216,8 +200,7 @@ public sealed class SessionState
 
 	public int GetProgressValue()
 	{
-		int intRet = progressValue;
-		return intRet;
+		return progressValue;
 	}
 
 	public void SetProgressValue( int value )
@@ -227,8 +210,7 @@ public sealed class SessionState
 
 	public bool GetIsVerbose()
 	{
-		bool bres = isVerbose;
-		return bres;
+		return isVerbose;
 	}
 
 	public void SetIsVerbose( bool value )
@@ -238,8 +220,7 @@ public sealed class SessionState
 
 	public bool GetIsSilent()
 	{
-		bool bres = isSilent;
-		return bres;
+		return isSilent;
 	}
 
 	public void SetIsSilent( bool value )
@@ -249,8 +230,7 @@ public sealed class SessionState
 
 	public bool GetHasChanges()
 	{
-		bool bres = hasChanges;
-		return bres;
+		return hasChanges;
 	}
 
 	public void SetHasChanges( bool value )
@@ -260,8 +240,7 @@ public sealed class SessionState
 
 	public string GetTargetName()
 	{
-		string strRet = targetName;
-		return strRet;
+		return targetName;
 	}
 
 	public void SetTargetName( string value )
@@ -271,8 +250,7 @@ public sealed class SessionState
 
 	public string GetSourceName()
 	{
-		string strRet = sourceName;
-		return strRet;
+		return sourceName;
 	}
 
 	public void SetSourceName( string value )
@@ -285,7 +263,6 @@ public sealed class ChangeTimeComparer : System.Collections.IComparer
 {
 	public int Compare(object x, object y) 
 	{
-		int res = ( (FSChangeElem) x ).@when.CompareTo( ( (FSChangeElem) y ).@when );
-		return res;
+		return ( (FSChangeElem) x ).@when.CompareTo( ( (FSChangeElem) y ).@when );
 	}
 }

@@ -24,8 +24,8 @@ public sealed class ShareAnalysisForm : Form
         cbSnapshotServers.Items.Clear();
         if (availableSnapshotsServers.Length >= 1)
         {
-            for (int ji = 0; ji < availableSnapshotsServers.Length; ji++)
-                cbSnapshotServers.Items.Add(availableSnapshotsServers[ji]);
+            for (int i = 0; i < availableSnapshotsServers.Length; i++)
+                cbSnapshotServers.Items.Add(availableSnapshotsServers[i]);
             cbSnapshotServers.SelectedIndex = 0;
         }
     }

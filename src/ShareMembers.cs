@@ -11,8 +11,7 @@ internal sealed class ShareMembers
     public ShareMembers(string label, string members)
     {
         this.Label = label;
-        bool flag = label.CompareTo(StringTable.GetString(1212684867)) == 0;
-        if (flag)
+        if (label.CompareTo(StringTable.GetString(1212684867)) == 0)
         {
             members = members.Replace(StringTable.GetString(1212688101), StringTable.GetString(1212708795));
         }
@@ -21,8 +20,7 @@ internal sealed class ShareMembers
         string[] items = members.Split(new char[] { ';' });
         foreach (string item in items)
         {
-            bool flag2 = item.Length > 0;
-            if (flag2)
+            if (item.Length > 0)
             {
                 this.m_entries[item] = 0;
             }
@@ -36,8 +34,7 @@ internal sealed class ShareMembers
         foreach (DictionaryEntry entry in this.m_entries)
         {
             string key = entry.Key.ToString();
-            bool flag = other.m_entries.Contains(key);
-            if (!flag)
+            if (!other.m_entries.Contains(key))
             {
                 removed = removed + key + ";";
                 same = false;
@@ -49,20 +46,17 @@ internal sealed class ShareMembers
         }
         foreach (DictionaryEntry entry in other.m_entries)
         {
-            bool flag = entry.Value.ToString() == StringTable.GetString(1212687687);
-            if (flag)
+            if (entry.Value.ToString() == StringTable.GetString(1212687687))
             {
                 added = added + entry.Key.ToString() + ";";
                 same = false;
             }
         }
-        bool flag2 = removed.Length > 0;
-        if (flag2)
+        if (removed.Length > 0)
         {
             removed = removed.Remove(removed.Length - 1);
         }
-        flag2 = added.Length > 0;
-        if (flag2)
+        if (added.Length > 0)
         {
             added = added.Remove(added.Length - 1);
         }

@@ -19,8 +19,7 @@ public sealed class ShareOptions
 
     public bool GetActive()
     {
-        bool active = this.m_bActive;
-        return active;
+        return this.m_bActive;
     }
 
     public void SetActive(bool value)
@@ -30,8 +29,7 @@ public sealed class ShareOptions
 
     public bool GetVerbose()
     {
-        bool verbose = this.m_bVerbose;
-        return verbose;
+        return this.m_bVerbose;
     }
 
     public void SetVerbose(bool value)
@@ -41,8 +39,7 @@ public sealed class ShareOptions
 
     public bool GetPaused()
     {
-        bool paused = this.m_bPaused;
-        return paused;
+        return this.m_bPaused;
     }
 
     public void SetPaused(bool value)
@@ -52,8 +49,7 @@ public sealed class ShareOptions
 
     public int GetPriority()
     {
-        int priority = this.m_iPriority;
-        return priority;
+        return this.m_iPriority;
     }
 
     public void SetPriority(int value)
@@ -63,8 +59,7 @@ public sealed class ShareOptions
 
     public int GetRetries()
     {
-        int retries = this.m_iRetries;
-        return retries;
+        return this.m_iRetries;
     }
 
     public void SetRetries(int value)
@@ -74,8 +69,7 @@ public sealed class ShareOptions
 
     public int GetTimeout()
     {
-        int timeout = this.m_iTimeout;
-        return timeout;
+        return this.m_iTimeout;
     }
 
     public void SetTimeout(int value)

@@ -11,61 +11,51 @@ public sealed class StringLookup
 {
 	static public string GetAccessMaskFilterFormat()
 	{
-		string strRet = MessageCaptions.GetAccessMaskFilterFormat();
-		return strRet;
+		return MessageCaptions.GetAccessMaskFilterFormat();
 	}
 
 	static public string GetEventFilterFormat()
 	{
-		string strRet = MessageCaptions.GetEventFilterFormat();
-		return strRet;
+		return MessageCaptions.GetEventFilterFormat();
 	}
 
 	static public string GetObjectDeletedEventId()
 	{
-		string strRet = MessageCaptions.GetObjectDeletedEventId();
-		return strRet;
+		return MessageCaptions.GetObjectDeletedEventId();
 	}
 
 	static public string GetObjectAccessEventId()
 	{
-		string strRet = MessageCaptions.GetObjectAccessEventId();
-		return strRet;
+		return MessageCaptions.GetObjectAccessEventId();
 	}
 
 	static public string GetObjectOpenEventId()
 	{
-		string strRet = MessageCaptions.GetObjectOpenEventId();
-		return strRet;
+		return MessageCaptions.GetObjectOpenEventId();
 	}
 
 	static public string GetObjectOpenForDeleteEventId()
 	{
-		string strRet = MessageCaptions.GetObjectOpenForDeleteEventId();
-		return strRet;
+		return MessageCaptions.GetObjectOpenForDeleteEventId();
 	}
 
 	static public string GetTooltipText()
 	{
-		string strRet = MessageCaptions.GetTooltipText();
-		return strRet;
+		return MessageCaptions.GetTooltipText();
 	}
 
 	static public string GetStatusText()
 	{
-		string strRet = MessageCaptions.GetStatusText();
-		return strRet;
+		return MessageCaptions.GetStatusText();
 	}
 
 	static public string GetEventIdFilterFormat()
 	{
-		string strRet = MessageCaptions.GetEventIdFilterFormat();
-		return strRet;
+		return MessageCaptions.GetEventIdFilterFormat();
 	}
 
 	static public string GetPagesDialogTitle()
 	{
-		string strRet = MessageCaptions.GetPagesDialogTitle();
-		return strRet;
+		return MessageCaptions.GetPagesDialogTitle();
 	}
 }	

@@ -10,8 +10,7 @@ public sealed class TextCancelEventArgs : CancelEventArgs
 
     public string GetText()
     {
-        string value = this.text;
-        return value;
+        return this.text;
     }
 
     public void SetText(string value)
