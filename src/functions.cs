@@ -160,9 +160,9 @@ public sealed class ObjectPathInfo
     public string objectOwner;
     #endregion
 
-    public ObjectPathInfo(string _strFilter)
+    public ObjectPathInfo(string line)
     {
-        fullPath = _strFilter;
+        fullPath = line;
 
         int idx = fullPath.IndexOf('#');
 
@@ -220,7 +220,7 @@ public sealed class ObjectPathInfo
         string strRes = string.Empty;
         if (properties.Contains(StringTable.GetString(1212708763)))
         {
-            strRes = ((ShareMembers)properties[StringTable.GetString(1212708763)]).Members;
+            strRes = ((ObjectAttribute)properties[StringTable.GetString(1212708763)]).Value;
         }
         return strRes;
     }
@@ -346,7 +346,7 @@ public sealed class ObjectPathInfo
             if (arrVl.Length != 2)
                 continue;
 
-            ShareMembers ca = new ShareMembers(arrVl[0], arrVl[1]);
+            ObjectAttribute ca = new ObjectAttribute(arrVl[0], arrVl[1]);
 
             properties[ca.Label] = ca;
 
@@ -362,13 +362,13 @@ public sealed class ObjectPathInfo
             }
             else if (ca.Label.CompareTo("uSNChanged") == 0)
             {
-                objectOwner = ca.Members.ToString();
+                objectOwner = ca.Value.ToString();
             }
         }
 
         if (properties.Contains("whenChanged"))
         {
-            whenChanged = ((ShareMembers)properties["whenChanged"]).Members;
+            whenChanged = ((ObjectAttribute)properties["whenChanged"]).Value;
         }
     }
 
@@ -382,11 +382,11 @@ public sealed class ObjectPathInfo
 
         foreach (DictionaryEntry entry in properties)
         {
-            ShareMembers oldMember = (ShareMembers)entry.Value;
+            ObjectAttribute oldMember = (ObjectAttribute)entry.Value;
 
             if (newInfo.properties.Contains(oldMember.Label))
             {
-                ShareMembers newMember = (ShareMembers)newInfo.properties[oldMember.Label];
+                ObjectAttribute newMember = (ObjectAttribute)newInfo.properties[oldMember.Label];
                 string strOldVal = string.Empty;
                 string strNewVal = string.Empty;
                 bool bMulti = false;
@@ -403,7 +403,7 @@ public sealed class ObjectPathInfo
 
                     det = new FSChangeDetails();
                     det.strPropName = oldMember.Label;
-                    det.strOldVal_Full = oldMember.Members;
+                    det.strOldVal_Full = oldMember.Value;
                     det.strOldVal = strOldVal;
                     det.strNewVal = strNewVal;
                     det.bMulti = bMulti;
@@ -425,8 +425,8 @@ public sealed class ObjectPathInfo
 
                 det = new FSChangeDetails();
                 det.strPropName = oldMember.Label;
-                det.strOldVal_Full = oldMember.Members;
-                det.strOldVal = oldMember.Members;
+                det.strOldVal_Full = oldMember.Value;
+                det.strOldVal = oldMember.Value;
                 det.strNewVal = StringTable.GetString(1212696661);
                 det.bNewEmpty = true;
                 det.WhenChanged = newInfo.GetWhenChanged();
@@ -436,7 +436,7 @@ public sealed class ObjectPathInfo
 
         foreach (DictionaryEntry entry in newInfo.properties)
         {
-            ShareMembers newMember = (ShareMembers)entry.Value;
+            ObjectAttribute newMember = (ObjectAttribute)entry.Value;
 
             if (newMember.Modified)
                 continue;
@@ -457,7 +457,7 @@ public sealed class ObjectPathInfo
             det.strOldVal_Full = StringTable.GetString(1212696661);
             det.strOldVal = StringTable.GetString(1212696661);
             det.bOldEmpty = true;
-            det.strNewVal = newMember.Members;
+            det.strNewVal = newMember.Value;
             det.WhenChanged = newInfo.GetWhenChanged();
             change.arrDetails.Add(det);
         }

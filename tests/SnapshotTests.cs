@@ -33,7 +33,7 @@ public class SnapshotTests
 			{
 				Assert.Equal("File", info.objectType);
 				Assert.Equal(Path.Combine(root, "docs", "b", "x.txt"), info.localObjectPath);
-				Assert.Equal("5", ((ShareMembers)info.properties["size"]).Members);
+				Assert.Equal("5", ((ObjectAttribute)info.properties["size"]).Value);
 				Assert.StartsWith("O:S-1-22-1-", info.GetSecurityDescriptor());
 			}
 		}

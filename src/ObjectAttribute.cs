@@ -1,23 +1,23 @@
 using System;
 using System.Collections;
 
-internal sealed class ShareMembers
+internal sealed class ObjectAttribute
 {
     public string Label;
-    public string Members;
+    public string Value;
     private Hashtable m_entries;
     public bool Modified = false;
 
-    public ShareMembers(string label, string members)
+    public ObjectAttribute(string label, string value)
     {
         this.Label = label;
         if (label.CompareTo(StringTable.GetString(1212684867)) == 0)
         {
-            members = members.Replace(StringTable.GetString(1212688101), StringTable.GetString(1212708795));
+            value = value.Replace(StringTable.GetString(1212688101), StringTable.GetString(1212708795));
         }
-        this.Members = members;
+        this.Value = value;
         this.m_entries = new Hashtable();
-        string[] items = members.Split(new char[] { ';' });
+        string[] items = value.Split(new char[] { ';' });
         foreach (string item in items)
         {
             if (item.Length > 0)
@@ -27,7 +27,7 @@ internal sealed class ShareMembers
         }
     }
 
-    public bool CompareAndMerge(ShareMembers other, ref string removed, ref string added, ref bool multiple)
+    public bool CompareAndMerge(ObjectAttribute other, ref string removed, ref string added, ref bool multiple)
     {
         multiple = this.m_entries.Count > 1 || other.m_entries.Count > 1;
         bool same = true;
