@@ -31,7 +31,7 @@ internal sealed class ScanReporter
     public void SetCancelled(bool isCanceled)
     { this.boolCancel = isCanceled; }
 
-    private void ProcessChangesX(
+    private void SaveChangesToDB(
         string currentChangeFileName, 
         DateTime currentChangeTime, 
         FSChanges resultChanges, 
@@ -120,7 +120,7 @@ internal sealed class ScanReporter
                         result_changes.changes = wdChanges;
                         result_access.changes = wdAccess;
 
-                        ProcessChangesX(serverName, currentChangeTime, result_changes, result_access);
+                        SaveChangesToDB(serverName, currentChangeTime, result_changes, result_access);
                         
                         goto nextStep;
                     }
