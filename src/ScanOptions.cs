@@ -1,8 +1,3 @@
-#region
-
-
-#endregion
-
 public sealed class ScanOptions
 {
     #region Private Fields
