@@ -425,7 +425,7 @@ public sealed class WizardForm : Form
 			ShowPage(0);
 		}
 		else
-			ApplyButtonFlags( 0 );
+			ApplyButtonFlags( ButtonFlags.None );
 	}
 
 	private void ShowPage(int iIndex)

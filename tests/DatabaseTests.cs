@@ -34,7 +34,7 @@ public class DatabaseTests
 	public void EachStepBetweenTheChosenSnapshotsIsSavedBehindTheProgressWindow()
 	{
 		ThreeRunsAndAStore();
-		Assert.True(DB_Utils.CheckDBVersionBeforeSaveProductChanges(MessageCaptions.GetDbType(), AppStartup.JobName + "\\" + AppStartup.GetProfileName(), 4));
+		Assert.True(DB_Utils.CheckDBVersionBeforeSaveProductChanges(MessageCaptions.GetDbType(), AppStartup.JobName + "\\" + AppStartup.GetProfileName(), AppStartup.DefaultWorkerLimit));
 		ScanReporter reporter = new ScanReporter();
 
 		bool cancelled = AccessScanRunner.RunScan(reporter, 0, 2, snapshots, task, "FS01");
@@ -84,7 +84,7 @@ public class DatabaseTests
 
 		Assert.True(reporter.GetCancelled());
 		Assert.Single(Directory.GetFiles(store));
-		Assert.False(DB_Utils.CheckDBVersionBeforeSaveProductChanges(MessageCaptions.GetDbType(), "Another product\\profile", 4));
+		Assert.False(DB_Utils.CheckDBVersionBeforeSaveProductChanges(MessageCaptions.GetDbType(), "Another product\\profile", AppStartup.DefaultWorkerLimit));
 		Assert.Contains("No database store", DB_Utils.UncompatibleDB);
 	}
 }
